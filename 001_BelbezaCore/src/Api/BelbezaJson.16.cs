@@ -1,0 +1,129 @@
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using Belbeza.Core.Api.Modules;
+using Belbeza.Core.Domain.Cash;
+using Belbeza.Core.Domain.Checkout;
+using Belbeza.Core.Domain.Customers;
+using Belbeza.Core.Domain.Dashboard;
+using Belbeza.Core.Domain.Fiscal;
+using Belbeza.Core.Domain.Parties;
+using Belbeza.Core.Domain.Promotions;
+using Belbeza.Core.Domain.Purchasing;
+using Belbeza.Core.Domain.Reports;
+using Belbeza.Core.Domain.Sales;
+using Belbeza.Core.Domain.Stock;
+using Belbeza.Core.Domain.Tables;
+using Belbeza.Core.Domain.Comandeira;
+using Belbeza.Core.Pdv;
+
+namespace Belbeza.Core.Api;
+
+/// <summary>
+/// Contexto de serialização JSON gerado em compile time (source generation) para os
+/// contratos de request/response da API.
+/// </summary>
+[JsonSourceGenerationOptions(JsonSerializerDefaults.Web, DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull)]
+[JsonSerializable(typeof(PairRequest))]
+[JsonSerializable(typeof(PairResult))]
+[JsonSerializable(typeof(OperatorLoginInput))]
+[JsonSerializable(typeof(OperatorLoginResult))]
+[JsonSerializable(typeof(ApiErrorBody))]
+[JsonSerializable(typeof(MeInfo))]
+[JsonSerializable(typeof(MeCompany))]
+[JsonSerializable(typeof(ProductSyncPage))]
+[JsonSerializable(typeof(ScaleCompanySettings))]
+[JsonSerializable(typeof(SaleSettings))]
+[JsonSerializable(typeof(ThumbsRequest))]
+[JsonSerializable(typeof(ThumbsResponse))]
+[JsonSerializable(typeof(SaleInput))]
+[JsonSerializable(typeof(Sale))]
+[JsonSerializable(typeof(SalePage))]
+[JsonSerializable(typeof(SaleCancelInput))]
+[JsonSerializable(typeof(SaleCancelResult))]
+[JsonSerializable(typeof(NfceEmitInput))]
+[JsonSerializable(typeof(EmptyInput))]
+[JsonSerializable(typeof(NfceSummary))]
+[JsonSerializable(typeof(Danfe))]
+[JsonSerializable(typeof(CustomerPickerPage))]
+[JsonSerializable(typeof(CustomerCredit))]
+[JsonSerializable(typeof(CashOverview))]
+[JsonSerializable(typeof(CashSession))]
+[JsonSerializable(typeof(CashSessionPage))]
+[JsonSerializable(typeof(CashOpenInput))]
+[JsonSerializable(typeof(CashMovementInput))]
+[JsonSerializable(typeof(CashCloseInput))]
+[JsonSerializable(typeof(ReleaseInfo))]
+[JsonSerializable(typeof(DashboardData))]
+[JsonSerializable(typeof(PartyPage))]
+[JsonSerializable(typeof(Party))]
+[JsonSerializable(typeof(PartyInput))]
+[JsonSerializable(typeof(CnpjImportResult))]
+[JsonSerializable(typeof(CnpjImportInput))]
+[JsonSerializable(typeof(CepInfo))]
+[JsonSerializable(typeof(CreditLimitInput))]
+[JsonSerializable(typeof(OkResult))]
+[JsonSerializable(typeof(TableSettings))]
+[JsonSerializable(typeof(StockPage))]
+[JsonSerializable(typeof(StockRow))]
+[JsonSerializable(typeof(StockMovementPage))]
+[JsonSerializable(typeof(StockMovementInput))]
+[JsonSerializable(typeof(StockMovementResult))]
+[JsonSerializable(typeof(StockMinInput))]
+[JsonSerializable(typeof(PurchasePage))]
+[JsonSerializable(typeof(Purchase))]
+[JsonSerializable(typeof(PurchaseInput))]
+[JsonSerializable(typeof(FinanceEntryPage))]
+[JsonSerializable(typeof(FinanceEntry))]
+[JsonSerializable(typeof(FinanceEntryInput))]
+[JsonSerializable(typeof(SettlementInput))]
+[JsonSerializable(typeof(EntryCancelInput))]
+[JsonSerializable(typeof(SalesReport))]
+[JsonSerializable(typeof(List<ProductCategorySync>))]
+[JsonSerializable(typeof(List<PaymentMethodConfig>))]
+[JsonSerializable(typeof(TableLive))]
+[JsonSerializable(typeof(TableAccount))]
+[JsonSerializable(typeof(List<TableWaiter>))]
+[JsonSerializable(typeof(List<SaleWaiter>))]
+[JsonSerializable(typeof(List<TableStation>))]
+[JsonSerializable(typeof(List<TableTicket>))]
+[JsonSerializable(typeof(TableOpenInput))]
+[JsonSerializable(typeof(TableLinkInput))]
+[JsonSerializable(typeof(TableLinkNumberInput))]
+[JsonSerializable(typeof(TableLaunchInput))]
+[JsonSerializable(typeof(TableCancelItemInput))]
+[JsonSerializable(typeof(TableMergeInput))]
+[JsonSerializable(typeof(TableMoveItemsInput))]
+[JsonSerializable(typeof(TableMergeManyInput))]
+[JsonSerializable(typeof(TableCancelInput))]
+[JsonSerializable(typeof(TablePatchInput))]
+[JsonSerializable(typeof(TablePayInput))]
+[JsonSerializable(typeof(TablePayResult))]
+[JsonSerializable(typeof(TableClaimInput))]
+[JsonSerializable(typeof(TableItemsServiceInput))]
+[JsonSerializable(typeof(TableItemDiscountInput))]
+[JsonSerializable(typeof(TableUnmergeInput))]
+[JsonSerializable(typeof(TableWaiterResolved))]
+[JsonSerializable(typeof(LivePromotions))]
+[JsonSerializable(typeof(PromotionPage))]
+[JsonSerializable(typeof(Promotion))]
+[JsonSerializable(typeof(PromotionInput))]
+[JsonSerializable(typeof(PromotionUpdate))]
+[JsonSerializable(typeof(ComandeiraConfig))]
+[JsonSerializable(typeof(ComandeiraTicketInput))]
+[JsonSerializable(typeof(ComandeiraTicketResult))]
+[JsonSerializable(typeof(ComandeiraTicket))]
+[JsonSerializable(typeof(PizzaCatalog))]
+[JsonSerializable(typeof(ObservationCatalog))]
+[JsonSerializable(typeof(ObservationSync))]
+[JsonSerializable(typeof(PizzaInput))]
+[JsonSerializable(typeof(PizzaComboInput))]
+[JsonSerializable(typeof(PizzaQuoteRequest))]
+[JsonSerializable(typeof(AcaiQuoteRequest))]
+[JsonSerializable(typeof(SorveteQuoteRequest))]
+[JsonSerializable(typeof(BurgerQuoteRequest))]
+[JsonSerializable(typeof(PizzaQuote))]
+[JsonSerializable(typeof(PizzaComboQuote))]
+[JsonSerializable(typeof(JsonElement))]
+public sealed partial class BelbezaJson : JsonSerializerContext
+{
+}

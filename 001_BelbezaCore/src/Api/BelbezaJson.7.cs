@@ -1,0 +1,131 @@
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using Belbeza.Core.Auth;
+using Belbeza.Core.CashClosure;
+using Belbeza.Core.Comandeira;
+using Belbeza.Core.Customers;
+using Belbeza.Core.ConnectCloud;
+using Belbeza.Core.Dailies;
+using Belbeza.Core.Delivery;
+using Belbeza.Core.Parties;
+using Belbeza.Core.FinanceEntries;
+using Belbeza.Core.Products;
+using Belbeza.Core.Promotions;
+using Belbeza.Core.PaymentMethods;
+using Belbeza.Core.Purchases;
+using Belbeza.Core.Reports;
+using Belbeza.Core.Stock;
+using Belbeza.Core.Sales;
+using Belbeza.Core.Sales.Nfce;
+
+namespace Belbeza.Core.Api;
+
+// Source-generated context para System.Text.Json — AOT-friendly e sem reflection
+// em runtime. Inclui só os tipos consumidos/produzidos pelo ApiClient; quando um
+// endpoint novo aparecer, registrar aqui. Se esquecer, a chamada lança
+// JsonException "JsonSerializerContext does not support type X" na 1ª execução.
+[JsonSourceGenerationOptions(
+    JsonSerializerDefaults.Web,
+    DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull)]
+[JsonSerializable(typeof(PairRequest))]
+[JsonSerializable(typeof(PairResult))]
+[JsonSerializable(typeof(OperatorLoginInput))]
+[JsonSerializable(typeof(OperatorLoginResult))]
+[JsonSerializable(typeof(ApiErrorBody))]
+[JsonSerializable(typeof(MeInfo))]
+[JsonSerializable(typeof(MeCompany))]
+[JsonSerializable(typeof(ProductSyncPage))]
+[JsonSerializable(typeof(ScaleCompanySettings))]
+[JsonSerializable(typeof(SaleSettings))]
+[JsonSerializable(typeof(ThumbsRequest))]
+[JsonSerializable(typeof(ThumbsResponse))]
+[JsonSerializable(typeof(SaleInput))]
+[JsonSerializable(typeof(Sale))]
+[JsonSerializable(typeof(SalePage))]
+[JsonSerializable(typeof(SaleCancelInput))]
+[JsonSerializable(typeof(SaleCancelResult))]
+[JsonSerializable(typeof(NfceEmitInput))]
+[JsonSerializable(typeof(EmptyInput))]
+[JsonSerializable(typeof(NfceSummary))]
+[JsonSerializable(typeof(Danfe))]
+[JsonSerializable(typeof(CustomerPickerPage))]
+[JsonSerializable(typeof(CustomerCredit))]
+[JsonSerializable(typeof(CashOverview))]
+[JsonSerializable(typeof(CashSession))]
+[JsonSerializable(typeof(CashSessionPage))]
+[JsonSerializable(typeof(CashOpenInput))]
+[JsonSerializable(typeof(CashMovementInput))]
+[JsonSerializable(typeof(CashCloseInput))]
+[JsonSerializable(typeof(ReleaseInfo))]
+[JsonSerializable(typeof(DashboardData))]
+[JsonSerializable(typeof(PartyPage))]
+[JsonSerializable(typeof(Party))]
+[JsonSerializable(typeof(PartyInput))]
+[JsonSerializable(typeof(CnpjImportResult))]
+[JsonSerializable(typeof(CnpjImportInput))]
+[JsonSerializable(typeof(CepInfo))]
+[JsonSerializable(typeof(CreditLimitInput))]
+[JsonSerializable(typeof(OkResult))]
+[JsonSerializable(typeof(TableSettings))]
+[JsonSerializable(typeof(StockPage))]
+[JsonSerializable(typeof(StockRow))]
+[JsonSerializable(typeof(StockMovementPage))]
+[JsonSerializable(typeof(StockMovementInput))]
+[JsonSerializable(typeof(StockMovementResult))]
+[JsonSerializable(typeof(StockMinInput))]
+[JsonSerializable(typeof(PurchasePage))]
+[JsonSerializable(typeof(Purchase))]
+[JsonSerializable(typeof(PurchaseInput))]
+[JsonSerializable(typeof(FinanceEntryPage))]
+[JsonSerializable(typeof(FinanceEntry))]
+[JsonSerializable(typeof(FinanceEntryInput))]
+[JsonSerializable(typeof(SettlementInput))]
+[JsonSerializable(typeof(EntryCancelInput))]
+[JsonSerializable(typeof(SalesReport))]
+[JsonSerializable(typeof(List<ProductCategorySync>))]
+[JsonSerializable(typeof(List<PaymentMethodConfig>))]
+[JsonSerializable(typeof(TableLive))]
+[JsonSerializable(typeof(TableAccount))]
+[JsonSerializable(typeof(List<TableWaiter>))]
+[JsonSerializable(typeof(List<SaleWaiter>))]
+[JsonSerializable(typeof(List<TableStation>))]
+[JsonSerializable(typeof(List<TableTicket>))]
+[JsonSerializable(typeof(TableOpenInput))]
+[JsonSerializable(typeof(TableLinkInput))]
+[JsonSerializable(typeof(TableLinkNumberInput))]
+[JsonSerializable(typeof(TableLaunchInput))]
+[JsonSerializable(typeof(TableCancelItemInput))]
+[JsonSerializable(typeof(TableMergeInput))]
+[JsonSerializable(typeof(TableMoveItemsInput))]
+[JsonSerializable(typeof(TableMergeManyInput))]
+[JsonSerializable(typeof(TableCancelInput))]
+[JsonSerializable(typeof(TablePatchInput))]
+[JsonSerializable(typeof(TablePayInput))]
+[JsonSerializable(typeof(TablePayResult))]
+[JsonSerializable(typeof(TableClaimInput))]
+[JsonSerializable(typeof(TableItemsServiceInput))]
+[JsonSerializable(typeof(TableItemDiscountInput))]
+[JsonSerializable(typeof(TableUnmergeInput))]
+[JsonSerializable(typeof(TableWaiterResolved))]
+[JsonSerializable(typeof(PromotionPage))]
+[JsonSerializable(typeof(LivePromotions))]
+[JsonSerializable(typeof(Promotion))]
+[JsonSerializable(typeof(PromotionInput))]
+[JsonSerializable(typeof(PromotionUpdate))]
+[JsonSerializable(typeof(ComandeiraConfig))]
+[JsonSerializable(typeof(ComandeiraTicketInput))]
+[JsonSerializable(typeof(ComandeiraTicketResult))]
+[JsonSerializable(typeof(ComandeiraTicket))]
+[JsonSerializable(typeof(PizzaCatalog))]
+[JsonSerializable(typeof(ObservationCatalog))]
+[JsonSerializable(typeof(ObservationSync))]
+[JsonSerializable(typeof(PizzaInput))]
+[JsonSerializable(typeof(PizzaComboInput))]
+[JsonSerializable(typeof(PizzaQuoteRequest))]
+[JsonSerializable(typeof(AcaiQuoteRequest))]
+[JsonSerializable(typeof(SorveteQuoteRequest))]
+[JsonSerializable(typeof(BurgerQuoteRequest))]
+[JsonSerializable(typeof(PizzaQuote))]
+[JsonSerializable(typeof(PizzaComboQuote))]
+[JsonSerializable(typeof(JsonElement))]
+public sealed partial class BelbezaJson : JsonSerializerContext;

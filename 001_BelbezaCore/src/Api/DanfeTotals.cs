@@ -1,0 +1,13 @@
+using System.Text.Json;
+using Microsoft.Data.Sqlite;
+using Belbeza;
+using Belbeza.Core.Api;
+using Belbeza.Nfce;
+using Belbeza.Storage;
+
+namespace Belbeza.Core.Api;
+
+/// <summary>
+/// ItemsCount is the only numeric field; amounts are already formatted for printing.
+/// </summary>
+public sealed record DanfeTotals(int ItemsCount, string Products, string Surcharge, string Discount, string ToPay);

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using System.Text.Json.Serialization;
+using Belbeza.Core.Shared;
+
+namespace Belbeza.Core.Api;
+
+public sealed record StockMovementInput(string RequestId, string ProductId, string Kind, double Quantity, long? UnitCostCents = null, string? Note = null);
+public sealed record StockMovementResult(StockRow Stock, bool Changed);
+/// <summary>
+/// Never ignoring MinQuantity keeps it in the JSON even when it is null and the serializer options
+/// would drop nulls, so null is always written as an explicit field.
+/// </summary>
+public sealed record StockMinInput([property: JsonIgnore(Condition = JsonIgnoreCondition.Never)] double? MinQuantity);
+public sealed record PurchaseItemPreview(string Description, double Quantity);
+/// <summary>
+/// Money values are whole cents held in long integers.
+/// </summary>
+public sealed record PurchaseItem(int Line, string ProductId, string Description, double Quantity, long UnitCostCents, long DiscountCents, long TotalCents);
+public sealed record PurchaseRow(string Id, int Number, string Status, string CreatedAt, string? SupplierName, string InvoiceNumber, long TotalCents, int ItemsCount, IReadOnlyList<PurchaseItemPreview> Items);

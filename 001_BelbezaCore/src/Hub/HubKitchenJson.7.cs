@@ -1,0 +1,25 @@
+using System.Text.Json;
+
+using System.Text.Json.Serialization;
+
+namespace Belbeza.Core.Hub;
+
+/// <summary>
+/// JSON serialization context for KitchenHub.
+/// </summary>
+[JsonSerializable(typeof(KSettingsRow))]
+[JsonSerializable(typeof(KSectorRow))]
+[JsonSerializable(typeof(KProductSettingRow))]
+[JsonSerializable(typeof(KProductSectorRow))]
+[JsonSerializable(typeof(KCategorySectorRow))]
+[JsonSerializable(typeof(KPrinterRow))]
+[JsonSerializable(typeof(KSectorPrinterRow))]
+[JsonSerializable(typeof(KOrderRow))]
+[JsonSerializable(typeof(KItemRow))]
+[JsonSerializable(typeof(KJobRow))]
+[JsonSerializable(typeof(KCountersRow))]
+[JsonSerializable(typeof(KEventRow))]
+[JsonSourceGenerationOptions(PropertyNamingPolicy = JsonKnownNamingPolicy.SnakeCaseLower,
+    DefaultIgnoreCondition = JsonIgnoreCondition.Never,
+    NumberHandling = JsonNumberHandling.AllowReadingFromString)]
+internal sealed partial class HubKitchenJson : JsonSerializerContext;

@@ -1,0 +1,31 @@
+using global::System.Text.Json.Serialization;
+
+namespace Belbeza.Core.Hub
+{
+    /// <summary>
+    /// Source-generated JSON serializer context for hub-row types. Names are
+    /// written in snake_case, no property is ignored and numbers may be read
+    /// from strings; using this context keeps the serializer off the
+    /// reflection path.
+    /// </summary>
+    [JsonSourceGenerationOptions(PropertyNamingPolicy = JsonKnownNamingPolicy.SnakeCaseLower, DefaultIgnoreCondition = JsonIgnoreCondition.Never, NumberHandling = JsonNumberHandling.AllowReadingFromString)]
+    [JsonSerializable(typeof(AccountRow))]
+    [JsonSerializable(typeof(ItemRow))]
+    [JsonSerializable(typeof(ItemEventRow))]
+    [JsonSerializable(typeof(DepositRow))]
+    [JsonSerializable(typeof(AllocationRow))]
+    [JsonSerializable(typeof(OrderRow))]
+    [JsonSerializable(typeof(PaymentRow))]
+    [JsonSerializable(typeof(TicketRow))]
+    [JsonSerializable(typeof(SettingsRow))]
+    [JsonSerializable(typeof(CountersRow))]
+    [JsonSerializable(typeof(AreaRow))]
+    [JsonSerializable(typeof(StationRow))]
+    [JsonSerializable(typeof(StationRouteRow))]
+    [JsonSerializable(typeof(LinkedTableRow))]
+    [JsonSerializable(typeof(ComandeiraRow))]
+    [JsonSerializable(typeof(ComandeiraTicketRow))]
+    internal sealed partial class HubRowsJson : JsonSerializerContext
+    {
+    }
+}

@@ -1,0 +1,55 @@
+namespace Belbeza.Core.Kitchen;
+
+/// <summary>
+/// Una impresora de cocina registrada en Caja + las estaciones (sectores) que enruta.
+/// </summary>
+public sealed record KitchenPrinter(
+    string Id,
+    string DeviceId,
+    string DeviceName,
+    string? LocalKey,
+    string Name,
+    string Kind,
+    string Address,
+    string Model,
+    /// <summary>Ancho de papel en mm.</summary>
+    int PaperMm,
+    /// <summary>Última vez que la impresora reportó presencia.</summary>
+    DateTimeOffset LastSeenAt,
+    bool Online,
+    IReadOnlyList<string> SectorIds,
+    bool Hub = false,
+    /// <summary>Nombre de fábrica (OEM).</summary>
+    string? DetectedName = null,
+    /// <summary>Renombre manual del usuario.</summary>
+    string? CustomName = null,
+    string? Mac = null,
+    string? Hostname = null,
+    bool? Reachable = null);
+
+/// <summary>
+/// Input for adding a network printer; Model and PaperMm may be left null, so no model or paper
+/// width is supplied by the caller.
+/// </summary>
+public sealed record KitchenNetworkPrinterInput(
+    string LocalKey,
+    string Name,
+    string Address,
+    string? Model = null,
+    int? PaperMm = null);
+
+/// <summary>
+/// Replaces the stations a printer routes; Copies is optional and may be null.
+/// </summary>
+public sealed record KitchenPrinterSectorsInput(
+    IReadOnlyList<string> SectorIds,
+    int? Copies = null);
+
+public sealed record KitchenItemActionInput(string EventId);
+
+/// <summary>
+/// Acts on one kitchen order, limited to the given stations and tied to an event id.
+/// </summary>
+public sealed record KitchenOrderActionInput(
+    IReadOnlyList<string> SectorIds,
+    string EventId);

@@ -1,0 +1,42 @@
+namespace Belbeza.Core.Kitchen;
+
+/// <summary>
+/// Record equality compares Items by reference, so two orders holding equal but separate item lists
+/// are not equal.
+/// </summary>
+public sealed record KitchenOrder(
+    string Id,
+    int Number,
+    string BusinessDate,
+    string Source,
+    string Label,
+    int? AccountNumber,
+    string WaiterName,
+    DateTimeOffset CreatedAt,
+    DateTimeOffset DueAt,
+    int PrepMinutes,
+    string Status,
+    DateTimeOffset? DoneAt,
+    bool Canceled,
+    bool Active,
+    long Version,
+    IReadOnlyList<KitchenItem> Items);
+
+/// <summary>
+/// PrinterAlerts defaults to null, so a board built without it has no alert list at all rather than
+/// an empty one.
+/// </summary>
+public sealed record KitchenBoard(
+    long Version,
+    DateTimeOffset ServerTime,
+    bool Full,
+    bool NotModified,
+    KitchenBoardSettings Settings,
+    IReadOnlyList<KitchenOrder> Orders,
+    IReadOnlyList<KitchenPrinterAlert>? PrinterAlerts = null);
+
+public sealed record KitchenPrinterAlert(string PrinterId, string Name, int Pending, DateTimeOffset Since);
+
+public sealed record KitchenRecent(IReadOnlyList<KitchenOrder> Orders);
+
+public sealed record KitchenReprintResult(int Jobs);

@@ -1,0 +1,35 @@
+namespace Belbeza.Core.Sales;
+
+/// <summary>
+/// O que um número digitado no teclado da mesa significa, e se ele de fato
+/// lança alguma coisa.
+/// </summary>
+public sealed record TableKeypadDecision(
+    TableKeypadKind Kind, int Number = 0, string? AccountId = null)
+{
+    /// <summary>Se o gesto lança comanda na mesa.</summary>
+    public bool Launches =>
+        Kind is TableKeypadKind.Launch or TableKeypadKind.Open or TableKeypadKind.OpenNext;
+}
+
+/// <summary>
+/// O que um número digitado na mesa faz.
+/// </summary>
+public enum TableKeypadKind
+{
+    /// <summary>Número que não lança.</summary>
+    None,
+
+    /// <summary>Lança a comanda na mesa.</summary>
+    Launch,
+
+    /// <summary>A mesa já está aberta: não lança.</summary>
+    OpenExisting,
+
+    /// <summary>Abre a mesa e lança.</summary>
+    Open,
+
+    /// <summary>Várias vagas no mesmo número: comanda nova na próxima
+    /// vaga livre.</summary>
+    OpenNext,
+}

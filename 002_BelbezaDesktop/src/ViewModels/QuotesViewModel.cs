@@ -1,0 +1,14 @@
+namespace Belbeza.Desktop.ViewModels;
+
+/// <summary>
+/// The Orçamentos page's view model.
+/// </summary>
+public sealed partial class QuotesViewModel : ObservableObject
+{
+    /// <summary>
+    /// Holds no state yet; the page binds to an empty model.
+    /// </summary>
+    public QuotesViewModel()
+    {
+    }
+}
