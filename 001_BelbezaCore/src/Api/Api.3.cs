@@ -689,40 +689,6 @@ public sealed class Purchase
     public List<PurchaseItem>? Items { get; set; }
     public List<StockDelta>? StockDeltas { get; set; }
 }
-
-/// <summary>Item da nota — entrada e saida. ProductId e string porque a
-/// resposta embute o produto: itens mistos (catalogo + fora) chegam
-/// id presente + produto null, sem cast.</summary>
-public sealed class PurchaseItem
-{
-    public string? PurchaseId { get; set; }
-    /// <summary>
-    /// ProductId is a string here, while StockDelta.ProductId and StockMovementInput.ProductId are
-    /// int?, so the same id crosses the wire in two shapes. Convert explicitly when carrying an
-    /// item id into a stock movement.
-    /// </summary>
-    public string? ProductId { get; set; }
-    public double Quantity { get; set; }
-    public decimal UnitaryValue { get; set; }
-    public Product? Product { get; set; }
-    /// <summary>Subtotal do item em VENDA (preço cadastrado no momento da
-    /// compra) — o mercado exibe a Venda na lista de compras. Nulo em nota
-    /// antiga sem preço cadastrado; o cliente cai no recálculo por unidade.</summary>
-    public decimal? SaleTotalValue { get; set; }
-}
-
-/// <summary>Produto embutido no item da nota (so os campos em uso).</summary>
-public sealed class Product
-{
-    public string? ProductId { get; set; }
-    public string? Name { get; set; }
-    public string? Type { get; set; }
-    public string? BarString { get; set; }
-    // GET /api/v2/mobile/purchases?productId=: venda de nota de hoje com
-    // troco a devolver (>0) — decrescimo no bloco Saidas, fora do OpCategory.
-    public decimal ChangeNotes { get; set; }
-}
-
 /// <summary>Corpo de cadastro da nota. Creditos de estoque (origin IDs
 /// gerados pelo servidor, para o counter-movimento no cancelamento):
 /// CPL|purchaseId|iNNN = valor integral (sequencia); CNC|purchaseId|iNNN =

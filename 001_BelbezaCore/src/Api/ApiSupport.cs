@@ -40,29 +40,3 @@ public sealed record TableLink(
 /// Number is nullable, so a sale can be referenced before it has a number.
 /// </summary>
 public sealed record TableSaleRef(long Id, int? Number, string Status, long Version);
-
-// Phase 8 Fase 4 — a merged-away tab's identity (its base_account_id + the
-// account number at merge time), listed alongside the surviving parent's own
-// number on every account snapshot (absent / null on a plain tab).
-public sealed record TableMergedFrom(string AccountId, int Number);
-
-/// <summary>
-/// Snapshot of one tab. Money is in whole cents (long), so nothing here rounds; ServiceBp is in
-/// basis points, so 1000 means 10%. The trailing optional members default to null, so callers that
-/// omit them still compile, and null means the snapshot did not carry that part.
-/// </summary>
-public sealed record TableAccount(
-    string Id, int Number, int TableNumber, string Status, string WaiterId,
-    string WaiterName, int People, string OpenedAt, string LastItemAt,
-    string StatusAt, double OpenQty, long DueCents, long PaidCents,
-    bool Mine, bool ServiceEnabled, int ServiceBp, long CoverCents,
-    int CoverPeople, string ClosedAt, string CancelReason, int Version,
-    TableDue Due,
-    IReadOnlyList<TableGroup> Groups, IReadOnlyList<TableLaunch> Launches,
-    IReadOnlyList<TableEvent> Events, IReadOnlyList<TableDeposit> Deposits,
-    IReadOnlyList<TableSaleRef> Sales,
-    bool? Individual = null,
-    TableLink? Link = null, IReadOnlyList<TableLinkedTab>? LinkedTabList = null,
-    string? CustomerName = null,
-    IReadOnlyList<TableMergedFrom>? MergedFrom = null,
-    bool? AccountClosed = null, bool? Visible = null);

@@ -2,8 +2,6 @@ using System.Text.Json;
 using Microsoft.Data.Sqlite;
 using Belbeza;
 using Belbeza.Core.Api;
-using Belbeza.Nfce;
-using Belbeza.Storage;
 
 namespace Belbeza.Core.Api;
 

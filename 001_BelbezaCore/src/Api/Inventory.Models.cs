@@ -11,9 +11,6 @@ public sealed record StockMovementResult(StockRow Stock, bool Changed);
 /// would drop nulls, so null is always written as an explicit field.
 /// </summary>
 public sealed record StockMinInput([property: JsonIgnore(Condition = JsonIgnoreCondition.Never)] double? MinQuantity);
-public sealed record PurchaseItemPreview(string Description, double Quantity);
-/// <summary>
 /// Money values are whole cents held in long integers.
 /// </summary>
 public sealed record PurchaseItem(int Line, string ProductId, string Description, double Quantity, long UnitCostCents, long DiscountCents, long TotalCents);
-public sealed record PurchaseRow(string Id, int Number, string Status, string CreatedAt, string? SupplierName, string InvoiceNumber, long TotalCents, int ItemsCount, IReadOnlyList<PurchaseItemPreview> Items);

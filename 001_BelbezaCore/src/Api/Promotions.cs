@@ -1,4 +1,3 @@
-using Belbeza.Core.Domain.Promotions;
 
 namespace Belbeza.Core.Api;
 

@@ -1,6 +1,5 @@
 using System.Net.Http.Json;
 using System.Text.Json.Serialization;
-using Belbeza.Core.Sync;
 
 namespace Belbeza.Core.Api;
 

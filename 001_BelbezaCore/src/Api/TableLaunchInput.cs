@@ -1,20 +1,8 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Belbeza.Core.Cashier;
-using Belbeza.Core.Catalog;
-using Belbeza.Core.Config;
-using Belbeza.Core.CustomerMenu;
 using Belbeza.Core.Data;
-using Belbeza.Core.Inventory;
 using Belbeza.Core.Kitchen;
-using Belbeza.Core.Roster;
 using Belbeza.Core.Sales;
-using Belbeza.Core.Customers;
-using Belbeza.Core.Observability;
-using Belbeza.Core.Authentication.Setup;
-using Belbeza.Core.Authentication.LoginCode;
-using Belbeza.Core.Authentication.Token;
-using Belbeza.Core.System.Network;
 
 namespace Belbeza.Core.Api;
 

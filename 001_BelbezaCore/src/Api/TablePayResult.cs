@@ -1,4 +1,3 @@
-using Belbeza.Core.Models;
 
 namespace Belbeza.Core.Api;
 

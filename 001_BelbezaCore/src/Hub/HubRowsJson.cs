@@ -11,15 +11,11 @@ namespace Belbeza.Core.Hub;
 [JsonSerializable(typeof(AllocationRow))]
 [JsonSerializable(typeof(OrderRow))]
 [JsonSerializable(typeof(PaymentRow))]
-[JsonSerializable(typeof(TicketRow))]
-[JsonSerializable(typeof(SettingsRow))]
 [JsonSerializable(typeof(CountersRow))]
 [JsonSerializable(typeof(AreaRow))]
 [JsonSerializable(typeof(StationRow))]
 [JsonSerializable(typeof(StationRouteRow))]
 [JsonSerializable(typeof(LinkedTableRow))]
-[JsonSerializable(typeof(ComandeiraRow))]
-[JsonSerializable(typeof(ComandeiraTicketRow))]
 [JsonSourceGenerationOptions(
     PropertyNamingPolicy = JsonKnownNamingPolicy.SnakeCaseLower,
     DefaultIgnoreCondition = JsonIgnoreCondition.Never,

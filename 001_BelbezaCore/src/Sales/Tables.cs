@@ -3,18 +3,6 @@ using Belbeza.Core.Api;
 
 namespace Belbeza.Core.Sales;
 
-/// <summary>Quebra da conta antes de receber (Fase 3.4). Tudo em centavos.</summary>
-public sealed record TablePayPreview(
-    long ItemsCents,
-    long DiscountCents,
-    long ServiceCents,
-    long CoverCents,
-    int Covers,
-    long DepositCents,
-    long LeftCents,
-    long GrossCents,
-    long FeeCents = 0);
-
 /// <summary>Regras puras de mesas do cliente: número, rótulos e números digitados.</summary>
 public static class Tables
 {

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using Belbeza.Core.Hardware;
 using Belbeza.Core.Sales;
 
 namespace Belbeza.Core.Scales;

@@ -1,0 +1,7 @@
+namespace Belbeza.Core.Hub;
+
+// ---------------------------------------------------------------------------
+// Estações + áreas + rotas (catálogo de quem recebe ticket de quê).
+// ---------------------------------------------------------------------------
+
+public sealed record AreaRow(string Id, string PrinterIp, int PrinterPort);

@@ -1,0 +1,81 @@
+namespace Belbeza.Core.Hub;
+/// <summary>
+/// One monitor-side fetch: the parsed snapshot as an app uses it, plus whether it
+/// was actually served. `NotModified` (a cheap 204 poll) carries no `Json` body —
+/// that is the monitor's whole reason for the `since` long-poll: most intervals
+/// cost a small request, not the full per-session cash projection. Record-shaped:
+/// immutable, value-equality.
+/// </summary>
+public sealed record HubCashFetch(bool NotModified, string? Version, string? Json);
+
+/// <summary>
+/// One running session's cash baseline, keyed by the ABOUT-source `hubsessionid`
+/// (the decrypted Correlative) — an app adopts/refreshes a monitored session by
+/// POSTing `{ openingCents, totals, movements }` to its existing
+/// `POST /monitor/sessions/<hubsessionid>/baseline` route; mapping that back to the
+/// monitor's registry key (`m:<Correlative>` ⇔ `<hubsessionid>`) is that route's job.
+/// `Totals`/`ByMethod` carry the grid-roll only — never `totalSessionCents` — and
+/// `Movements` is only ever `sales`/`entries`/`exits` (never `opening`), so an app's
+/// `Ledger`-rebuild drops and recomputes the opening row, exactly as its `WebRoster`
+/// path already does.
+///
+/// `Hub`-namespace type on purpose — each app already mirrors a few wire records (see
+/// `HubMonitorSessionBaseline` in Monitor.IpcService.Wire); this is just the central
+/// store's own copy, not shared code across apps.
+/// </summary>
+public sealed record HubCashSessionBaseline(
+    string HubSessionId,
+    string PeerId,
+    string CompanyId,
+    long CompanyCode,
+    string StoreSessionId,
+    int StoreCode,
+    bool OnlineSessionReady,
+    bool OnlineSessionRemote,
+    long? OnlineCorrelative,
+    bool DevFlyOrgEnabled,
+    long? CashMovementCorrelative,
+    HubCashBaseline? Baseline);
+
+/// <summary>
+/// The grid-roll totals handed to an app's baseline route — never `totalSessionCents`,
+/// which is that app's raw ledger base, not a grid-roll figure (see that route's own
+/// unit test's "pinned" `totalSessionCents: 0` case).
+/// </summary>
+public sealed record HubCashBaselineTotals(
+    long SalesCashCents,
+    long EntriesCents,
+    long ExitsCents,
+    long OpeningCents,
+    long GridSaleCents,
+    long TotalSaleCents);
+
+/// <summary>
+/// One `Ledger.ByMethod` row of the grid-roll (conversion-mode) sales split — present
+/// only when the host had a real roll to send; the route's `External Method` gate is
+/// independent of it (the `reportedSalesSplitCents` path).
+/// </summary>
+public sealed record HubCashBaselineMethod(long MethodId, string Name, bool IsStoreCash, long Cents);
+
+/// <summary>
+/// One non-opening `Ledger.Movements` row: `sales` (one per `ByMethod` group, the
+/// rolled total for an "Efectivo" group), `entries` (one per `compras` conversion
+/// row), `exits` (`salidas`/`retiros`/`gastos`) — never `opening`.
+/// </summary>
+public sealed record HubCashBaselineMovement(string Kind, string Label, long Cents);
+
+/// <summary>
+/// A running session's wire cash baseline (see
+/// `CorrelationBackground.BuildCashBaseline`) — `Totals`/`ByMethod` feed
+/// `Ledger.RemoteCashBaseline` directly; optional on the wire, which is what keeps
+/// protocol parity with an older host that predates baselines (`null` ⇒ that app
+/// falls back to its own correlation card `/about` payload — unchanged for it).
+/// </summary>
+public sealed record HubCashBaseline(
+    long OpeningCents,
+    HubCashBaselineTotals Totals,
+    IReadOnlyList<HubCashBaselineMethod>? ByMethod = null,
+    IReadOnlyList<HubCashBaselineMovement>? Movements = null,
+    DateTimeOffset? AsOf = null,
+    long? HubEpoch = null,
+    long? HubSeq = null);
