@@ -87,12 +87,6 @@ public sealed class KitchenItemActionInput
     public string? SaleUuid { get; init; }
     public string? ItemUuids { get; init; }
 }
-/// <summary>
-/// Null SectorIds and an empty list stay distinct after binding, so handlers can tell "not stated"
-/// from "none".
-/// </summary>
-public sealed record KitchenOrderActionInput(IReadOnlyList<string>? SectorIds, string? EventId);
-
 // Printer bundle from the kitchen service. The kitchen plugin removed its own printer
 // store and reuses the POS ones — `Sectors` here is the POS station assignment per
 // printer, used to show/edit it in the UI. `Default` printers vanish from the list.

@@ -1,21 +1,14 @@
-using System.Net.Sockets;
-using System.Text.Json;
-using System.Text.Json.Serialization;
-using Microsoft.AspNetCore.Http;
-using Microsoft.Extensions.Logging;
-using Belbeza.Core.Cache;
-using Belbeza.Core.Hosting;
-using Belbeza.Core.Network;
-using Belbeza.Core.Sync;
-
 namespace Belbeza.Core.Kitchen;
 
-public sealed class KitchenBoard
-{
-    /// <summary>
-    /// The explicit name fixes the JSON key, so renaming the property leaves the wire format
-    /// unchanged.
-    /// </summary>
-    [JsonPropertyName("date")]
-    public string? Date { get; set; }
-}
+/// <summary>
+/// PrinterAlerts defaults to null, so a board built without it has no alert list at all rather than
+/// an empty one.
+/// </summary>
+public sealed record KitchenBoard(
+    long Version,
+    DateTimeOffset ServerTime,
+    bool Full,
+    bool NotModified,
+    KitchenBoardSettings Settings,
+    IReadOnlyList<KitchenOrder> Orders,
+    IReadOnlyList<KitchenPrinterAlert>? PrinterAlerts = null);

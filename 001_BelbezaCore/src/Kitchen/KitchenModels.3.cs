@@ -28,24 +28,11 @@ public sealed record KitchenPrinter(
     bool? Reachable = null);
 
 /// <summary>
-/// Input for adding a network printer; Model and PaperMm may be left null, so no model or paper
-/// width is supplied by the caller.
-/// </summary>
-public sealed record KitchenNetworkPrinterInput(
-    string LocalKey,
-    string Name,
-    string Address,
-    string? Model = null,
-    int? PaperMm = null);
-
-/// <summary>
 /// Replaces the stations a printer routes; Copies is optional and may be null.
 /// </summary>
 public sealed record KitchenPrinterSectorsInput(
     IReadOnlyList<string> SectorIds,
     int? Copies = null);
-
-public sealed record KitchenItemActionInput(string EventId);
 
 /// <summary>
 /// Acts on one kitchen order, limited to the given stations and tied to an event id.

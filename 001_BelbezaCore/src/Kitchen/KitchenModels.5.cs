@@ -7,11 +7,30 @@ namespace Belbeza.Core.Kitchen;
 /// Properties serialize in camelCase under the context's Web defaults, for example restaurantSlug.
 /// </summary>
 public sealed record KitchenSettings(string RestaurantName, string RestaurantSlug);
+
 /// <summary>
 /// A null CustomName is dropped when written, so the serialized form is an empty object.
 /// </summary>
 public sealed record KitchenPrinterUpdateInput(
     string? CustomName = null);
+
+/// <summary>
+/// Kind defaults to the Windows kind when a request omits it, and every other field may be left
+/// out. The Detected* fields are kept apart from Name and Model.
+/// </summary>
+public sealed record KitchenNetworkPrinterInput(
+    string Target,
+    string Kind = KitchenPrinter.KindWindows,
+    string? Address = null,
+    string? Model = null,
+    string? Name = null,
+    IReadOnlyList<string>? SectorIds = null,
+    int? Copies = null,
+    string? DetectedName = null,
+    string? DetectedModel = null,
+    int? DetectedPaperMm = null,
+    string? Hostname = null);
+
 /// <summary>
 /// Printers in one request all carry the same DeviceId.
 /// </summary>
@@ -49,6 +68,19 @@ public sealed record KitchenJobStatus(long TicketId, string Status);
 public sealed record KitchenFailInput(string? Error = null);
 
 public sealed record KitchenReprintResult(int Dispatched, int Failed);
+
+/// <summary>
+/// Action and Reason share the same shape as KitchenOrderActionInput but are serialized as separate
+/// types.
+/// </summary>
+public sealed record KitchenItemActionInput(
+    string Action,
+    string? Reason = null);
+
+public sealed record KitchenOrderActionInput(
+    string Action,
+    string? Reason = null);
+
 /// <summary>
 /// Every field is nullable so that, with the context's WhenWritingNull rule, an absent count or
 /// pizza is left out of the JSON rather than written as null or 0.

@@ -1,21 +1,12 @@
-using System.Text.Json.Serialization;
-using System.Text.Json;
-
 namespace Belbeza.Core.Kitchen;
 
 /// <summary>
-/// Kind defaults to the Windows kind when a request omits it, and every other field may be left
-/// out. The Detected* fields are kept apart from Name and Model.
+/// Input for adding a network printer; Model and PaperMm may be left null, so no model or paper
+/// width is supplied by the caller.
 /// </summary>
 public sealed record KitchenNetworkPrinterInput(
-    string Target,
-    string Kind = KitchenPrinter.KindWindows,
-    string? Address = null,
+    string LocalKey,
+    string Name,
+    string Address,
     string? Model = null,
-    string? Name = null,
-    IReadOnlyList<string>? SectorIds = null,
-    int? Copies = null,
-    string? DetectedName = null,
-    string? DetectedModel = null,
-    int? DetectedPaperMm = null,
-    string? Hostname = null);
+    int? PaperMm = null);

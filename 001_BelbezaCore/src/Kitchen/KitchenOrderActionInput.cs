@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Text.Json.Serialization;
-using System.Text.Json;
 
 namespace Belbeza.Core.Kitchen;
 
-public sealed record KitchenOrderActionInput(
-    string Action,
-    string? Reason = null);
+/// <summary>
+/// Null SectorIds and an empty list stay distinct after binding, so handlers can tell "not stated"
+/// from "none".
+/// </summary>
+public sealed record KitchenOrderActionInput(IReadOnlyList<string>? SectorIds, string? EventId);

@@ -1,19 +1,2 @@
 namespace Belbeza.Core.Kitchen;
-/// <summary>
-/// PrinterAlerts defaults to null, so a board built without it has no alert list at all rather than
-/// an empty one.
-/// </summary>
-public sealed record KitchenBoard(
-    long Version,
-    DateTimeOffset ServerTime,
-    bool Full,
-    bool NotModified,
-    KitchenBoardSettings Settings,
-    IReadOnlyList<KitchenOrder> Orders,
-    IReadOnlyList<KitchenPrinterAlert>? PrinterAlerts = null);
-
 public sealed record KitchenPrinterAlert(string PrinterId, string Name, int Pending, DateTimeOffset Since);
-
-public sealed record KitchenRecent(IReadOnlyList<KitchenOrder> Orders);
-
-public sealed record KitchenReprintResult(int Jobs);

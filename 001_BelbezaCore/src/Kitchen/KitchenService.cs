@@ -49,6 +49,17 @@ public sealed class KitchenService
     public Task<System.Collections.Generic.List<KitchenRecent>> GetRecentAsync(string scope, CancellationToken ct)
         => Task.FromResult(new System.Collections.Generic.List<KitchenRecent>());
 }
+
+public sealed class KitchenBoard
+{
+    /// <summary>
+    /// The explicit name fixes the JSON key, so renaming the property leaves the wire format
+    /// unchanged.
+    /// </summary>
+    [JsonPropertyName("date")]
+    public string? Date { get; set; }
+}
+
 public sealed class KitchenOrder
 {
     /// <summary>
@@ -58,6 +69,19 @@ public sealed class KitchenOrder
     [JsonPropertyName("id")]
     public string Id { get; set; } = "";
 }
+
+public sealed class KitchenRecent
+{
+    [JsonPropertyName("id")]
+    public string? Id { get; set; }
+}
+
+public sealed class KitchenReprintResult
+{
+    [JsonPropertyName("ok")]
+    public bool Ok { get; set; }
+}
+
 public sealed class KitchenItemActionInput
 {
     [JsonPropertyName("sectorId")]

@@ -61,6 +61,24 @@ public static class KitchenTiming
         return "atrasado " + late.ToString(CultureInfo.InvariantCulture) + " min";
     }
 
+    /// <summary>
+    /// Whether a pedido still belongs on the full board: one not done with an item still not
+    /// ready always does; a done pedido while it was done at or after `cutoff`; one whose items
+    /// are all ready while the last became ready at or after it. With no done time and no items
+    /// there is nothing to tell, and it is not.
+    /// </summary>
+    public static bool RelevantToBoard(DateTimeOffset? doneAt, IEnumerable<DateTimeOffset?> readyAt, DateTimeOffset cutoff)
+    {
+        if (doneAt is { } done) return done >= cutoff;
+        DateTimeOffset? last = null;
+        foreach (var at in readyAt)
+        {
+            if (at is null) return true;
+            if (last is null || at > last) last = at;
+        }
+        return last >= cutoff;
+    }
+
     /// <summary>São Paulo time — a fixed -3h offset, no time-zone lookup.</summary>
     public static DateTimeOffset Sp(DateTimeOffset at) => at.ToOffset(TimeSpan.FromHours(-3));
 

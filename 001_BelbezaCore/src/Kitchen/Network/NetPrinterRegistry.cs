@@ -82,7 +82,7 @@ public sealed partial class NetPrinterRegistry : IDisposable
 	/// <summary>Nome sugerido quando só se ouviu da impressora na rede: modelo, se reconhecido, e o endereço.</summary>
 	public static string DefaultName(NetPrinterFound found)
 	{
-		var model = PrinterModels.Match(description: found.Description)?.DisplayName;
+		var model = PrinterModels.Match(null, null, found.Description)?.DisplayName;
 		return !string.IsNullOrEmpty(model)
 			? $"{model} {found.Endpoint.Address}"
 			: $"Impressora {found.Endpoint.Address}";
@@ -133,7 +133,7 @@ public sealed partial class NetPrinterRegistry : IDisposable
 					Name = Clean(DefaultName(f), 60) ?? "Impressora",
 					Mac = NetPrinterAddress.NormalizeMac(f.Mac),
 					Host = f.Endpoint.Address.ToString(), Port = f.Endpoint.Port,
-					ModelId = PrinterModels.Match(description: f.Description)?.Id,
+					ModelId = PrinterModels.Match(null, null, f.Description)?.Id,
 					AddedAt = now, Online = true, LastSeenAt = now, LastProbeAt = now,
 					Hostname = hostname,
 					// Origem, não histórico.
@@ -303,6 +303,27 @@ public sealed partial class NetPrinterRegistry : IDisposable
 		}
 	}
 
+	/// <summary>
+	/// Manda os bytes para a impressora com essa chave. Devolve null quando ela recebeu tudo, senão
+	/// o motivo em texto; a falha de rede marca a impressora fora do ar, nunca vira exceção.
+	/// </summary>
+	public async Task<string?> SendAsync(string localKey, byte[] data, CancellationToken ct = default)
+	{
+		if (Find(localKey) is not { } entry) return "Impressora não encontrada.";
+		try
+		{
+			await _transport.SendAsync(entry.Endpoint, data, ct).ConfigureAwait(false);
+		}
+		catch (Exception e) when (e is System.Net.Sockets.SocketException or IOException
+			|| (e is OperationCanceledException && !ct.IsCancellationRequested))
+		{
+			Mark(localKey, false, "Não recebeu o pedido");
+			return $"A impressora \"{entry.Name}\" ({entry.Address}) não recebeu o pedido: {e.Message}";
+		}
+		Mark(localKey, true, null);
+		return null;
+	}
+
 	void Mark(string key, bool ok, string? error)
 	{
 		var now = _now();
@@ -393,7 +414,7 @@ public sealed class NetPrinterSink(NetPrinterRegistry registry, Func<DateTimeOff
 		var payload = new KitchenTicketPayload("order", "teste", 0, "pos", "TESTE", null, null, at, at.AddMinutes(15), 15,
 			new KitchenTicketSector("teste", sectorName ?? "Cozinha", "kitchen"),
 			new KitchenTicketPrinter("teste", entry.Name, entry.PaperMm),
-			[new KitchenTicketItem("teste", 1, "Teste de impressão da Cozinha", "Impressora de rede " + entry.Address + " pronta para o setor.")]);
+			[new KitchenTicketItem("teste", 1, "Teste de impressão da Cozinha", "Impressora de rede " + entry.Address + " pronta para o setor.", null, null)]);
 		return registry.SendAsync(localKey, KitchenTicket.Build(payload, entry.Model, 1, at), ct);
 	}
 }
