@@ -36,7 +36,7 @@ namespace Belbeza.Core.Api {
         /// Every request arrives as plain strings for method, path and body, and the result is a
         /// LocalApiResponse.
         /// </summary>
-        System.Threading.Tasks.Task<LocalApiResponse> TryHandleAsync(string method, string path, string body, System.Threading.CancellationToken ct = default);
+        System.Threading.Tasks.Task<LocalApiResponse?> TryHandleAsync(string method, string path, string? body, System.Threading.CancellationToken ct = default);
     }
 }
 namespace Belbeza.Core.Hub {

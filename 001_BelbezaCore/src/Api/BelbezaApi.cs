@@ -126,7 +126,7 @@ public sealed partial class BelbezaApi : IDisposable
 
     /// <summary>Runs a call against local routes. Unexpected failures become a
     /// 503 <see cref="ApiException"/> with <see cref="LocalErrorCode"/>.</summary>
-    private static async Task<LocalApiResponse> LocalAsync(IApiLocalRoutes local,
+    private static async Task<LocalApiResponse?> LocalAsync(IApiLocalRoutes local,
         HttpMethod method, string fullPath, string? body, CancellationToken ct)
     {
         // ApiExceptions and caller cancellation pass through unchanged; any other failure is shown
@@ -140,6 +140,28 @@ public sealed partial class BelbezaApi : IDisposable
                 "O computador da loja não conseguiu fazer isso agora. Tente de novo.", 503);
         }
     }
+
+    /// <summary>Sends an /api/app call: local routes first (a null answer means "not mine"), then
+    /// the signed cloud call, then the offline routes when the cloud cannot be reached.</summary>
+    private async Task<string> RouteAsync(HttpMethod method, string fullPath, string? body,
+        CancellationToken ct)
+    {
+        if (LocalRoutes is { } local
+            && await LocalAsync(local, method, fullPath, body, ct).ConfigureAwait(false) is { } answer)
+            return LocalText(answer);
+        try { return await SignedAsync(method, fullPath, body, ct).ConfigureAwait(false); }
+        catch (ApiException e) when (e.Offline && OfflineRoutes is not null)
+        {
+            if (OfflineRoutes is { } offline
+                && await LocalAsync(offline, method, fullPath, body, ct).ConfigureAwait(false) is { } served)
+                return LocalText(served);
+            throw;
+        }
+    }
+
+    /// <summary>A local answer read like a server one: 2xx gives the body, anything else its error.</summary>
+    private string LocalText(LocalApiResponse res) =>
+        res.Status is >= 200 and < 300 ? res.Body : throw ErrorFrom(res.Status, res.Body);
 
     public Task<T> PostAsync<TBody, T>(string path, TBody body, JsonTypeInfo<TBody> input,
         JsonTypeInfo<T> output, CancellationToken ct = default) =>
