@@ -40,6 +40,7 @@ namespace Belbeza.Core.Api;
 [JsonSerializable(typeof(CashCloseInput))]
 [JsonSerializable(typeof(ReleaseInfo))]
 [JsonSerializable(typeof(DashboardData))]
+[JsonSerializable(typeof(Party))]
 [JsonSerializable(typeof(PartyPage))]
 [JsonSerializable(typeof(PartyInput))]
 [JsonSerializable(typeof(CnpjImportResult))]

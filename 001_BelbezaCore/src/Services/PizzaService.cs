@@ -42,7 +42,7 @@ public sealed class PizzaService : IDisposable
         try
         {
             if (await _db.MenuCatalogAsync(Line).ConfigureAwait(false) is { } cached)
-                Catalog = Parse(cached.Body);
+                Catalog = Parse(cached.Payload);
         }
         catch (Exception ex) when (ex is System.Text.Json.JsonException or Microsoft.Data.Sqlite.SqliteException)
         {
@@ -72,7 +72,7 @@ public sealed class PizzaService : IDisposable
             DeviceResponse res;
             try
             {
-                res = await _api.DeviceCallAsync(HttpMethod.Get, "/api/app" + Line.Api("catalog"),
+                res = await _api.DeviceCallAsync(HttpMethod.Get, "/api/app" + Line.Api("catalog"), null,
                     ifNoneMatch: Catalog is null ? null : cached?.ETag, ct: ct).ConfigureAwait(false);
             }
             catch (ApiException ex) when (ex.Code == "module_inactive")

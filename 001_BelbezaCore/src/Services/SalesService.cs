@@ -30,7 +30,7 @@ public sealed class SalesService : IDisposable
     /// <param name="summary">Label for the outbox row.</param>
     /// <param name="totalCents">Sale total for the outbox row.</param>
     /// <param name="ct">Cancels the request.</param>
-    /// <returns>An online sale, or the queued client id.</returns>
+    /// <returns>The registered sale, or the sale as queued under its new client id.</returns>
     /// <remarks>
     /// Sales paid on credit are never queued. Non-transient failures propagate to the caller.
     /// </remarks>
@@ -39,16 +39,17 @@ public sealed class SalesService : IDisposable
         bool queueable = input.Payments.All(p => p.Method != "credit");
         try
         {
-            return SaleOutcome.Online(await PostAsync(input, ct).ConfigureAwait(false));
+            return new SaleOutcome.Done(await PostAsync(input, ct).ConfigureAwait(false));
         }
         catch (ApiException e) when (queueable && IsTransient(e))
         {
             string rid = Guid.NewGuid().ToString();
             SaleInput queued = input with { RequestId = rid };
-            await db.EnqueueOutboxAsync(rid, currentOperator(),
-                JsonSerializer.Serialize(queued, BelbezaJson.Default.SaleInput), summary, totalCents).ConfigureAwait(false);
+            await db.SaveOutboxAsync(new OutboxSale(rid,
+                JsonSerializer.Serialize(queued, BelbezaJson.Default.SaleInput), totalCents, queued.Items.Count, summary,
+                DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), null, currentOperator())).ConfigureAwait(false);
             OutboxChanged?.Invoke(this, EventArgs.Empty);
-            return SaleOutcome.Queued(rid);
+            return new SaleOutcome.Queued(queued);
         }
     }
 
