@@ -150,10 +150,9 @@ public sealed partial class BelbezaApi : IDisposable
             && await LocalAsync(local, method, fullPath, body, ct).ConfigureAwait(false) is { } answer)
             return LocalText(answer);
         try { return await SignedAsync(method, fullPath, body, ct).ConfigureAwait(false); }
-        catch (ApiException e) when (e.Offline && OfflineRoutes is not null)
+        catch (ApiException e) when (e.Offline && OfflineRoutes is { } offline)
         {
-            if (OfflineRoutes is { } offline
-                && await LocalAsync(offline, method, fullPath, body, ct).ConfigureAwait(false) is { } served)
+            if (await LocalAsync(offline, method, fullPath, body, ct).ConfigureAwait(false) is { } served)
                 return LocalText(served);
             throw;
         }
