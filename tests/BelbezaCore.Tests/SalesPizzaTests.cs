@@ -1,0 +1,127 @@
+using Belbeza.Core.Api;
+using Belbeza.Core.Sales;
+
+namespace BelbezaCore.Tests;
+
+public class SalesPizzaTests
+{
+    static Dictionary<string, long> G(long cents) => new() { ["g"] = cents };
+
+    static PizzaFlavor Flavor(string id, string name, long cents, string kind = PizzaFlavor.Savory,
+                              params PizzaRecipeItem[] recipe) =>
+        new(id, name, kind, "", "", null, 0, true, G(cents), recipe);
+
+    static PizzaCatalog Catalog(string rule = PizzaCatalog.RuleAverage) => new(
+        "1", rule, false,
+        [new PizzaSize("g", "Grande", 8, 4, 0, true, null, null),
+         new PizzaSize("p", "Broto", 4, 1, 1, true, null, null)],
+        [Flavor("cal", "Calabresa", 4000, PizzaFlavor.Savory, new PizzaRecipeItem("cebola", true), new PizzaRecipeItem("queijo", false)),
+         Flavor("mus", "Mussarela", 5000, PizzaFlavor.Savory, new PizzaRecipeItem("queijo", false)),
+         Flavor("por", "Portuguesa", 4500),
+         Flavor("cho", "Chocolate", 6000, PizzaFlavor.Sweet)],
+        [new PizzaIngredient("bacon", "Bacon", true, 0, true, G(1200)),
+         new PizzaIngredient("cebola", "Cebola", false, 1, true, G(300)),
+         new PizzaIngredient("queijo", "Queijo", false, 2, true, G(300))],
+        [new PizzaOption("cat", "Catupiry", 0, true, G(800))],
+        [new PizzaOption("fina", "Fina", 0, true, new Dictionary<string, long>())],
+        [new PizzaCombo("c1", "Duas grandes + refri", 7000, 0, true,
+            [new PizzaComboSlot(1, "pizza", "g", [PizzaFlavor.Savory]),
+             new PizzaComboSlot(2, "pizza", "g", [PizzaFlavor.Savory]),
+             new PizzaComboSlot(3, "product", ProductId: "coca", Description: "Coca 2L", PriceCents: 800)])]);
+
+    static PizzaInput Pizza(params (string Flavor, string Fraction)[] flavors) =>
+        new("g", flavors.Select(f => new PizzaFlavorInput(f.Flavor, f.Fraction)).ToList());
+
+    [Fact]
+    public void Quote_weighs_flavors_by_twelfths_and_adds_crust_and_extras()
+    {
+        var input = Pizza(("cal", "1/2"), ("mus", "1/2")) with
+        {
+            CrustId = "cat",
+            Extras = [new PizzaIngredientInput(0, "bacon")],
+            Removals = [new PizzaIngredientInput(0, "cebola")],
+        };
+        var q = PizzaPricing.Quote(Catalog(), input);
+        Assert.True(q.Ok);
+        Assert.Equal("Pizza Grande Calabresa e Mussarela", q.Value.Description);
+        // (4000*6 + 5000*6)/12 = 4500; crust 800; bacon on a half pays 6/12 of 1200
+        Assert.Equal((4500L, 800L, 600L, 5900L), (q.Value.FlavorsCents, q.Value.CrustCents, q.Value.ExtrasCents, q.Value.UnitPriceCents));
+        Assert.Equal("Cebola", Assert.Single(q.Value.Removals).Name);
+
+        Assert.Equal(5000, PizzaPricing.Quote(Catalog(PizzaCatalog.RuleHighest), Pizza(("cal", "1/2"), ("mus", "1/2"))).Value.FlavorsCents);
+        Assert.Equal(4167, PizzaPricing.Quote(Catalog(), Pizza(("cal", "2/3"), ("por", "1/3"))).Value.FlavorsCents);
+    }
+
+    public static TheoryData<PizzaInput, string> Refused => new()
+    {
+        { Pizza(("cal", "1/2"), ("mus", "1/4")), "fraction" },
+        { Pizza(("cal", "1/2"), ("cal", "1/2")), "flavor_repeated" },
+        { Pizza(("cal", "1/2"), ("xxx", "1/2")), "flavor" },
+        { Pizza(("cal", "1/2"), ("mus", "1/2")) with { SizeId = "p" }, "flavor_count" },
+        { Pizza(("cal", "1")) with { CrustId = "nope" }, "crust" },
+        { Pizza(("cal", "1")) with { DoughId = "fina" }, "dough" },
+        { Pizza(("cal", "1")) with { Extras = [new(null, "cebola")] }, "extra" },
+        { Pizza(("cal", "1/2"), ("mus", "1/2")) with { Extras = [new(null, "bacon"), new(1, "bacon")] }, "extra_repeated" },
+        { Pizza(("cal", "1/2"), ("mus", "1/2")) with { Extras = [new(2, "bacon")] }, "extra" },
+        { Pizza(("cal", "1/2"), ("mus", "1/2")) with { Removals = [new(null, "queijo")] }, "removal" },
+        { Pizza(("cal", "1/2"), ("mus", "1/2")) with { Removals = [new(1, "cebola")] }, "removal" },
+        { Pizza(("cal", "1")) with { Removals = [new(null, "cebola"), new(0, "cebola")] }, "removal_repeated" },
+    };
+
+    [Theory, MemberData(nameof(Refused))]
+    public void Quote_refuses_what_the_catalog_does_not_allow(PizzaInput input, string reason)
+    {
+        var q = PizzaPricing.Quote(Catalog(), input);
+        Assert.Equal(reason, q.Reason);
+        Assert.NotEqual("Pizza inválida.", PizzaPricing.Message(reason));
+    }
+
+    [Fact]
+    public void QuoteCombo_charges_the_deal_plus_upcharges_and_spreads_the_cut()
+    {
+        var combo = new PizzaComboInput("c1",
+            [new PizzaComboPizzaInput(1, Pizza(("cal", "1")) with { CrustId = "cat" }),
+             new PizzaComboPizzaInput(2, Pizza(("mus", "1")))]);
+        var q = PizzaPricing.QuoteCombo(Catalog(), combo);
+        Assert.True(q.Ok);
+        // deal 7000 + crust 800; the pizzas (4800 + 5000) carry 7000 after the 800 soda
+        Assert.Equal((800L, 10600L, 7800L, 2800L), (q.Value.AddonsCents, q.Value.ListCents, q.Value.TotalCents, q.Value.SavingsCents));
+        Assert.Equal(new long[] { 3429, 3571, 800 }, q.Value.Lines.Select(l => l.UnitPriceCents));
+        Assert.Equal(q.Value.TotalCents, q.Value.Lines.Sum(l => l.UnitPriceCents));
+    }
+
+    [Fact]
+    public void QuoteCombo_refuses_wrong_slots_and_flavor_kinds()
+    {
+        var sweet = new PizzaComboInput("c1",
+            [new PizzaComboPizzaInput(1, Pizza(("cho", "1"))), new PizzaComboPizzaInput(2, Pizza(("mus", "1")))]);
+        Assert.Equal("combo_flavor_kind", PizzaPricing.QuoteCombo(Catalog(), sweet).Reason);
+        var one = new PizzaComboInput("c1", [new PizzaComboPizzaInput(1, Pizza(("cal", "1")))]);
+        Assert.Equal("combo_slot", PizzaPricing.QuoteCombo(Catalog(), one).Reason);
+        Assert.Equal("combo", PizzaPricing.QuoteCombo(Catalog(), one with { ComboId = "x" }).Reason);
+    }
+
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    [InlineData(3)]
+    [InlineData(4)]
+    public void Every_offered_split_closes_a_whole_pizza(int count)
+    {
+        var ids = new[] { "cal", "mus", "por", "cho" };
+        foreach (var split in PizzaSplit.For(count))
+        {
+            var input = Pizza(split.Fractions.Select((f, i) => (ids[i], f)).ToArray());
+            Assert.True(PizzaPricing.Quote(Catalog(), input).Ok, split.Label);
+        }
+    }
+
+    [Fact]
+    public void Description_is_cut_to_the_tablet_limit_without_a_dangling_e()
+    {
+        var text = PizzaPricing.Compose("Pizza Grande", [new string('a', 104), "Mussarela"]);
+        Assert.Equal("Pizza Grande " + new string('a', 104), text);
+        Assert.Equal("Pizza Broto", PizzaPricing.SizeTitle("Broto"));
+        Assert.Equal("pizza broto", PizzaPricing.SizeTitle(" pizza broto "));
+    }
+}
