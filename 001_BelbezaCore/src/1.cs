@@ -195,6 +195,8 @@ namespace Belbeza.Core.Sales {
         Open,
         NotOpen,
         OpenNext,
+        New,
+        Capture,
     }
     public enum TableKeypadStage
     {
@@ -249,6 +251,7 @@ namespace Belbeza.Core.Scales {
         P03,
         Label,
         Position,
+        Generic,
     }
     public enum ScaleLabelKind
     {
@@ -279,6 +282,7 @@ namespace Belbeza.Core.Scales {
         Overload,
         Invalid,
         NoResponse,
+        Tare,
     }
     public enum SerialHandshake
     {

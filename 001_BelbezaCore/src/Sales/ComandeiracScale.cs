@@ -70,7 +70,7 @@ public static class ComandeiraScale
         // A parsed reading in an unstable, negative or overload state shows "—" rather than a
         // weight that is still moving or out of range.
         bool taps = w.Grams is not null
-            && w.State is ScaleState.Zero or ScaleState.Stable or ScaleState.Tare;
+            && w.State is ScaleState.Zero or ScaleState.Weight or ScaleState.Tare;
 
         // Usable is tested first, so any usable reading reads "Estável" whatever its state. The
         // later arms only name why a reading cannot be sold.
@@ -141,9 +141,9 @@ public static class ComandeiraScale
     }
 
     /// <summary>
-    /// Only Error and Timeout count as down. Overload and Negative are readings, so they get an
+    /// Only Invalid and NoResponse count as down. Overload and Negative are readings, so they get an
     /// error message instead of manual entry.
     /// </summary>
     private static bool IsDown(ScaleWeight w) =>
-        w.State is ScaleState.Error or ScaleState.Timeout;
+        w.State is ScaleState.Invalid or ScaleState.NoResponse;
 }

@@ -82,10 +82,10 @@ public sealed class TableKeypad
     /// (<see cref="NotOpenText"/>). Sin comanda: nueva en modo secuencial, captura si no.</summary>
     public static TableKeypadDecision Decide(int? number, IEnumerable<Api.TableSummary> accounts, bool sequential, bool empty = false)
     {
-        // An empty display yields Next only in sequential mode; any other missing or out-of-range
+        // An empty display yields OpenNext only in sequential mode; any other missing or out-of-range
         // number does nothing.
         if (number is not { } n || n < 1 || n > 9999)
-            return new TableKeypadDecision(sequential && empty ? TableKeypadKind.Next : TableKeypadKind.None);
+            return new TableKeypadDecision(sequential && empty ? TableKeypadKind.OpenNext : TableKeypadKind.None);
         // Only an active account with this number counts, so a closed ticket with the same number
         // is treated as absent.
         var existing = accounts.FirstOrDefault(a => a.TableNumber == n && Tables.IsActive(a.Status));

@@ -88,7 +88,7 @@ public static class TableRequests
             return new TransferTarget(TransferTargetKind.Invalid);
         var tab = accounts.Where(a => a.TableNumber == n && IsActive(a.Status)).ToList();
         if (tab.Any(a => a.Id == selfId)) return new TransferTarget(TransferTargetKind.Self, n);
-        return tab.FirstOrDefault() is { } other ? new TransferTarget(AcceptsItems(other.Status) ? TransferTargetKind.Open : TransferTargetKind.Locked, n, other.Id)
+        return tab.FirstOrDefault() is { } other ? new TransferTarget(AcceptsItems(other.Status) ? TransferTargetKind.Existing : TransferTargetKind.Locked, n, other.Id)
              : new TransferTarget(sequential ? TransferTargetKind.TabNotOpen : TransferTargetKind.New, n);
     }
 

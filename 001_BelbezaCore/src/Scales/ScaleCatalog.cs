@@ -135,7 +135,7 @@ public static class ScaleCatalog
         var protocols = root.GetProperty("protocols").EnumerateArray().Select(p => new ScaleProtocol(
             Id: p.GetProperty("id").GetString()!,
             Name: p.GetProperty("name").GetString()!,
-            Request: p.GetProperty("request").GetString() == "none" ? ScaleRequest.None : ScaleRequest.OneByte,
+            Request: p.GetProperty("request").GetString() == "none" ? ScaleRequest.None : ScaleRequest.Enq,
             Frame: ParseFrame(p.GetProperty("frame").GetString()!),
             Stability: ParseStability(p.GetProperty("stability").GetString()!),
             Decimals: p.GetProperty("decimals").GetInt32(),

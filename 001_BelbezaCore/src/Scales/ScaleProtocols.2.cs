@@ -201,7 +201,7 @@ public static class ScaleProtocols
         if (grams > int.MaxValue) return ScaleReading.Of(ScaleState.Overload, raw);
         var g = (int)Math.Round(grams, MidpointRounding.AwayFromZero);
         // Zero grams is its own state, separate from Stable.
-        return ScaleReading.Of(g == 0 ? ScaleState.Zero : ScaleState.Stable, raw, g);
+        return ScaleReading.Of(g == 0 ? ScaleState.Zero : ScaleState.Weight, raw, g);
     }
 
     static bool AllDigits(ReadOnlySpan<byte> s)

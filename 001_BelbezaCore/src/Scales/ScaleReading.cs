@@ -9,7 +9,7 @@ public sealed record ScaleReading(ScaleState State, int? Grams, byte[] Raw)
         new(state, grams, raw);
 
     /// <summary>A leitura está parada (com massa ou a zero).</summary>
-    public bool HasWeight => State is ScaleState.Stable or ScaleState.Zero;
+    public bool HasWeight => State is ScaleState.Weight or ScaleState.Zero;
 }
 
 /// <summary>Janela do peso num quadro de tamanho fixo.</summary>
