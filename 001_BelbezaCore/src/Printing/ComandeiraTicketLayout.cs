@@ -176,7 +176,7 @@ public static class ComandeiraTicketLayout
 
         if (!string.IsNullOrEmpty(t.Barcode))
         {
-            bool[] mods = Code128.Modules(t.Barcode);
+            bool[] mods = new ZXing.OneD.Code128Writer().encode(t.Barcode);
             // With the 10-module quiet zone on each side, at 576 dots a 100-module code gives 576
             // / 120 = 4, clamped to 3.
             int mw = ModuleWidth(mods.Length, width);

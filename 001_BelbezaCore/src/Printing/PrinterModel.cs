@@ -30,4 +30,10 @@ public sealed record PrinterModel(
     public int Columns(int paperMm) => paperMm == 57 ? Columns57 : Columns80;
 
     public override string ToString() => DisplayName;
+
+    /// <summary>A bobina de 80 mm, a que a impressora usa quando nada diz outra coisa.</summary>
+    public static class Default80
+    {
+        public const int PaperMm = 80;
+    }
 }

@@ -35,11 +35,11 @@ public static class PrinterModels
     };
 
     /// <summary>Tenta bater um texto (fila/porta/descrição da USB) com um modelo do catálogo.</summary>
-    public static PrinterModel? Match(ushort? vendor, ushort? product, string text)
+    public static PrinterModel? Match(ushort? vendor = null, ushort? product = null, string? description = null)
     {
         // Every name test below runs on this normalised text, so a null or empty text still allows
         // a match by USB ids alone, such as Epson or Bematech.
-        var t = Normalize(text);
+        var t = Normalize(description);
         // Tanca TP-650: o chip da Ento não é exclusivo da Tanca, então o VID sozinho não basta: exige também o PID e o nome.
         if (vendor == TancaUsbChipVendor && product == TancaTp650UsbProduct
             && ((t.Contains("TMT88III") || (t.Contains("RONGTA") && t.Contains("80SERIES")))))

@@ -34,7 +34,7 @@ public static class Receipts
         // An empty trade name counts as absent, so the legal name (or "BELBEZA" when there is no
         // company) goes in big letters; the legal name is repeated below only when it differs.
         var fantasia = c?.TradeName is { Length: > 0 } ? c.TradeName : null;
-        p.Center(fantasia ?? c?.Name ?? "BELBEZA", bold: true, size: true);
+        p.Center(fantasia ?? c?.Name ?? "BELBEZA", bold: true, big: true);
         if (c is not null && fantasia is not null && fantasia != c.Name)
             p.Center(c.Name);
 

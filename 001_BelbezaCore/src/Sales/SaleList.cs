@@ -118,7 +118,7 @@ public static partial class SaleList
             }
             : hub.Summary;
         // Next is always null here: the merged list is a single page.
-        return new SalePage(merged.ToList(), null, summary, FromCache: true);
+        return new SalePage(merged.ToList(), null, summary, Offline: true);
     }
 
     /// <summary>
