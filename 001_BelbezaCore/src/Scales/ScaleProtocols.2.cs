@@ -200,7 +200,7 @@ public static class ScaleProtocols
         // Only the upper bound is checked; negatives are caught before this point.
         if (grams > int.MaxValue) return ScaleReading.Of(ScaleState.Overload, raw);
         var g = (int)Math.Round(grams, MidpointRounding.AwayFromZero);
-        // Zero grams is its own state, separate from Stable.
+        // Zero grams is its own state, separate from Weight.
         return ScaleReading.Of(g == 0 ? ScaleState.Zero : ScaleState.Weight, raw, g);
     }
 
