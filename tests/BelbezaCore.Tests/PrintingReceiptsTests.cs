@@ -130,4 +130,21 @@ public class PrintingReceiptsTests
         Assert.Equal([(0, 2), (3, 1), (6, 3)], bars.Take(3).Select(b => ((b.X - x0) / mw, b.Width / mw)));
         Assert.Equal(57, (bars[^1].X + bars[^1].Width - x0) / mw);
     }
+
+    [Theory]
+    [InlineData(null, null, "EPSON TM-T20X II Receipt", "epson-tm-t20x-ii")]
+    [InlineData(0x04B8, 0x0202, null, "epson-tm-t20x-ii")]
+    [InlineData(0x04B8, 0x0E15, null, null)]
+    [InlineData(null, null, "ELGIN i9(USB)", "elgin-i9")]
+    [InlineData(0x2FE7, 0x0001, "printer", null)]
+    [InlineData(0x0FE6, 0x811E, "TM-T88III", "tanca-tp-650")]
+    [InlineData(0x0FE6, 0x811E, "POS-80", null)]
+    [InlineData(null, null, "SI-300S", null)]
+    [InlineData(null, null, "Sweda SI-300S", "sweda-si-300s")]
+    public void Match_finds_the_model_by_usb_ids_and_name(int? vendor, int? product, string? text, string? id)
+    {
+        Assert.Equal(id, PrinterModels.Match((ushort?)vendor, (ushort?)product, text)?.Id);
+        if (vendor is null)
+            Assert.Equal(id, PrinterModels.Match(description: text)?.Id);
+    }
 }

@@ -1,4 +1,5 @@
 using Belbeza.Core.Api;
+using Belbeza.Core.Printing;
 using Belbeza.Core.Sales;
 
 namespace BelbezaCore.Tests;
@@ -123,5 +124,31 @@ public class SalesPizzaTests
         Assert.Equal("Pizza Grande " + new string('a', 104), text);
         Assert.Equal("Pizza Broto", PizzaPricing.SizeTitle("Broto"));
         Assert.Equal("pizza broto", PizzaPricing.SizeTitle(" pizza broto "));
+    }
+
+    [Fact]
+    public void Pizza_line_goes_to_the_sale_and_to_the_kitchen_ticket()
+    {
+        var input = Pizza(("cal", "1/2"), ("mus", "1/2")) with
+        {
+            CrustId = "cat", Extras = [new(0, "bacon")], Removals = [new(1, "queijo"), new(0, "cebola")],
+        };
+        Assert.Equal("removal", PizzaPricing.Quote(Catalog(), input).Reason);
+        input = input with { Removals = [new(0, "cebola")] };
+        var line = PizzaCart.PizzaLine(1, input, PizzaPricing.Quote(Catalog(), input).Value, 2, "bem\nassada");
+        Assert.Equal((2000L, 5900L), (line.QuantityMilli, line.UnitPriceCents));
+
+        var item = PizzaCart.ToSaleItem(line);
+        Assert.Equal((SaleItemInput.PizzaKind, 2d, 5900L), (item.Kind, item.Quantity, item.UnitPriceCents));
+        Assert.Equal("bem assada", item.Pizza.Note);
+
+        var kitchen = Assert.Single(PizzaCart.KitchenPizzas([line]));
+        var lines = EscPosPreview.Decode(Receipts.PizzaKitchen([kitchen], "Venda #00042", "19:30", "João", PrinterModels.ElginI9, 80))
+            .Select(l => l.Text).ToList();
+        Assert.Equal(["PIZZARIA - COZINHA", "Cliente: João"], [lines[0], lines[2]]);
+        var at = lines.IndexOf("2x Pizza Grande");
+        Assert.Equal(["1/2 Calabresa", "1/2 Mussarela", "Borda Catupiry", "+ Bacon (1/2 Calabresa)",
+                      "Sem Cebola (1/2 Calabresa)", "> bem assada"], lines.Skip(at + 1).Take(6));
+        Assert.Contains("2 pizza(s)", lines);
     }
 }
