@@ -101,7 +101,7 @@ public static class PrinterModels
     /// "TM-T20X II" becomes "TMT20XII" and "CMD:ESC/POS" becomes "CMDESC/POS"; a null input yields
     /// an empty string, and every pattern in Match must be written in this stripped form.
     /// </summary>
-    private static string Normalize(string s) =>
+    private static string Normalize(string? s) =>
         new string((s ?? "").ToUpperInvariant().Where(c => c is not (' ' or '-' or '_' or '(' or ')' or ',' or ':')).ToArray());
 
     // TM-T20X II - Epson
