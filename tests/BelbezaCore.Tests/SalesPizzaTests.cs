@@ -151,4 +151,26 @@ public class SalesPizzaTests
                       "Sem Cebola (1/2 Calabresa)", "> bem assada"], lines.Skip(at + 1).Take(6));
         Assert.Contains("2 pizza(s)", lines);
     }
+
+    [Fact]
+    public void Combo_draft_builds_one_pizza_a_slot_at_the_slot_size()
+    {
+        var catalog = Catalog();
+        var draft = new PizzaComboDraft(catalog, catalog.Combos[0]);
+        var first = draft.Active!;
+        Assert.Equal((1, "g"), (draft.ActiveSlot, first.SizeId));
+        Assert.False(first.SelectSize("p"));
+        Assert.False(first.PickFlavor("cho"));
+        Assert.True(first.PickFlavor("cal"));
+        Assert.Equal(2, draft.NextIncomplete());
+        Assert.Null(draft.Quote());
+
+        draft.Select(2);
+        draft.Active!.SetFlavorCount(2);
+        Assert.True(draft.Active.PickFlavor("mus") && draft.Active.PickFlavor("por"));
+        Assert.Null(draft.NextIncomplete());
+        var input = draft.ToInput()!;
+        Assert.Equal([(1, "1"), (2, "1/2")], input.Pizzas.Select(p => (p.Slot, p.Pizza.Flavors[0].Fraction)));
+        Assert.Equal(7000, draft.Quote()!.Value.TotalCents);
+    }
 }
