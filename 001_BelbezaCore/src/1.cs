@@ -36,7 +36,7 @@ namespace Belbeza.Core.Api {
         /// Every request arrives as plain strings for method, path and body, and the result is a
         /// LocalApiResponse.
         /// </summary>
-        System.Threading.Tasks.Task<LocalApiResponse> TryHandleAsync(string method, string path, string body, System.Threading.CancellationToken ct = default);
+        System.Threading.Tasks.Task<LocalApiResponse?> TryHandleAsync(string method, string path, string? body, System.Threading.CancellationToken ct = default);
     }
 }
 namespace Belbeza.Core.Hub {
@@ -195,6 +195,8 @@ namespace Belbeza.Core.Sales {
         Open,
         NotOpen,
         OpenNext,
+        New,
+        Capture,
     }
     public enum TableKeypadStage
     {
@@ -249,6 +251,7 @@ namespace Belbeza.Core.Scales {
         P03,
         Label,
         Position,
+        Generic,
     }
     public enum ScaleLabelKind
     {
@@ -279,6 +282,7 @@ namespace Belbeza.Core.Scales {
         Overload,
         Invalid,
         NoResponse,
+        Tare,
     }
     public enum SerialHandshake
     {
