@@ -82,7 +82,7 @@ public sealed partial class NetPrinterRegistry : IDisposable
 	/// <summary>Nome sugerido quando só se ouviu da impressora na rede: modelo, se reconhecido, e o endereço.</summary>
 	public static string DefaultName(NetPrinterFound found)
 	{
-		var model = PrinterModels.Match(null, null, found.Description)?.DisplayName;
+		var model = PrinterModels.Match(description: found.Description)?.DisplayName;
 		return !string.IsNullOrEmpty(model)
 			? $"{model} {found.Endpoint.Address}"
 			: $"Impressora {found.Endpoint.Address}";
@@ -133,7 +133,7 @@ public sealed partial class NetPrinterRegistry : IDisposable
 					Name = Clean(DefaultName(f), 60) ?? "Impressora",
 					Mac = NetPrinterAddress.NormalizeMac(f.Mac),
 					Host = f.Endpoint.Address.ToString(), Port = f.Endpoint.Port,
-					ModelId = PrinterModels.Match(null, null, f.Description)?.Id,
+					ModelId = PrinterModels.Match(description: f.Description)?.Id,
 					AddedAt = now, Online = true, LastSeenAt = now, LastProbeAt = now,
 					Hostname = hostname,
 					// Origem, não histórico.
