@@ -48,6 +48,7 @@ namespace Belbeza.Core.Hub {
         Missing,
         Outdated,
         PublicNetwork,
+        ProfilesOnly,
     }
     public interface IOfflineAuthenticator
     {
@@ -64,7 +65,7 @@ namespace Belbeza.Core.Hub {
         void Load(string id, string json);
         string LoadElement(System.Text.Json.JsonElement row);
         string Json(string id);
-        System.Collections.Generic.IEnumerable<System.ValueTuple<string, string>> All();
+        System.Collections.Generic.IEnumerable<(string Id, string Json)> All();
     }
 }
 namespace Belbeza.Core.Hub.Client {

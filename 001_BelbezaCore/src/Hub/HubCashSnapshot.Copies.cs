@@ -1,14 +1,5 @@
 namespace Belbeza.Core.Hub;
 /// <summary>
-/// One monitor-side fetch: the parsed snapshot as an app uses it, plus whether it
-/// was actually served. `NotModified` (a cheap 204 poll) carries no `Json` body —
-/// that is the monitor's whole reason for the `since` long-poll: most intervals
-/// cost a small request, not the full per-session cash projection. Record-shaped:
-/// immutable, value-equality.
-/// </summary>
-public sealed record HubCashFetch(bool NotModified, string? Version, string? Json);
-
-/// <summary>
 /// One running session's cash baseline, keyed by the ABOUT-source `hubsessionid`
 /// (the decrypted Correlative) — an app adopts/refreshes a monitored session by
 /// POSTing `{ openingCents, totals, movements }` to its existing
@@ -64,18 +55,3 @@ public sealed record HubCashBaselineMethod(long MethodId, string Name, bool IsSt
 /// </summary>
 public sealed record HubCashBaselineMovement(string Kind, string Label, long Cents);
 
-/// <summary>
-/// A running session's wire cash baseline (see
-/// `CorrelationBackground.BuildCashBaseline`) — `Totals`/`ByMethod` feed
-/// `Ledger.RemoteCashBaseline` directly; optional on the wire, which is what keeps
-/// protocol parity with an older host that predates baselines (`null` ⇒ that app
-/// falls back to its own correlation card `/about` payload — unchanged for it).
-/// </summary>
-public sealed record HubCashBaseline(
-    long OpeningCents,
-    HubCashBaselineTotals Totals,
-    IReadOnlyList<HubCashBaselineMethod>? ByMethod = null,
-    IReadOnlyList<HubCashBaselineMovement>? Movements = null,
-    DateTimeOffset? AsOf = null,
-    long? HubEpoch = null,
-    long? HubSeq = null);

@@ -9,6 +9,12 @@ namespace Belbeza.Core.Hub;
 /// eventos (<see cref="KSettingsRow"/> … <see cref="KEventRow"/>).
 /// </summary>
 [JsonSerializable(typeof(KSettingsRow))]
+[JsonSerializable(typeof(KSectorRow))]
+[JsonSerializable(typeof(KProductSettingRow))]
+[JsonSerializable(typeof(KProductSectorRow))]
+[JsonSerializable(typeof(KCategorySectorRow))]
+[JsonSerializable(typeof(KPrinterRow))]
+[JsonSerializable(typeof(KSectorPrinterRow))]
 [JsonSerializable(typeof(KOrderRow))]
 [JsonSerializable(typeof(KItemRow))]
 [JsonSerializable(typeof(KJobRow))]

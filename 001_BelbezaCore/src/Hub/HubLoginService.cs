@@ -65,7 +65,7 @@ public sealed partial class HubLoginService
 		if (guard.LockedUntil is { } lockedTo && lockedTo > nowMs)
 		{
 			return new HubLoginOutcome("login_locked",
-				LockedUntil: DateTimeOffset.FromUnixTimeMilliseconds(lockedTo));
+				Until: DateTimeOffset.FromUnixTimeMilliseconds(lockedTo));
 		}
 		if (!ScryptPassword.Verify(password, credential.Hash))
 		{

@@ -40,6 +40,15 @@ public sealed class TicketRow
     public Dictionary<string, JsonElement>? Extra { get; set; }
 }
 
+/// <summary>Uma linha do pedido da praça: descrição, quantidade, observação e a pizza composta.</summary>
+public sealed class TicketLineRow
+{
+    public string Description { get; set; } = "";
+    public decimal Quantity { get; set; }
+    public string? Note { get; set; }
+    public JsonObject? Pizza { get; set; }
+}
+
 /// <summary>
 /// Configuração de COUVERT — `hub/<station>/settings/current.json`
 /// (spec 17.12). A praça escreve sem `updatedAt`/`updatedBy`; o Hub

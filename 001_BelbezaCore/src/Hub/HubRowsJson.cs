@@ -16,6 +16,10 @@ namespace Belbeza.Core.Hub;
 [JsonSerializable(typeof(StationRow))]
 [JsonSerializable(typeof(StationRouteRow))]
 [JsonSerializable(typeof(LinkedTableRow))]
+[JsonSerializable(typeof(SettingsRow))]
+[JsonSerializable(typeof(ComandeiraRow))]
+[JsonSerializable(typeof(TicketRow))]
+[JsonSerializable(typeof(ComandeiraTicketRow))]
 [JsonSourceGenerationOptions(
     PropertyNamingPolicy = JsonKnownNamingPolicy.SnakeCaseLower,
     DefaultIgnoreCondition = JsonIgnoreCondition.Never,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.Data.Sqlite;
-using Belbeza.Domain;
 
 namespace Belbeza.Core.Hub;
 

@@ -9,10 +9,6 @@ using Microsoft.AspNetCore.Http.Extensions;
 namespace Belbeza.Core.Hub;
 
 public sealed partial class HubTablesEngine : IDisposable {
-  internal sealed partial record CashUnreflected(
-      HashSet<string> Orders, HashSet<string> Deposits,
-      HashSet<string> Movements, HashSet<string> SaleRequests);
-
   internal sealed record TicketInput(string ProductId, int NetGrams, string WeighedBy, string RequestId,
       int? Number, string Id, string AccountId, string ItemId) {
     public static TicketInput Parse(ReadOnlyMemory<byte> body) {

@@ -7,8 +7,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Primitives;
 using Belbeza.Core.Api;
-using Belbeza.Core.Db;
-using SC = Belbeza.Core.Hub.HubSalesCatalog;
 
 namespace Belbeza.Core.Hub;
 

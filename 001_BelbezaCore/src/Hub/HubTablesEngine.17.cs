@@ -3,8 +3,6 @@ namespace Belbeza.Core.Hub;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using Belbeza.Core.Cash;
-using Belbeza.Core.Comandeira;
 using Belbeza.Core.Kitchen;
 using Belbeza.Core.Sales;
 

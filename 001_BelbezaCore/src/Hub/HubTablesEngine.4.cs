@@ -2,10 +2,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.Data.Sqlite;
 using Belbeza.Core.Api;
-using Belbeza.Core.Domain;
-using Belbeza.Core.Pizza;
 using Belbeza.Core.Sales;
-using Belbeza.Core.Sync;
 
 namespace Belbeza.Core.Hub;
 

@@ -150,3 +150,81 @@ public sealed class KEventRow
     public string Kind { get; set; } = "";
     public DateTimeOffset CreatedAt { get; set; }
 }
+
+/// <summary>Setor de cozinha (vem da nuvem). Só um setor ativo e não excluído recebe itens.</summary>
+public sealed class KSectorRow
+{
+    public string Id { get; set; } = "";
+    public string Name { get; set; } = "";
+    public string Kind { get; set; } = "";
+    public int Position { get; set; }
+    public bool Active { get; set; } = true;
+    public DateTimeOffset? DeletedAt { get; set; }
+    public long ChangeVersion { get; set; }
+    [JsonExtensionData] public Dictionary<string, JsonElement> Extra { get; set; }
+
+    [JsonIgnore] public bool Removed => DeletedAt != null;
+    [JsonIgnore] public bool Live => Active && DeletedAt == null;
+}
+
+/// <summary>Tempo de preparo de um produto (vem da nuvem).</summary>
+public sealed class KProductSettingRow
+{
+    public string ProductId { get; set; } = "";
+    public int? PrepMinutes { get; set; }
+    public long ChangeVersion { get; set; }
+    [JsonExtensionData] public Dictionary<string, JsonElement> Extra { get; set; }
+}
+
+/// <summary>Rota produto → setor.</summary>
+public sealed class KProductSectorRow
+{
+    public string ProductId { get; set; } = "";
+    public string SectorId { get; set; } = "";
+    public bool Removed { get; set; }
+    public long ChangeVersion { get; set; }
+    [JsonExtensionData] public Dictionary<string, JsonElement> Extra { get; set; }
+}
+
+/// <summary>Rota categoria → setor.</summary>
+public sealed class KCategorySectorRow
+{
+    public string CategoryId { get; set; } = "";
+    public string SectorId { get; set; } = "";
+    public bool Removed { get; set; }
+    public long ChangeVersion { get; set; }
+    [JsonExtensionData] public Dictionary<string, JsonElement> Extra { get; set; }
+}
+
+/// <summary>Impressora de cozinha de um dispositivo (relatada por ele, ou de rede na central).</summary>
+public sealed class KPrinterRow
+{
+    public string Id { get; set; } = "";
+    public string DeviceId { get; set; } = "";
+    public string LocalKey { get; set; } = "";
+    public string Name { get; set; } = "";
+    public string CustomName { get; set; }
+    public string DetectedName { get; set; }
+    public DateTimeOffset? NameAt { get; set; }
+    public string Hostname { get; set; }
+    public bool? Reachable { get; set; }
+    public DateTimeOffset? LastSeenAt { get; set; }
+    public string Kind { get; set; }
+    public string Address { get; set; }
+    public string Model { get; set; }
+    public int? PaperMm { get; set; }
+    public bool Removed { get; set; }
+    public long ChangeVersion { get; set; }
+    [JsonExtensionData] public Dictionary<string, JsonElement> Extra { get; set; }
+}
+
+/// <summary>Ligação setor → impressora, com o número de vias.</summary>
+public sealed class KSectorPrinterRow
+{
+    public string SectorId { get; set; } = "";
+    public string PrinterId { get; set; } = "";
+    public int Copies { get; set; } = 1;
+    public bool Removed { get; set; }
+    public long ChangeVersion { get; set; }
+    [JsonExtensionData] public Dictionary<string, JsonElement> Extra { get; set; }
+}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text.Json;
 using Belbeza.Core.Api;
 using Belbeza.Core.Sales;
-using Belbeza.Core.Sales.Menu;
 
 namespace Belbeza.Core.Hub;
 
