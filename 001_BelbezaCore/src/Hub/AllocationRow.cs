@@ -1,10 +1,12 @@
+using System.Text.Json.Nodes;
+
 namespace Belbeza.Core.Hub;
 
-/// <summary>
-/// Serialized through HubRowsJson with SnakeCaseLower, so this goes out as deposit_id, item_id and
-/// amount_cents; renaming a parameter renames the JSON key.
-/// </summary>
-public sealed record AllocationRow(
-    string DepositId,
-    string ItemId,
-    int AmountCents);
+/// <summary>The quantity of an item an order paid, with the item discount it took.</summary>
+public sealed class AllocationRow
+{
+    public string OrderId { get; set; } = "";
+    public string ItemId { get; set; } = "";
+    public decimal Quantity { get; set; }
+    public long DiscountCents { get; set; }
+}

@@ -400,7 +400,7 @@ public sealed class HubDb : IDisposable
     /// Aplica as revisões de VÁRIOS módulos e grava a escrita a seguir — tudo na MESMA transação, para
     /// que uma escrita nunca fique activa sem a sua própria operação no oplog.
     /// </summary>
-    public HubOp? CommitMany(IReadOnlyList<HubCommit> commits, long epoch, HubOpDraft? op) => Locked(() =>
+    public HubOp? CommitMany(IReadOnlyList<HubCommit> commits, long epoch, HubOpDraft? op = null) => Locked(() =>
     {
         // All module row changes, their state updates and the optional oplog insert commit or roll
         // back together, so applied local rows and their pending operation never diverge.
@@ -497,7 +497,7 @@ public sealed class HubDb : IDisposable
     /// <summary>
     /// Os projetos que têm escrita pendente à espera do cloud (opcionalmente dum módulo).
     /// </summary>
-    public IReadOnlySet<string> PendingAccounts(string? module)
+    public IReadOnlySet<string> PendingAccounts(string? module = null)
     {
         var s = new HashSet<string>(StringComparer.Ordinal);
         // The set is filled inside the lock and returned after it is released; duplicate accounts

@@ -26,6 +26,9 @@ public sealed record HubRoster(
     /// </summary>
     public bool StoreCash => CashSettings is { UsersOpenCash: false };
 
+    /// <summary>The name of the roster device <paramref name="deviceId"/>, or null when it is not in the roster.</summary>
+    public string? Host(string deviceId) => Devices.FirstOrDefault(d => d.Id == deviceId)?.Name;
+
     /// <summary>
     /// Overrides the record's generated member printing: ToString shows only Version and the
     /// Devices and Members counts, so credential entries in Members never reach logs.

@@ -159,7 +159,7 @@ public sealed partial class HubTablesEngine
         for (var i = 0; i < ids.Count; i++) { itemsOut[i]["eventId"] = ids[i].EventId; itemsOut[i]["newItemId"] = ids[i].NewItemId; }
         // Moving everything out may close the source account. Deposits are then trimmed to its new
         // total.
-        AutoClose(ctx, from);
+        AutoClose(ctx, from, null);
         DepositsWithinTotal(ctx.M, from);
         return Ok(LoadAccount(ctx, id));
     }

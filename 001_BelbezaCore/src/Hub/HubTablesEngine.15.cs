@@ -62,7 +62,7 @@ public sealed partial class HubTablesEngine : IDisposable
                     items.Add((key, qty.Value));
                 }
             }
-            var coverPeople = inp.Int("coverPeople", 0, MaxPeople, nullable: true);
+            var coverPeople = inp.Int("coverPeople", 0, MaxPeople, optional: true);
             long? discountCents = null;
             if (inp.Has("discountCents"))
             {
@@ -71,7 +71,7 @@ public sealed partial class HubTablesEngine : IDisposable
                 discountCents = d.Value;
             }
             // customerId may be absent or an explicit JSON null.
-            var customerId = inp.Uuid("customerId", nullable: true, allowNull: true);
+            var customerId = inp.Uuid("customerId", optional: true, nullable: true);
             // Payments is required and capped at MaxPayments; an empty array passes here.
             if (inp.Element("payments") is not { ValueKind: JsonValueKind.Array } pays
                 || pays.GetArrayLength() > MaxPayments)

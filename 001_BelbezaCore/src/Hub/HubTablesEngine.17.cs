@@ -30,7 +30,7 @@ public sealed partial class HubTablesEngine : IDisposable
             if (!known) throw new HubTablesException(404, "not_found");
 
             var roster = _roster();
-            var deviceModules = roster?.Devices.FirstOrDefault(d => d.Id == req.DeviceId)?.Modules;
+            var deviceModules = roster?.Devices.FirstOrDefault(d => d.Id == req.Actor.DeviceId)?.Modules;
             // Reads and writes can map to different access modules, so the device check uses both
             // the module and the HTTP method. A device that is not in the roster, or a roster that
             // is null, passes null modules to Allows.

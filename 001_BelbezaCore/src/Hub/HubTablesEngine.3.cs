@@ -281,6 +281,6 @@ public sealed partial class HubTablesEngine : IDisposable
         ctx.Accounts.Add(sid);
         ctx.Body["id"] = sid;
         return Ok(CashSessionJson(ctx.Actor, new OpenCash(sid, 0, e.OpenedBy, e.OpenedByName, e.OpenedAt, e,
-            StoreCash: StoreCashMode, Device: HubDeviceId), null), 201);
+            StoreCash: StoreCashMode, HubDevice: HubDeviceId), null), 201);
     }
 }

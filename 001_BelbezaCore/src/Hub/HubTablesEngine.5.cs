@@ -162,8 +162,8 @@ public sealed partial class HubTablesEngine : IDisposable
             var input = Input.Parse(Body(r, 1024));
             var quantity = input.Quantity("quantity");
             var reason = input.Reason("reason");
-            var eventId = input.Uuid("eventId", required: true);
-            var ticketId = input.Uuid("ticketId", required: true);
+            var eventId = input.Uuid("eventId");
+            var ticketId = input.Uuid("ticketId");
             input.Strict();
             return await WriteAsync(actor, m, r, 2,
                 ctx => CancelItem(ctx, id, itemId, quantity, reason, eventId, ticketId), ct).ConfigureAwait(false);
@@ -207,9 +207,9 @@ public sealed partial class HubTablesEngine : IDisposable
             var input = Input.Parse(Body(r, 1024));
             // With updateNull, an absent field is left unchanged. People is at least 1, while
             // coverPeople may be 0.
-            var people = input.Int("people", 1, MaxPeople, updateNull: true);
-            var coverPeople = input.Int("coverPeople", 0, MaxPeople, updateNull: true);
-            var service = input.Bool("serviceEnabled", updateNull: true);
+            var people = input.Int("people", 1, MaxPeople, optional: true);
+            var coverPeople = input.Int("coverPeople", 0, MaxPeople, optional: true);
+            var service = input.Bool("serviceEnabled", optional: true);
             var hasName = input.Has("customerName");
             // customerName is only read when the key is present, so hasName separates "not sent"
             // from a name that parses to null.
@@ -266,7 +266,7 @@ public sealed partial class HubTablesEngine : IDisposable
             if (input.Root.TryGetProperty("tableNumber", out _) && !input.Root.TryGetProperty("tableId", out _))
                 number = input.Int("tableNumber", 1, MaxNumber);
             else
-                table = input.Uuid("tableId", required: false, nullable: true);
+                table = input.Uuid("tableId", optional: true, nullable: true);
             input.Strict();
             return await WriteAsync(actor, m, r, 2,
                 ctx => number is not null ? LinkNumber(ctx, id, number.Value) : Link(ctx, id, table), ct).ConfigureAwait(false);

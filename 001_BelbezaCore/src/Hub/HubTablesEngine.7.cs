@@ -165,7 +165,7 @@ public sealed partial class HubTablesEngine : IDisposable
         => DeviceModules.Allows(Roster.Devices.FirstOrDefault(d => d.Id == actor.DeviceId)?.Modules, module);
 
     /// Active human members who may receive handoffs (waiter+ or owner): id/name/role.
-    internal IReadOnlyList<(string Id, string Name, string Role)> Waiters(Ctx ctx)
+    internal IReadOnlyList<(string UserId, string Name, string Role)> Waiters(Ctx ctx)
     {
         // Callers below level 1 get an empty list rather than an error.
         if (ctx.Level < 1) return Array.Empty<(string, string, string)>();

@@ -237,7 +237,7 @@ public sealed partial class HubTablesEngine : IDisposable
             ReceivedCents = l.Payment.Method == "cash" ? l.Payment.ReceivedCents : null,
             ChangeCents = l.Payment.Method == "cash" ? l.Payment.ReceivedCents!.Value - l.Amount : 0,
             PaymentMethodId = l.Payment.PaymentMethodId,
-            MethodName = MethodName(methods, l.Payment.PaymentMethodId, l.Payment.Method),
+            MethodName = MethodName(methods, l.Payment.PaymentMethodId, l.Payment.Method, false),
         }).ToList();
         var saleId = Uuid7.New(ctx.Now);
         var sale = new JsonObject

@@ -133,7 +133,7 @@ public sealed partial class HubTablesEngine
             return await CashReadAsync(actor, () =>
             {
                 var s = OpenCashSessions().FirstOrDefault(c => c.Id == id)
-                        ?? throw new HubTablesException(404);
+                        ?? throw new HubTablesException(404, "not_found");
                 return Ok(CashSessionJson(actor, s));
             }, ct).ConfigureAwait(false);
         }
@@ -145,7 +145,7 @@ public sealed partial class HubTablesEngine
             // Opening may be 0, while a movement amount must be at least 1 cent.
             var opening = CashCents(input, "openingCents", 0);
             var note = CashNote(input);
-            var id = input.Uuid("id", required: true);
+            var id = input.Uuid("id");
             input.Strict();
             return await CashCommitAsync(actor, r, ctx => OpenCashSession(ctx, requestId, opening,
                 note, id), ct).ConfigureAwait(false);
@@ -162,7 +162,7 @@ public sealed partial class HubTablesEngine
             var @out = kind.GetString() == "withdrawal";
             var amount = CashCents(input, "amountCents", 1);
             var note = CashNote(input);
-            var id = input.Uuid("id", required: true);
+            var id = input.Uuid("id");
             input.Strict();
             return await CashCommitAsync(actor, r, ctx => CashMovement(ctx, session, requestId,
                 @out ? "withdrawal" : "supply", amount, note, id), ct).ConfigureAwait(false);
@@ -179,7 +179,7 @@ public sealed partial class HubTablesEngine
         if (r.Is("GET", "sessions", "*", "audit"))
             throw new HubTablesException(503, "not_supported_offline",
                 new JsonObject { ["message"] = CashOnlineMessage });
-        throw new HubTablesException(404);
+        throw new HubTablesException(404, "not_found");
     }
 
     private async Task<HubTablesResponse> CashCommitAsync(HubActor actor, Route r,
@@ -194,7 +194,7 @@ public sealed partial class HubTablesEngine
             return response;
         // For the close route Parts[1] is the session id.
         var session = r.Parts.Length > 1 ? r.Parts[1] : "";
-        return await ConfirmedAsync(response, op, null, ct, onReject: code =>
+        return await ConfirmedAsync(response, op, null, ct, rejected: code =>
         {
             // A rejection other than session_closed removes the local closure, so the session
             // shows as open again. session_closed leaves the closure, since the session is closed
@@ -220,7 +220,7 @@ public sealed partial class HubTablesEngine
             {
                 // The version is bumped before the commit. On failure the reload below also resets
                 // the memory image from disk.
-                _db.CommitMany([new HubCommit(CashModule, _cash.TakeChanges(), ++_cash.Version)],
+                _db.CommitMany([new HubCommit(CashModule, _cash.TakeChanges(), ++_cash.Version, _cash.CloudVersion)],
                     _epoch());
             }
             catch

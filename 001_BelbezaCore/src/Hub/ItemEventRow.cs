@@ -1,19 +1,19 @@
+using System.Text.Json.Nodes;
+
 namespace Belbeza.Core.Hub;
 
-public sealed record ItemEventRow
+/// <summary>What happened to an item (cancel, transfer...): how much, why, by whom and where it went.</summary>
+public sealed class ItemEventRow
 {
-    public required string Id { get; init; }
-    public required string ItemId { get; init; }
-    public required string EventType { get; init; }
-    public long QtyDelta { get; init; }
-    /// <summary>
-    /// A missing cost is written as "unit_cost": null, which is distinct from 0.
-    /// </summary>
-    public long? UnitCost { get; init; }
-    public string? RefId { get; init; }
-    public string? TransactionId { get; init; }
-    public DateTimeOffset OccurredAt { get; init; }
-    public required string RecordedBy { get; init; }
-    public string? Reason { get; init; }
-    public DateTimeOffset RegisteredAt { get; init; }
+    public string Id { get; set; } = "";
+    public string ItemId { get; set; } = "";
+    public string AccountId { get; set; } = "";
+    public string Kind { get; set; } = "";
+    public decimal Quantity { get; set; }
+    public string? Reason { get; set; }
+    public string? ToAccount { get; set; }
+    public DateTimeOffset CreatedAt { get; set; }
+    public string CreatedBy { get; set; } = "";
+    public string? CreatedByName { get; set; }
+    public long DiscountCents { get; set; }
 }

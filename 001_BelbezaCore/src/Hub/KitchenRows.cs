@@ -48,6 +48,7 @@ public sealed class KOrderRow
     public int PrepMinutes { get; set; }
     public DateTimeOffset DueAt { get; set; }
     public DateTimeOffset? DoneAt { get; set; }
+    public DateTimeOffset? ClosedAt { get; set; }
     public string Status { get; set; } = "open";
     public bool Canceled { get; set; }
     public long ChangeVersion { get; set; }

@@ -1,24 +1,22 @@
+using System.Text.Json.Nodes;
+
 namespace Belbeza.Core.Hub;
 
-// ---------------------------------------------------------------------------
-// Orders
-// ---------------------------------------------------------------------------
-
-public sealed record OrderRow
+/// <summary>A sale closed on an account: totals, who sold it, the cash session and the sale document.</summary>
+public sealed class OrderRow
 {
-    /// <summary>
-    /// The empty-string defaults keep these non-nullable strings from being null when an object is
-    /// made without setting them; with DefaultIgnoreCondition.Never every property is always
-    /// written, so a missing field serializes as "" rather than null.
-    /// </summary>
     public string Id { get; set; } = "";
-    public string ItemId { get; set; } = "";
-    /// <summary>
-    /// AllowReadingFromString in HubRowsJson lets this read either 1250 or "1250"; a value above
-    /// int.MaxValue fails deserialization instead of wrapping.
-    /// </summary>
-    public int PriceCents { get; set; }
+    public string AccountId { get; set; } = "";
+    public int Number { get; set; }
     public string Status { get; set; } = "";
-    public string PlacedBy { get; set; } = "";
-    public long PlacedAt { get; set; }
+    public long TotalCents { get; set; }
+    public long ServiceCents { get; set; }
+    public long CoverCents { get; set; }
+    public int CoverPeople { get; set; }
+    public DateTimeOffset CreatedAt { get; set; }
+    public string CreatedBy { get; set; } = "";
+    public string? SellerName { get; set; }
+    public string? CashSessionId { get; set; }
+    public string? RequestId { get; set; }
+    public JsonObject? HubSale { get; set; }
 }

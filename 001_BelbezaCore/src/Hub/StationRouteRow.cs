@@ -1,12 +1,12 @@
+using System.Text.Json.Nodes;
+
 namespace Belbeza.Core.Hub;
 
-/// <summary>
-/// SubKind and AreaCode are the only nullable members of a route; with DefaultIgnoreCondition.Never
-/// they serialize as explicit null rather than being dropped.
-/// </summary>
-public sealed record StationRouteRow(
-    string StationCode,
-    string CatKind,
-    string? SubKind,
-    string Action,
-    string? AreaCode);
+/// <summary>Routes a product or category to a station.</summary>
+public sealed class StationRouteRow
+{
+    public string TargetKind { get; set; } = "";
+    public string TargetId { get; set; } = "";
+    public string StationId { get; set; } = "";
+    public bool Removed { get; set; }
+}
