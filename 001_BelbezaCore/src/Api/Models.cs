@@ -142,7 +142,8 @@ public sealed record SalePizza(
     int? ComboGroup = null,
     int? ComboSlot = null,
     string? Note = null,
-    string? Line = null)
+    string? Line = null,
+    int? Quantity = null)
 {
     /// <summary>Whether this is an açaí drink line (priced from <c>PRODUTO.PRECO_VENDA</c>).</summary>
     [JsonIgnore]

@@ -4,8 +4,13 @@ namespace Belbeza.Core.Hub;
 // Estações + áreas + rotas (catálogo de quem recebe ticket de quê).
 // ---------------------------------------------------------------------------
 
-public sealed record AreaRow(string Id, string PrinterIp, int PrinterPort)
+/// <summary>An area of the floor plan: its name, its range of table numbers and its place.</summary>
+public sealed class AreaRow
 {
-    public int Position { get; init; }
-    public DateTimeOffset? DeletedAt { get; init; }
+    public string Id { get; set; } = "";
+    public string Name { get; set; } = "";
+    public int FromNumber { get; set; }
+    public int ToNumber { get; set; }
+    public int Position { get; set; }
+    public DateTimeOffset? DeletedAt { get; set; }
 }

@@ -20,4 +20,10 @@ internal sealed class CashState : RowStore
         new("sales", r => r.Id, HubCashJson.Default.CashSaleRow);
 
     public CashState() : base(Name) => Tables = [Sessions, Movements, Closures, Sales];
+
+    /// <summary>The cloud's last cash snapshot: the sessions the cloud has taken in.</summary>
+    public HubCashSnapshot? Acked { get; set; }
+
+    /// <summary>The cloud's acknowledgement of a session: its entry in the cloud's cash snapshot, or null.</summary>
+    public HubCashSessionBaseline? Ack(string sessionId) => Acked?.Sessions.FirstOrDefault(s => s.Id == sessionId);
 }

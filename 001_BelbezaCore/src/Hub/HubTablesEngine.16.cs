@@ -144,7 +144,7 @@ public sealed partial class HubTablesEngine : IDisposable
     internal sealed partial record SaleBody(
         string RequestId, string CustomerId, long TotalCents, long SubtotalCents, long DiscountCents,
         IReadOnlyList<PayPayment> Payments,
-        IReadOnlyList<(string Pid, string Name, decimal Qty, long UnitCents, long Discount, long Surcharge, string Revenue)> Items,
+        IReadOnlyList<(string? ProductId, string Kind, decimal Quantity, long UnitPriceCents, long DiscountCents, long TotalCents, string? Note)> Items,
         bool Counter)
     {
         public const int MaxItems = 200;

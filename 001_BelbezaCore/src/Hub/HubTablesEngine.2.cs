@@ -162,6 +162,31 @@ public sealed partial class HubTablesEngine : IDisposable
             // Ids with pending local changes are left as they are
             var held = _db.PendingAccounts();
             var any = false;
+            var parser = new ReqParser(root);
+            IEnumerable<JsonElement> ArrayOf(string name) => HubTablesEngine.ArrayOf(name, ref parser);
+            // A configuration list from the cloud replaces its table: rows held by pending local
+            // writes stay as they are, and a full snapshot drops the rows it no longer has.
+            void MergeKitchen<T>(RowTable<T> table, string name, Func<string, bool>? isHeld, string? heldField) where T : class
+            {
+                if (!root.TryGetProperty(name, out var list) || list.ValueKind != JsonValueKind.Array) return;
+                bool Held(JsonElement row) => isHeld != null && heldField != null
+                    && row.TryGetProperty(heldField, out var f) && f.ValueKind == JsonValueKind.String && isHeld(f.GetString()!);
+                var seen = new HashSet<string>(StringComparer.Ordinal);
+                foreach (var row in list.EnumerateArray())
+                {
+                    if (row.ValueKind != JsonValueKind.Object) continue;
+                    if (Held(row)) continue;
+                    var id = table.LoadElement(row);
+                    seen.Add(id); k.Dirty.Add((table.Name, id)); any = true;
+                }
+                if (!full) return;
+                foreach (var id in table.Rows.Keys.Where(id => !seen.Contains(id)).ToList())
+                {
+                    using var mine = JsonDocument.Parse(table.Json(id)!);
+                    if (Held(mine.RootElement)) continue;
+                    k.Remove(table, id); any = true;
+                }
+            }
             if (root.TryGetProperty("settings", out var setEl) && setEl.ValueKind == JsonValueKind.Object)
             {
                 k.Settings.LoadElement(setEl); k.Dirty.Add((k.Settings.Name, "1"));

@@ -74,7 +74,11 @@ public sealed partial class HubTablesEngine
     /// </summary>
     public HubCashSnapshot? CashSnapshot => System.Threading.Volatile.Read(ref _cashSnapshot);
 
-    public void SetCashSnapshot(HubCashSnapshot? snapshot) => System.Threading.Volatile.Write(ref _cashSnapshot, snapshot);
+    public void SetCashSnapshot(HubCashSnapshot? snapshot)
+    {
+        System.Threading.Volatile.Write(ref _cashSnapshot, snapshot);
+        _cash.Acked = snapshot;
+    }
 
     internal HubCashBaseline? BaselineOf(string sessionId)
     {

@@ -27,6 +27,46 @@ internal sealed class KsPass
 
 public sealed partial class HubTablesEngine
 {
+    /// <summary>A module's snapshot from the cloud becomes its state, here and on disk. Rows tied to
+    /// writes not yet sent (their id, account or order among the pending ones) keep the local copy,
+    /// so a snapshot never undoes what the hub did offline.</summary>
+    public void ApplySnapshot(string module, string json)
+    {
+        using var doc = JsonDocument.Parse(json);
+        var m = State(module);
+        Enter();
+        try
+        {
+            var held = _db.PendingAccounts(module);
+            var keep = held.Count == 0 ? [] : m.AllRows().Where(r => Held(held, r.Id, r.Json)).ToList();
+            m.LoadSnapshot(doc.RootElement);
+            var byName = m.Tables.ToDictionary(t => t.Name, StringComparer.Ordinal);
+            foreach (var (table, id, row) in keep) byName[table].Load(id, row);
+            _db.ReplaceTablesRows(module, m.AllRows().Select(r => (r.Table, r.Id, (string?)r.Json)).ToList(),
+                m.Version, m.CloudVersion, _now().ToUnixTimeMilliseconds());
+            m.Dirty.Clear();
+        }
+        catch { m.LoadFrom(_db); throw; }
+        finally { _gate.Release(); }
+
+        static bool Held(IReadOnlySet<string> held, string id, string row)
+        {
+            if (held.Contains(id)) return true;
+            using var r = JsonDocument.Parse(row);
+            return r.RootElement.ValueKind == JsonValueKind.Object
+                && (r.RootElement.TryGetProperty("account_id", out var a) && a.ValueKind == JsonValueKind.String && held.Contains(a.GetString()!)
+                    || r.RootElement.TryGetProperty("order_id", out var o) && o.ValueKind == JsonValueKind.String && held.Contains(o.GetString()!));
+        }
+    }
+
+    /// <summary>The module was turned off in the cloud: its state leaves the hub.</summary>
+    public void ClearModule(string module)
+    {
+        Enter();
+        try { State(module).Clear(); _db.ClearTablesRows(module); }
+        finally { _gate.Release(); }
+    }
+
     /// <summary>Every write: the check and the write under the gate, then the changed rows of every
     /// module and the write's own operation in ONE database transaction, then <see cref="OpAppended"/>.
     /// A failure puts the memory image back as it is on disk.</summary>
@@ -78,6 +118,52 @@ public sealed partial class HubTablesEngine
             OpAppended?.Invoke(this, op);
         }
         return response;
+    }
+
+    /// <summary>The key a sales list sorts on: the date as its sortable text, the rest as numbers.</summary>
+    private static IComparable? Comparable(JsonObject row, string sort) => sort == "date"
+        ? (string?)row["createdAt"]
+        : (long?)row[sort switch
+        {
+            "number" => "number", "items" => "itemsCount", "subtotal" => "subtotalCents",
+            "discount" => "discountCents", "service" => "serviceCents", _ => "totalCents",
+        }];
+
+    /// <summary>Item discount: the amount (or the percent, in hundredths, of the items' open value)
+    /// is spread over the items by their open value and replaces what they had; within the actor's
+    /// discount limit, and never on an item already paid.</summary>
+    private HubTablesResponse ItemsDiscount(Ctx ctx, string id, DiscountInput input)
+    {
+        var m = ctx.M;
+        var a = Lock(ctx, id);
+        if (!a.Active) throw Finished();
+        var rows = input.Items.Select(x => m.Items[x] is { } r && r.AccountId == id ? r
+            : throw new HubTablesException(404, "not_found")).ToList();
+        if (rows.FirstOrDefault(i => i.PaidQty > 0) is { } paid)
+            throw new HubTablesException(409, "item_paid", new JsonObject { ["itemId"] = paid.Id, ["message"] = ItemPaidMessage });
+        var bases = rows.Select(i => Math.Max(LineGross(i.Open, i.UnitPriceCents) - i.PromoOf(i.Open), 0)).ToList();
+        var total = bases.Sum();
+        var want = input.Mode == DiscountPercent ? Round(total * input.Value / 10000m) : input.Value;
+        if (want > total) throw new HubTablesException(400, "discount_too_high");
+        var maxDisc = ctx.Actor.Policy("max_discount_pct");
+        if (want > 0 && (System.Numerics.BigInteger)want * 100 > (System.Numerics.BigInteger)total * maxDisc)
+            throw new HubTablesException(403, "discount_not_allowed", new JsonObject { ["maxPct"] = maxDisc });
+        var left = want;
+        for (var n = 0; n < rows.Count; n++)
+        {
+            var i = rows[n];
+            var share = n == rows.Count - 1 ? left : total == 0 ? 0 : Round(want * (decimal)bases[n] / total);
+            left -= share;
+            i.DiscountCents = share;
+            i.DiscountBy = share > 0 ? ctx.Me : null;
+            i.DiscountByName = share > 0 ? HubActor.ActorName(ctx.Member) : null;
+            i.DiscountAt = share > 0 ? ctx.Now : null;
+            m.Touch(m.Items, i);
+        }
+        Touch(ctx, a);
+        ctx.Accounts.Add(a.Id);
+        DepositsWithinTotal(m, a);
+        return Ok(LoadAccount(ctx, id));
     }
 
     private static HubTablesResponse Ok(JsonNode body, int status = 200) => new(status, body.ToJsonString());

@@ -127,8 +127,7 @@ public sealed partial class HubTablesEngine : IDisposable
             .Where(o =>
             {
                 if (KitchenTiming.RelevantToBoard(o.DoneAt, byOrder[o.Id].Select(i => i.ReadyAt), cutoff)) return true;
-                // An unparseable DueAt counts as not pending rather than failing the whole read.
-                return DateTimeOffset.TryParse(o.DueAt, out var d) && d.AddMinutes(o.PrepMinutes) > now;
+                return o.DueAt.AddMinutes(o.PrepMinutes) > now;
             })
             .OrderBy(o => o.CreatedAt).ThenBy(o => o.Id, SC.Ordinal).Take(KitchenBoardMax).ToList();
         return BoardJson(true, false, fresh.Select(o => OrderJson(k, o, sectors, now, byOrder)));

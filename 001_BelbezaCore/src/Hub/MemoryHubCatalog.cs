@@ -55,11 +55,11 @@ public sealed class MemoryHubCatalog : IHubCatalog
         Task.FromResult<IReadOnlyList<PaymentMethodConfig>>(PaymentMethods!);
 
     /// <summary>
-    /// Only products priced as "REAL_KG" are listed, ordered by description and then by id with
+    /// Only products sold by weight are listed, ordered by description and then by id with
     /// ordinal comparison, so equal descriptions still give a stable order.
     /// </summary>
     public Task<IReadOnlyList<HubProduct>> WeighedProductsAsync(CancellationToken ct = default) =>
         Task.FromResult<IReadOnlyList<HubProduct>>(Products.Values
-            .Where(p => p.PriceType == "REAL_KG").OrderBy(p => p.Description, StringComparer.Ordinal)
+            .Where(p => p.SoldByWeight).OrderBy(p => p.Description, StringComparer.Ordinal)
             .ThenBy(p => p.Id, StringComparer.Ordinal).ToList());
 }

@@ -4,6 +4,6 @@ using System.Text.Json.Nodes;
 namespace Belbeza.Core.Hub;
 
 /// Pizza launch item: order columns plus the pizza configuration.
-internal readonly record struct PizzaLaunchRow(
+internal sealed record PizzaLaunchRow(
   string Id, string ProductId, decimal Quantity, long UnitPriceCents,
   string Description, JsonObject Pizza);

@@ -4,6 +4,15 @@ namespace Belbeza.Core.Kitchen;
 
 public static class KitchenTiming
 {
+    /// <summary>An order belongs on the board while some item is not ready, or when it was
+    /// finished (its done time, else its last ready item) at or after <paramref name="cutoff"/>.</summary>
+    public static bool RelevantToBoard(DateTimeOffset? doneAt, IEnumerable<DateTimeOffset?> readyAts, DateTimeOffset cutoff)
+    {
+        var ready = readyAts.ToList();
+        if (doneAt is null && (ready.Count == 0 || ready.Any(r => r is null))) return true;
+        return (doneAt ?? ready.Max()) >= cutoff;
+    }
+
     /// <summary>
     /// The kitchen SLA row's color for one pedido — a pure threshold over
     /// `((now - createdAt) / (dueAt - createdAt))*100 ≥ warnPct`.

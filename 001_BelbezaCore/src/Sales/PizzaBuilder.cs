@@ -71,6 +71,20 @@ namespace Belbeza.Core.Sales
 
         public bool Complete => Size is not null && _flavors.All(f => f is not null);
 
+        // A combo component comes with its size fixed and its flavour kinds
+        // limited; a plain pizza with neither. Starts with one empty flavour slot.
+        public PizzaBuilder(Api.PizzaCatalog catalog, string? fixedSizeId = null, IReadOnlyList<string>? allowedKinds = null, ComposedLine? line = null)
+        {
+            Catalog = catalog ?? throw new ArgumentNullException(nameof(catalog));
+            FixedSizeId = fixedSizeId;
+            AllowedKinds = allowedKinds;
+            Line = line ?? ComposedLine.Pizza;
+            SizeId = fixedSizeId;
+            _flavors = [null];
+            _extras = [];
+            _removals = [];
+        }
+
         // --- What may be offered, derived from the catalogue ------------------
 
         private static IEnumerable<T> Ordered<T>(IEnumerable<T> list, Func<T, int> pos, Func<T, string> name) => list.OrderBy(pos).ThenBy(name, StringComparer.CurrentCultureIgnoreCase);

@@ -133,7 +133,7 @@ public static class PizzaCart
         }
         return new SaleItemInput(line.ProductId, line.QuantityMilli / 1_000.0,
             line.UnitPriceCents, line.TotalDiscountCents, line.HasPromo ? line.PromotionId : null,
-            Observations: Observations.Note([], line.Note));
+            Note: Observations.Note([], line.Note));
     }
 
     /// <summary>+/- do carrinho: a pizza vai de uma em uma e o combo fica sempre em uma unidade.</summary>
@@ -253,8 +253,8 @@ public static class PizzaCart
             Extras: q.Extras, Removals: q.Removals, PriceRule: q.PriceRule,
             ListPriceCents: q.UnitPriceCents,
             ComboId: combo?.ComboId, ComboName: combo?.Name,
-            Quantity: combo is null ? null : 1, Slot: slot, Note: note,
-            MenuKey: menu is { IsMarked: true } ? menu.Key : null);
+            Quantity: combo is null ? null : 1, ComboSlot: slot, Note: note,
+            Line: menu is { IsMarked: true } ? menu.Key : null);
 
     // A composição vai no campo do seu tipo: açaí, sorvete, burger ou pizza.
     private static SaleItem WithComposition(SaleItem item, SalePizza? composition)
@@ -296,7 +296,7 @@ public static class PizzaCart
                         // A nota vem da pizza do mesmo slot do combo.
                         ? FromQuote(ppart, combo, part.Slot, SlotNote(line.Pizza?.Combo, part.Slot), menu) with { ListPriceCents = part.ListPriceCents }
                         // Bebida e produto direto entram como produto do combo.
-                        : new SalePizza("product", null, null, null, null, null, null, null, null, null, ComboId: combo.ComboId, ComboName: combo.Name, Quantity: 1, Slot: part.Slot, null, MenuKey: menu is { IsMarked: true } ? menu.Key : null);
+                        : new SalePizza("product", null, null, null, null, null, null, null, null, null, ComboId: combo.ComboId, ComboName: combo.Name, Quantity: 1, ComboSlot: part.Slot, Line: menu is { IsMarked: true } ? menu.Key : null);
                     // Item numbers are positions in the output list, so each combo part takes its
                     // own sequential number.
                     items.Add(WithComposition(new SaleItem(items.Count + 1, part.Pizza?.ProductId ?? part.ProductId,

@@ -448,7 +448,7 @@ public sealed class HubClient : IDisposable
         var input = JsonSerializer.Serialize(new HubLoginInput(email.Trim().ToLowerInvariant(), password), HubJson.Default.HubLoginInput);
         HubRawResponse res;
         try { res = await SendAsync("POST", "/hub/login", input, false, ct).ConfigureAwait(false); }
-        catch (HubUnreachableException) { return new HubLoginOutcome(false, "hub_unreachable", Offline: true); }
+        catch (HubUnreachableException) { return new HubLoginOutcome(false, "hub_unreachable", Unreachable: true); }
 
         if (res.Status != 200)
         {
