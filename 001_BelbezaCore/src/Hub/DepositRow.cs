@@ -37,5 +37,5 @@ public sealed record DepositRow
     /// (como o TS — spread + defaults).
     /// </summary>
     [System.Text.Json.Serialization.JsonExtensionData]
-    public Dictionary<string, System.Text.Json.JsonElement>? Extra { get; init; }
+    public Dictionary<string, System.Text.Json.JsonElement>? Extra { get; set; }
 }

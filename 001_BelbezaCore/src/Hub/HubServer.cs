@@ -135,17 +135,19 @@ public sealed class HubServer : IAsyncDisposable
         // Registered before the route maps, so the peer check runs ahead of every endpoint, ping
         // included.
         app.Use(Endpoints.Guard);
+        // The handlers that take the HttpContext go in as Delegate: as a RequestDelegate their
+        // IResult would never be written.
         app.MapGet("/hub/ping", ep.Ping);
-        app.MapPost("/hub/login", ep.Login);
-        app.MapPost("/hub/logout", ep.Logout);
-        app.MapGet("/hub/me", ep.Me);
-        app.MapGet("/hub/oplog/rejected", ep.Rejected);
+        app.MapPost("/hub/login", (Delegate)ep.Login);
+        app.MapPost("/hub/logout", (Delegate)ep.Logout);
+        app.MapGet("/hub/me", (Delegate)ep.Me);
+        app.MapGet("/hub/oplog/rejected", (Delegate)ep.Rejected);
         // Every route written through $D06–$D10 is /api/app/…. The name is kept
         // because the device already has a client that says it; MISC only names
         // the two kitchen pushes as /api/device/….
-        app.Map("/api/app/{**rest}", ep.Tables);
-        app.MapPost("/api/device/printers", ep.Device);
-        app.MapPost("/api/device/kitchen/{**rest}", ep.Device);
+        app.Map("/api/app/{**rest}", (Delegate)ep.Tables);
+        app.MapPost("/api/device/printers", (Delegate)ep.Device);
+        app.MapPost("/api/device/kitchen/{**rest}", (Delegate)ep.Device);
 
         // The bound addresses are only known after StartAsync, so they are read here rather than
         // taken from the options.
