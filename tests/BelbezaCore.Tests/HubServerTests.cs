@@ -58,6 +58,7 @@ public sealed class HubHarness : IAsyncDisposable
         catalog.Products[ProductId] = new HubProduct(ProductId, "Suco", 1000, true, "0190a1b2-0000-7000-8000-0000000000c1", false);
         Engine = new HubTablesEngine(Db, () => Roster.Current!, catalog, null, () => 1) { HubDeviceId = "hub-1" };
         mirror.Engine = Engine;
+        Engine.Fault += (_, e) => File.AppendAllText("/tmp/explore.txt", "FAULT " + e + "\n");
         _sender = new HubReplaySender(Db, Cloud);
         Engine.OpAppended += (_, _) => _sender.Kick();
         Engine.Confirm = async (op, ct) => { await _sender.SendPendingAsync(ct); return _sender.Result(op.Epoch, op.Seq)!; };
@@ -170,7 +171,14 @@ public sealed class HubServerTests
         await P("POST", $"/api/app/tables/accounts/{id}/items", new JsonObject { ["requestId"] = HubHarness.NewId(), ["items"] = new JsonArray(new JsonObject { ["productId"] = HubHarness.ProductId, ["quantity"] = 2 }) });
         var b = await P("POST", "/api/app/tables/accounts", new JsonObject { ["requestId"] = HubHarness.NewId(), ["tableNumber"] = 8 });
         var id2 = b!["id"]!.GetValue<string>();
-        await P("POST", $"/api/app/tables/accounts/{id2}/merge", new JsonObject { ["requestId"] = HubHarness.NewId(), ["targetAccountId"] = id });
-        await P("POST", $"/api/app/tables/accounts/{id}/pay/preview", new JsonObject());
+        await P("POST", $"/api/app/tables/accounts/{id2}/merge", new JsonObject { ["fromAccountId"] = id });
+        await P("POST", $"/api/app/tables/accounts/{id2}/pay", new JsonObject { ["requestId"] = HubHarness.NewId(), ["mode"] = "all", ["depositId"] = null, ["orderId"] = null, ["saleId"] = null, ["payments"] = new JsonArray(new JsonObject { ["method"] = "cash", ["amountCents"] = 2000, ["receivedCents"] = 2000 }) });
+        await P("POST", "/api/app/tabs/accounts", new JsonObject { ["requestId"] = HubHarness.NewId(), ["tableNumber"] = 15 });
+        var c = await P("POST", "/api/app/cash/sessions", new JsonObject { ["requestId"] = HubHarness.NewId(), ["openingCents"] = 10000, ["note"] = null, ["id"] = HubHarness.NewId() });
+        var sid = c?["id"]?.GetValue<string>() ?? "x";
+        await P("POST", $"/api/app/cash/sessions/{sid}/movements", new JsonObject { ["requestId"] = HubHarness.NewId(), ["kind"] = "withdrawal", ["amountCents"] = 500, ["note"] = null, ["id"] = HubHarness.NewId() });
+        await P("POST", "/api/app/sales", new JsonObject { ["requestId"] = HubHarness.NewId(), ["items"] = new JsonArray(new JsonObject { ["productId"] = HubHarness.ProductId, ["quantity"] = 1, ["unitPriceCents"] = 1000, ["discountCents"] = 0 }), ["payment"] = new JsonObject { ["method"] = "cash", ["amountCents"] = 1000, ["receivedCents"] = 1000 } });
+        await P("POST", $"/api/app/cash/sessions/{sid}/close", new JsonObject { ["countedCents"] = 10500, ["note"] = null });
+        await P("GET", "/api/app/cash");
     }
 }

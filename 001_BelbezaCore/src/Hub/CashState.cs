@@ -21,9 +21,6 @@ internal sealed class CashState : RowStore
 
     public CashState() : base(Name) => Tables = [Sessions, Movements, Closures, Sales];
 
-    /// <summary>The cloud's last cash snapshot: the sessions the cloud has taken in.</summary>
-    public HubCashSnapshot? Acked { get; set; }
-
-    /// <summary>The cloud's acknowledgement of a session: its entry in the cloud's cash snapshot, or null.</summary>
-    public HubCashSessionBaseline? Ack(string sessionId) => Acked?.Sessions.FirstOrDefault(s => s.Id == sessionId);
+    /// <summary>The end of a session as this hub took it: its closure, or null while it is open.</summary>
+    public CashClosureRow? Ack(string sessionId) => Closures[sessionId];
 }

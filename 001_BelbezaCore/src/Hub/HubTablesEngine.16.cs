@@ -267,15 +267,15 @@ public sealed partial class HubTablesEngine : IDisposable
     /// </summary>
     internal sealed partial record PayQuote
     {
-        public List<DepositUse> Deposits { get; init; }
+        public List<DepositUse> Deposits { get; init; } = Deposits;
 
-        public long Rest { get; init; }
+        public long Rest { get; init; } = Rest;
 
-        public JsonObject Preview { get; init; }
+        public JsonObject Preview { get; init; } = Preview;
 
-        public bool PaysEverything { get; init; }
+        public bool PaysEverything { get; init; } = PaysEverything;
 
-        public IReadOnlyDictionary<string, long> ItemShares { get; init; }
+        public IReadOnlyDictionary<string, long> ItemShares { get; init; } = ItemShares;
     }
 
     /// <summary>

@@ -74,11 +74,7 @@ public sealed partial class HubTablesEngine
     /// </summary>
     public HubCashSnapshot? CashSnapshot => System.Threading.Volatile.Read(ref _cashSnapshot);
 
-    public void SetCashSnapshot(HubCashSnapshot? snapshot)
-    {
-        System.Threading.Volatile.Write(ref _cashSnapshot, snapshot);
-        _cash.Acked = snapshot;
-    }
+    public void SetCashSnapshot(HubCashSnapshot? snapshot) => System.Threading.Volatile.Write(ref _cashSnapshot, snapshot);
 
     internal HubCashBaseline? BaselineOf(string sessionId)
     {
