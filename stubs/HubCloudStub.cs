@@ -19,6 +19,9 @@ public sealed class HubCloudStub(string rosterJson, IReadOnlyDictionary<string, 
 
     public string RosterJson { get; set; } = rosterJson;
 
+    /// <summary>While set, the cloud cannot be reached: a replay fails as the network would.</summary>
+    public bool Offline { get; set; }
+
     public Task<HubInfo> InfoAsync(CancellationToken ct = default)
     {
         var hb = _heartbeat;
@@ -56,6 +59,7 @@ public sealed class HubCloudStub(string rosterJson, IReadOnlyDictionary<string, 
     /// <summary>Takes each operation once: a repeated op id answers as a duplicate of the first.</summary>
     public Task<HubReplayResult> ReplayAsync(HubReplayRequest body, CancellationToken ct = default)
     {
+        if (Offline) throw new HttpRequestException("Sem conexão com a nuvem.");
         var results = new List<HubReplayItem>();
         lock (_lock)
         {

@@ -26,7 +26,7 @@ public sealed class HubHarness : IAsyncDisposable
 
     private readonly string _dir = Directory.CreateTempSubdirectory("hub").FullName;
     private readonly ECDsa _deviceKey = ECDsa.Create(ECCurve.NamedCurves.nistP256);
-    private HubReplaySender _sender = null!;
+    public HubReplaySender Sender { get; private set; } = null!;
     public HubDb Db { get; private set; } = null!;
     public HubCloudStub Cloud { get; private set; } = null!;
     public HubRosterStore Roster { get; private set; } = null!;
@@ -58,10 +58,9 @@ public sealed class HubHarness : IAsyncDisposable
         catalog.Products[ProductId] = new HubProduct(ProductId, "Suco", 1000, true, "0190a1b2-0000-7000-8000-0000000000c1", false);
         Engine = new HubTablesEngine(Db, () => Roster.Current!, catalog, null, () => 1) { HubDeviceId = "hub-1" };
         mirror.Engine = Engine;
-        Engine.Fault += (_, e) => File.AppendAllText("/tmp/explore.txt", "FAULT " + e + "\n");
-        _sender = new HubReplaySender(Db, Cloud);
-        Engine.OpAppended += (_, _) => _sender.Kick();
-        Engine.Confirm = async (op, ct) => { await _sender.SendPendingAsync(ct); return _sender.Result(op.Epoch, op.Seq)!; };
+        Sender = new HubReplaySender(Db, Cloud);
+        Engine.OpAppended += (_, _) => Sender.Kick();
+        Engine.Confirm = async (op, ct) => { await Sender.SendPendingAsync(ct); return Sender.Result(op.Epoch, op.Seq)!; };
         await mirror.RefreshAsync("tables");
         await mirror.RefreshAsync("tabs");
 
@@ -112,23 +111,34 @@ public sealed class HubHarness : IAsyncDisposable
 
     private static JsonObject Level(int n) => new() { ["level"] = n };
 
-    /// <summary>A request signed as the roster's device: the same text <c>BelbezaApi</c> signs.</summary>
+    /// <summary>A request signed as the roster's device: the same text <c>BelbezaApi</c> signs.
+    /// <paramref name="fault"/> spoils one part: "signature" (signs another target), "clock" (a time
+    /// ten minutes off), "secret" (a wrong pairing secret), "replay" (sends the same request twice).</summary>
     public async Task<(HttpStatusCode Status, JsonNode? Body)> SendAsync(string method, string target, JsonNode? body = null,
-        string? time = null)
+        string? fault = null)
     {
         var bytes = body is null ? [] : Encoding.UTF8.GetBytes(body.ToJsonString());
-        time ??= DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString(System.Globalization.CultureInfo.InvariantCulture);
-        var payload = $"{time}\n{method}\n{target}\n{DeviceIdentity.Sha256Hex(bytes)}";
+        var at = DateTimeOffset.UtcNow.AddMinutes(fault == "clock" ? -10 : 0).ToUnixTimeMilliseconds();
+        var time = at.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        var payload = $"{time}\n{method}\n{(fault == "signature" ? target + "x" : target)}\n{DeviceIdentity.Sha256Hex(bytes)}";
+        var signature = Convert.ToBase64String(
+            _deviceKey.SignData(Encoding.UTF8.GetBytes(payload), HashAlgorithmName.SHA256, DSASignatureFormat.Rfc3279DerSequence));
+        if (fault == "replay") await SendOnceAsync(method, target, bytes, time, signature, Secret);
+        return await SendOnceAsync(method, target, bytes, time, signature, fault == "secret" ? "other" : Secret);
+    }
+
+    private async Task<(HttpStatusCode Status, JsonNode? Body)> SendOnceAsync(string method, string target, byte[] bytes,
+        string time, string signature, string secret)
+    {
         using var req = new HttpRequestMessage(new HttpMethod(method), target);
-        if (body is not null || method is "POST" or "PUT")
+        if (bytes.Length > 0 || method is "POST" or "PUT")
         {
             req.Content = new ByteArrayContent(bytes);
             req.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
         }
-        req.Headers.TryAddWithoutValidation("Authorization", $"Device {DeviceId}.{Secret}");
+        req.Headers.TryAddWithoutValidation("Authorization", $"Device {DeviceId}.{secret}");
         req.Headers.Add("X-Device-Time", time);
-        req.Headers.Add("X-Device-Signature", Convert.ToBase64String(
-            _deviceKey.SignData(Encoding.UTF8.GetBytes(payload), HashAlgorithmName.SHA256, DSASignatureFormat.Rfc3279DerSequence)));
+        req.Headers.Add("X-Device-Signature", signature);
         if (Token is not null) req.Headers.Add("X-Operator-Token", Token);
         using var res = await Http.SendAsync(req);
         var text = await res.Content.ReadAsStringAsync();
@@ -138,7 +148,6 @@ public sealed class HubHarness : IAsyncDisposable
     public async Task LoginAsync()
     {
         var (status, body) = await SendAsync("POST", "/hub/login", new JsonObject { ["email"] = Email, ["password"] = Password });
-        Console.WriteLine("LOGIN " + status + " " + body);
         Assert.Equal(HttpStatusCode.OK, status);
         Token = body!["token"]!.GetValue<string>();
     }
@@ -149,7 +158,7 @@ public sealed class HubHarness : IAsyncDisposable
     {
         Http.Dispose();
         await Server.DisposeAsync();
-        _sender.Dispose();
+        Sender.Dispose();
         Engine.Dispose();
         Roster.Dispose();
         Db.Dispose();
@@ -160,25 +169,142 @@ public sealed class HubHarness : IAsyncDisposable
 
 public sealed class HubServerTests
 {
+    private static JsonObject Open(int number) => new() { ["requestId"] = HubHarness.NewId(), ["tableNumber"] = number };
+
+    private static JsonObject Launch(int quantity) => new()
+    {
+        ["requestId"] = HubHarness.NewId(),
+        ["items"] = new JsonArray(new JsonObject { ["productId"] = HubHarness.ProductId, ["quantity"] = quantity }),
+    };
+
+    private static async Task<string> OpenCashAsync(HubHarness h, long opening)
+    {
+        var (status, body) = await h.SendAsync("POST", "/api/app/cash/sessions",
+            new JsonObject { ["requestId"] = HubHarness.NewId(), ["openingCents"] = opening, ["note"] = null, ["id"] = HubHarness.NewId() });
+        Assert.Equal(HttpStatusCode.Created, status);
+        return body!["id"]!.GetValue<string>();
+    }
+
     [Fact]
-    public async Task Explore()
+    public async Task Operator_logs_in_and_the_hub_knows_him_by_his_token()
     {
         await using var h = await HubHarness.StartAsync();
         await h.LoginAsync();
-        async Task<JsonNode?> P(string m, string t, JsonNode? b = null) { var r = await h.SendAsync(m, t, b); File.AppendAllText("/tmp/explore.txt", $"== {m} {t}\n{r.Status} {r.Body}\n"); return r.Body; }
-        var a = await P("POST", "/api/app/tables/accounts", new JsonObject { ["requestId"] = HubHarness.NewId(), ["tableNumber"] = 7 });
-        var id = a!["id"]!.GetValue<string>();
-        await P("POST", $"/api/app/tables/accounts/{id}/items", new JsonObject { ["requestId"] = HubHarness.NewId(), ["items"] = new JsonArray(new JsonObject { ["productId"] = HubHarness.ProductId, ["quantity"] = 2 }) });
-        var b = await P("POST", "/api/app/tables/accounts", new JsonObject { ["requestId"] = HubHarness.NewId(), ["tableNumber"] = 8 });
-        var id2 = b!["id"]!.GetValue<string>();
-        await P("POST", $"/api/app/tables/accounts/{id2}/merge", new JsonObject { ["fromAccountId"] = id });
-        await P("POST", $"/api/app/tables/accounts/{id2}/pay", new JsonObject { ["requestId"] = HubHarness.NewId(), ["mode"] = "all", ["depositId"] = null, ["orderId"] = null, ["saleId"] = null, ["payments"] = new JsonArray(new JsonObject { ["method"] = "cash", ["amountCents"] = 2000, ["receivedCents"] = 2000 }) });
-        await P("POST", "/api/app/tabs/accounts", new JsonObject { ["requestId"] = HubHarness.NewId(), ["tableNumber"] = 15 });
-        var c = await P("POST", "/api/app/cash/sessions", new JsonObject { ["requestId"] = HubHarness.NewId(), ["openingCents"] = 10000, ["note"] = null, ["id"] = HubHarness.NewId() });
-        var sid = c?["id"]?.GetValue<string>() ?? "x";
-        await P("POST", $"/api/app/cash/sessions/{sid}/movements", new JsonObject { ["requestId"] = HubHarness.NewId(), ["kind"] = "withdrawal", ["amountCents"] = 500, ["note"] = null, ["id"] = HubHarness.NewId() });
-        await P("POST", "/api/app/sales", new JsonObject { ["requestId"] = HubHarness.NewId(), ["items"] = new JsonArray(new JsonObject { ["productId"] = HubHarness.ProductId, ["quantity"] = 1, ["unitPriceCents"] = 1000, ["discountCents"] = 0 }), ["payment"] = new JsonObject { ["method"] = "cash", ["amountCents"] = 1000, ["receivedCents"] = 1000 } });
-        await P("POST", $"/api/app/cash/sessions/{sid}/close", new JsonObject { ["countedCents"] = 10500, ["note"] = null });
-        await P("GET", "/api/app/cash");
+        var (status, me) = await h.SendAsync("GET", "/hub/me");
+        Assert.Equal(HttpStatusCode.OK, status);
+        Assert.Equal(HubHarness.Email, me!["user"]!["email"]!.GetValue<string>());
+        Assert.Equal(HubHarness.DeviceId, me["device"]!["id"]!.GetValue<string>());
+
+        h.Token = null;
+        Assert.Equal(HttpStatusCode.Unauthorized, (await h.SendAsync("GET", "/hub/me")).Status);
+        var (wrong, error) = await h.SendAsync("POST", "/hub/login", new JsonObject { ["email"] = HubHarness.Email, ["password"] = "errada" });
+        Assert.Equal(HttpStatusCode.Unauthorized, wrong);
+        Assert.Equal("invalid_login", error!["error"]!.GetValue<string>());
+    }
+
+    [Fact]
+    public async Task Table_opens_takes_items_merges_is_paid_and_closes()
+    {
+        await using var h = await HubHarness.StartAsync();
+        await h.LoginAsync();
+        await OpenCashAsync(h, 0);
+        var seven = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(7))).Body!["id"]!.GetValue<string>();
+        Assert.Equal(HttpStatusCode.Created, (await h.SendAsync("POST", $"/api/app/tables/accounts/{seven}/items", Launch(2))).Status);
+        var eight = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(8))).Body!["id"]!.GetValue<string>();
+        await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/items", Launch(1));
+
+        var (merged, table) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/merge", new JsonObject { ["fromAccountId"] = seven });
+        Assert.Equal(HttpStatusCode.OK, merged);
+        Assert.Equal(3000, table!["dueCents"]!.GetValue<long>());
+        Assert.Equal("merged", (await h.SendAsync("GET", $"/api/app/tables/accounts/{seven}")).Body!["status"]!.GetValue<string>());
+
+        var (paid, pay) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/pay", new JsonObject
+        {
+            ["requestId"] = HubHarness.NewId(), ["mode"] = "all", ["depositId"] = null, ["orderId"] = null, ["saleId"] = null,
+            ["payments"] = new JsonArray(new JsonObject { ["method"] = "cash", ["amountCents"] = 3000, ["receivedCents"] = 5000 }),
+        });
+        Assert.Equal(HttpStatusCode.Created, paid);
+        Assert.Equal("paid", pay!["account"]!["status"]!.GetValue<string>());
+        Assert.Equal(2000, pay["sale"]!["payments"]![0]!["changeCents"]!.GetValue<long>());
+
+        // Paid in full, the table is closed: it takes nothing more.
+        var (late, refused) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/items", Launch(1));
+        Assert.Equal(HttpStatusCode.Conflict, late);
+        Assert.Equal("table_locked", refused!["error"]!.GetValue<string>());
+        // Each write went to the cloud as it happened (the payment waits for it).
+        Assert.Contains(h.Cloud.Ops, o => o.Path == $"/api/app/tables/accounts/{eight}/pay");
+    }
+
+    [Fact]
+    public async Task Tab_opens_under_its_number_and_takes_items()
+    {
+        await using var h = await HubHarness.StartAsync();
+        await h.LoginAsync();
+        var (opened, tab) = await h.SendAsync("POST", "/api/app/tabs/accounts", Open(15));
+        Assert.Equal(HttpStatusCode.Created, opened);
+        var id = tab!["id"]!.GetValue<string>();
+        Assert.Equal(1000, (await h.SendAsync("POST", $"/api/app/tabs/accounts/{id}/items", Launch(1))).Body!["dueCents"]!.GetValue<long>());
+        var live = (await h.SendAsync("GET", "/api/app/tabs/live")).Body!;
+        var listed = Assert.Single(live["accounts"]!.AsArray());
+        Assert.Equal(15, listed!["tableNumber"]!.GetValue<int>());
+    }
+
+    [Fact]
+    public async Task Cash_session_opens_takes_a_movement_and_closes_counted()
+    {
+        await using var h = await HubHarness.StartAsync();
+        await h.LoginAsync();
+        var id = await OpenCashAsync(h, 10000);
+        var (moved, _) = await h.SendAsync("POST", $"/api/app/cash/sessions/{id}/movements", new JsonObject
+        {
+            ["requestId"] = HubHarness.NewId(), ["kind"] = "withdrawal", ["amountCents"] = 2500, ["note"] = "troco", ["id"] = HubHarness.NewId(),
+        });
+        Assert.Equal(HttpStatusCode.Created, moved);
+
+        var (closed, session) = await h.SendAsync("POST", $"/api/app/cash/sessions/{id}/close", new JsonObject { ["countedCents"] = 7000, ["note"] = null });
+        Assert.Equal(HttpStatusCode.OK, closed);
+        Assert.Equal("closed", session!["status"]!.GetValue<string>());
+        Assert.Equal(7500, session["expectedCents"]!.GetValue<long>());
+        Assert.Equal(-500, session["differenceCents"]!.GetValue<long>());
+        Assert.Null((await h.SendAsync("GET", "/api/app/cash")).Body!["current"]);
+    }
+
+    [Fact]
+    public async Task Direct_sale_while_offline_is_kept_and_reaches_the_cloud_later()
+    {
+        await using var h = await HubHarness.StartAsync();
+        await h.LoginAsync();
+        await OpenCashAsync(h, 0);
+        await h.Sender.SendPendingAsync();
+        h.Cloud.Offline = true;
+        var (sold, sale) = await h.SendAsync("POST", "/api/app/sales", new JsonObject
+        {
+            ["requestId"] = HubHarness.NewId(),
+            ["items"] = new JsonArray(new JsonObject { ["productId"] = HubHarness.ProductId, ["quantity"] = 2, ["unitPriceCents"] = 1000, ["discountCents"] = 0 }),
+            ["payment"] = new JsonObject { ["method"] = "pix", ["amountCents"] = 2000 },
+        });
+        Assert.Equal(HttpStatusCode.Created, sold);
+        Assert.True(sale!["offline"]!.GetValue<bool>());
+        Assert.Equal(2000, sale["totalCents"]!.GetValue<long>());
+        Assert.Equal(1, h.Engine.PendingOps());
+
+        h.Cloud.Offline = false;
+        await h.Sender.SendPendingAsync();
+        Assert.Equal(0, h.Engine.PendingOps());
+        Assert.Contains(h.Cloud.Ops, o => o.Path == "/api/app/sales");
+    }
+
+    [Theory]
+    [InlineData("signature", "invalid_signature")]
+    [InlineData("clock", "device_clock")]
+    [InlineData("secret", "invalid_device_secret")]
+    [InlineData("replay", "replayed_request")]
+    public async Task Device_requests_are_refused_unless_signed_in_time_by_a_roster_device(string fault, string error)
+    {
+        await using var h = await HubHarness.StartAsync();
+        var (status, body) = await h.SendAsync("GET", "/hub/me", fault: fault);
+        Assert.Equal(HttpStatusCode.Unauthorized, status);
+        Assert.Equal(error, body!["error"]!.GetValue<string>());
+        Assert.Equal(fault == "clock", body["serverTime"] is not null);
     }
 }
