@@ -86,17 +86,17 @@ public interface IHubCatalog
     /// <summary>
     /// The store's pizza engine menu.
     /// </summary>
-    Task<PizzaCatalog> PizzaAsync(CancellationToken ct = default);
+    Task<PizzaCatalog?> PizzaAsync(CancellationToken ct = default);
 
     /// <summary>
     /// The store's Açaí engine catalog; null by default.
     /// </summary>
-    Task<PizzaCatalog> AcaiAsync(CancellationToken ct = default) => Task.FromResult<PizzaCatalog?>(null)!;
+    Task<PizzaCatalog?> AcaiAsync(CancellationToken ct = default) => Task.FromResult<PizzaCatalog?>(null);
 
     /// <summary>
     /// The store's Sorvete (ice-cream cup) engine catalog; null by default.
     /// </summary>
-    Task<PizzaCatalog> SorveteAsync(CancellationToken ct = default) => Task.FromResult<PizzaCatalog?>(null)!;
+    Task<PizzaCatalog?> SorveteAsync(CancellationToken ct = default) => Task.FromResult<PizzaCatalog?>(null);
 
     /// <summary>
     /// The POS payment method list; null when not configured.
@@ -114,11 +114,11 @@ public interface IHubCatalog
     /// The menu a composed line edits against, dispatched by the line's kind
     /// to the split accessors.
     /// </summary>
-    Task<PizzaCatalog> MenuAsync(ComposedLine line, CancellationToken ct = default) =>
+    Task<PizzaCatalog?> MenuAsync(ComposedLine line, CancellationToken ct = default) =>
         line.IsAcai ? AcaiAsync(ct) : line.IsSorvete ? SorveteAsync(ct) : line.IsBurger ? BurgerAsync(ct) : PizzaAsync(ct);
 
     /// <summary>
     /// The store's Burger engine catalog; null by default.
     /// </summary>
-    Task<PizzaCatalog> BurgerAsync(CancellationToken ct = default) => Task.FromResult<PizzaCatalog?>(null)!;
+    Task<PizzaCatalog?> BurgerAsync(CancellationToken ct = default) => Task.FromResult<PizzaCatalog?>(null);
 }
