@@ -86,7 +86,7 @@ public sealed class ServicesTests : IDisposable
         var check = Payments.Check(pay with { Method = "cash", Amount = "10,00" }, due, false, null, today);
         Assert.True(check.Ok);
 
-        var input = new SaleInput(Guid.NewGuid().ToString(), null, lines.Select(ToSaleItem).ToList(), check.Payload,
+        var input = new SaleInput(Guid.NewGuid().ToString(), null, lines.Select(PizzaCart.ToSaleItem).ToList(), check.Payload,
             saleDiscount, null, true);
         var outcome = await _sales.CreateAsync(input, "2× Café · 1× Pão", due);
 
@@ -186,9 +186,4 @@ public sealed class ServicesTests : IDisposable
 
     private static SaleInput Sale(string requestId, long itemCents, long paidCents) =>
         new(requestId, null, [new SaleItemInput("p1", 1, itemCents, 0)], [new SalePaymentInput("cash", paidCents, paidCents)], Counter: true);
-
-    // The product line of the cart as the sale sends it (PizzaCart.ToSaleItem, not yet in the build).
-    private static SaleItemInput ToSaleItem(CartLine line) =>
-        new(line.ProductId, line.QuantityMilli / 1_000.0, line.UnitPriceCents, line.TotalDiscountCents,
-            line.HasPromo ? line.PromotionId : null);
 }
