@@ -36,7 +36,7 @@ namespace Belbeza.Core.Api {
         /// Every request arrives as plain strings for method, path and body, and the result is a
         /// LocalApiResponse.
         /// </summary>
-        System.Threading.Tasks.Task<LocalApiResponse> TryHandleAsync(string method, string path, string body, System.Threading.CancellationToken ct = default);
+        System.Threading.Tasks.Task<LocalApiResponse?> TryHandleAsync(string method, string path, string? body, System.Threading.CancellationToken ct = default);
     }
 }
 namespace Belbeza.Core.Hub {
@@ -196,6 +196,8 @@ namespace Belbeza.Core.Sales {
         Open,
         NotOpen,
         OpenNext,
+        New,
+        Capture,
     }
     public enum TableKeypadStage
     {
@@ -250,6 +252,7 @@ namespace Belbeza.Core.Scales {
         P03,
         Label,
         Position,
+        Generic,
     }
     public enum ScaleLabelKind
     {
@@ -280,6 +283,7 @@ namespace Belbeza.Core.Scales {
         Overload,
         Invalid,
         NoResponse,
+        Tare,
     }
     public enum SerialHandshake
     {

@@ -4,15 +4,6 @@ namespace Belbeza.Core.Kitchen;
 
 public static class KitchenTiming
 {
-    /// <summary>An order belongs on the board while some item is not ready, or when it was
-    /// finished (its done time, else its last ready item) at or after <paramref name="cutoff"/>.</summary>
-    public static bool RelevantToBoard(DateTimeOffset? doneAt, IEnumerable<DateTimeOffset?> readyAts, DateTimeOffset cutoff)
-    {
-        var ready = readyAts.ToList();
-        if (doneAt is null && (ready.Count == 0 || ready.Any(r => r is null))) return true;
-        return (doneAt ?? ready.Max()) >= cutoff;
-    }
-
     /// <summary>
     /// The kitchen SLA row's color for one pedido — a pure threshold over
     /// `((now - createdAt) / (dueAt - createdAt))*100 ≥ warnPct`.
@@ -68,6 +59,24 @@ public static class KitchenTiming
         // For example, 1.5 min late reads "atrasado 1 min", and 0.3 min late is clamped up to 1.
         var late = Math.Max(1, (int)Math.Floor(-minutesLeft));
         return "atrasado " + late.ToString(CultureInfo.InvariantCulture) + " min";
+    }
+
+    /// <summary>
+    /// Whether a pedido still belongs on the full board: one not done with an item still not
+    /// ready always does; a done pedido while it was done at or after `cutoff`; one whose items
+    /// are all ready while the last became ready at or after it. With no done time and no items
+    /// there is nothing to tell, and it is not.
+    /// </summary>
+    public static bool RelevantToBoard(DateTimeOffset? doneAt, IEnumerable<DateTimeOffset?> readyAt, DateTimeOffset cutoff)
+    {
+        if (doneAt is { } done) return done >= cutoff;
+        DateTimeOffset? last = null;
+        foreach (var at in readyAt)
+        {
+            if (at is null) return true;
+            if (last is null || at > last) last = at;
+        }
+        return last >= cutoff;
     }
 
     /// <summary>São Paulo time — a fixed -3h offset, no time-zone lookup.</summary>
