@@ -20,16 +20,16 @@ public sealed class LocalDbHubCatalog : IHubCatalog
     /// not an empty catalog.
     /// </summary>
     public async Task<PizzaCatalog?> PizzaAsync(CancellationToken ct = default)
-        => (await _db().PizzaCatalogAsync().ConfigureAwait(false)) is var r && r is not null ? Services.PizzaService.Parse(r.Value.Json) : null;
+        => (await _db().PizzaCatalogAsync().ConfigureAwait(false)) is var r && r is not null ? Services.PizzaService.Parse(r.Value.Payload) : null;
 
     public async Task<PizzaCatalog?> AcaiAsync(CancellationToken ct = default)
-        => (await _db().MenuCatalogAsync(ComposedLine.Acai).ConfigureAwait(false)) is { } r ? Services.PizzaService.Parse(r.Json) : null;
+        => (await _db().MenuCatalogAsync(ComposedLine.Acai).ConfigureAwait(false)) is { } r ? Services.PizzaService.Parse(r.Payload) : null;
 
     public async Task<PizzaCatalog?> SorveteAsync(CancellationToken ct = default)
-        => (await _db().MenuCatalogAsync(ComposedLine.Sorvete).ConfigureAwait(false)) is { } r ? Services.PizzaService.Parse(r.Json) : null;
+        => (await _db().MenuCatalogAsync(ComposedLine.Sorvete).ConfigureAwait(false)) is { } r ? Services.PizzaService.Parse(r.Payload) : null;
 
     public async Task<PizzaCatalog?> BurgerAsync(CancellationToken ct = default)
-        => (await _db().MenuCatalogAsync(ComposedLine.Burger).ConfigureAwait(false)) is { } r ? Services.PizzaService.Parse(r.Json) : null;
+        => (await _db().MenuCatalogAsync(ComposedLine.Burger).ConfigureAwait(false)) is { } r ? Services.PizzaService.Parse(r.Payload) : null;
 
     /// <summary>
     /// An empty list is reported as null, so callers see "no payment methods configured" the same
