@@ -78,6 +78,68 @@ public sealed class HubMirrorStore
 	/// <summary>Se a cozinha esta disponivel no cloud; null enquanto nao se sabe.</summary>
 	public bool? KitchenAvailable { get; private set; }
 
+	/// <summary>Pergunta ao cloud o que mudou no modulo desde a versao do engine; havendo
+	/// mudanca, troca o snapshot inteiro. False = nada mudou, ou o cloud nao envia mudancas.</summary>
+	public async Task<bool> PollChangesAsync(string module, CancellationToken ct = default)
+	{
+		if (Engine is not { } engine || ChangesAvailable == false || !engine.IsLoaded(module))
+		{
+			return false;
+		}
+		string raw;
+		try
+		{
+			raw = await _cloud.TablesChangesAsync(module, engine.CloudVersion(module), ct).ConfigureAwait(false);
+		}
+		catch (Belbeza.Core.Api.ApiException e) when (e.Code == "not_available")
+		{
+			ChangesAvailable = false;
+			return false;
+		}
+		ChangesAvailable = true;
+		using var doc = JsonDocument.Parse(raw);
+		var root = doc.RootElement;
+		var changed = root.ValueKind == JsonValueKind.Object
+			&& (root.TryGetProperty("resync", out var resync) && resync.ValueKind == JsonValueKind.True
+				|| root.TryGetProperty("version", out var ver) && ver.TryGetInt64(out var v) && v > engine.CloudVersion(module));
+		return changed && await RefreshAsync(module, ct).ConfigureAwait(false);
+	}
+
+	/// <summary>Puxa a fila da cozinha desde a versao do engine (desde 0 quando o cloud pede
+	/// resync) e depois manda os acks pendentes. True = chegou dado da cozinha.</summary>
+	public async Task<bool> PollKitchenAsync(CancellationToken ct = default)
+	{
+		if (Engine is not { } engine || KitchenAvailable == false)
+		{
+			return false;
+		}
+		string raw;
+		try
+		{
+			raw = await _cloud.KitchenChangesAsync(engine.KitchenCloudVersion, ct).ConfigureAwait(false);
+			if (engine.KitchenLoaded && IsResync(raw))
+			{
+				raw = await _cloud.KitchenChangesAsync(0, ct).ConfigureAwait(false);
+			}
+		}
+		catch (Belbeza.Core.Api.ApiException e) when (e.Code == "not_available")
+		{
+			KitchenAvailable = false;
+			return false;
+		}
+		KitchenAvailable = true;
+		var any = engine.ApplyKitchenChanges(raw);
+		await SendKitchenAcksAsync(ct).ConfigureAwait(false);
+		return any;
+
+		static bool IsResync(string json)
+		{
+			using var doc = JsonDocument.Parse(json);
+			return doc.RootElement.ValueKind == JsonValueKind.Object
+				&& doc.RootElement.TryGetProperty("resync", out var r) && r.ValueKind == JsonValueKind.True;
+		}
+	}
+
 	/// <summary>Manda os acks pendentes da cozinha. Saem da fila os entregues e os que
 	/// dao 404 mais de 24h depois de criados; 404 recente e 409 ficam para a proxima.</summary>
 	public async Task<int> SendKitchenAcksAsync(CancellationToken ct = default)

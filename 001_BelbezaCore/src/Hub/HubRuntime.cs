@@ -360,6 +360,60 @@ public sealed partial class HubRuntime : IAsyncDisposable
         }
     }
 
+    /// <summary>Asks the cloud what changed in each module this store has; a module that changed is
+    /// fetched again whole.</summary>
+    private async Task PollChangesAsync()
+    {
+        var roster = Roster?.Current;
+        if (roster == null || Mirror is not { } mirror) return;
+        if (Interlocked.Exchange(ref _polling, 1) == 1) return;
+        try
+        {
+            foreach (var module in HubMirrorStore.Modules)
+            {
+                if (!roster.Company.Modules.Contains(module, StringComparer.Ordinal)) continue;
+                try { await mirror.PollChangesAsync(module, _stop.Token).ConfigureAwait(false); }
+                catch (Exception ex) when (ex is ApiException or OperationCanceledException or ObjectDisposedException
+                    or System.Text.Json.JsonException or SqliteException or HubTablesException)
+                {
+                    // A próxima rodada tenta de novo.
+                }
+            }
+        }
+        finally { Volatile.Write(ref _polling, 0); }
+    }
+
+    /// <summary>The kitchen queue from the cloud, then the acks of what this store printed.</summary>
+    private async Task PollKitchenAsync()
+    {
+        if (Mirror is not { } mirror || Roster?.Current is not { } roster
+            || !roster.Company.Modules.Contains("kitchen", StringComparer.Ordinal))
+            return;
+        if (Interlocked.Exchange(ref _kitchenPolling, 1) == 1) return;
+        try { await mirror.PollKitchenAsync(_stop.Token).ConfigureAwait(false); }
+        catch (Exception ex) when (ex is ApiException or OperationCanceledException or ObjectDisposedException
+            or System.Text.Json.JsonException or SqliteException or HubTablesException)
+        {
+            // A próxima rodada tenta de novo.
+        }
+        finally { Volatile.Write(ref _kitchenPolling, 0); }
+    }
+
+    /// <summary>After the cloud refused an operation, the module it touched is taken again from the
+    /// cloud, so the store drops what was refused.</summary>
+    private async Task RefreshAfterRejectAsync(string module)
+    {
+        if (module == "cash") { await RefreshCashAsync().ConfigureAwait(false); return; }
+        if (module == "kitchen") { await PollKitchenAsync().ConfigureAwait(false); return; }
+        if (!HubMirrorStore.Modules.Contains(module) || Mirror is not { } mirror) return;
+        try { await mirror.RefreshAsync(module, _stop.Token).ConfigureAwait(false); }
+        catch (Exception ex) when (ex is ApiException or OperationCanceledException or ObjectDisposedException
+            or System.Text.Json.JsonException or SqliteException or HubTablesException)
+        {
+            // A próxima rodada do espelho tenta de novo.
+        }
+    }
+
     private async Task ProbePrintersAsync()
     {
         var registry = NetPrinters;
@@ -401,7 +455,7 @@ public sealed partial class HubRuntime : IAsyncDisposable
                 return null;
             byte[] payload = body == null ? Array.Empty<byte>() : Encoding.UTF8.GetBytes(body);
             var response = await engine.HandleAsync(
-                new HubTablesRequest(new HubActor(member, runtime._deviceId), method, path, payload, Local: true),
+                new HubTablesRequest(new HubActor(member, runtime._deviceId), method, path, payload, InProcess: true),
                 ct).ConfigureAwait(false);
             return new LocalApiResponse(response.Status, response.Json);
         }

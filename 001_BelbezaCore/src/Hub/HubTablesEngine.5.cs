@@ -357,9 +357,9 @@ public sealed partial class HubTablesEngine : IDisposable
     private async Task<HubTablesResponse> ConfirmedAsync(HubTablesResponse local, HubOp op, string? module,
         CancellationToken ct, Action<string?>? rejected = null)
     {
-        // With no confirmer, or when the call fails with one of the listed errors, the local
+        // With no confirmer, with the cloud known to be offline, or when the call fails with one of the listed errors, the local
         // result stands as the answer.
-        if (Confirm is null) return local;
+        if (Confirm is null || CloudOffline?.Invoke() == true) return local;
         HubReplayItem? cloud;
         try { cloud = await Confirm(op, ct).ConfigureAwait(false); }
         catch (Exception ex) when (ex is ApiException or System.Net.Http.HttpRequestException

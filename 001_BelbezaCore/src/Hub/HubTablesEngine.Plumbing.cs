@@ -212,6 +212,10 @@ public sealed partial class HubTablesEngine
                 : (Uri.UnescapeDataString(p[..eq]), Uri.UnescapeDataString(p[(eq + 1)..].Replace('+', ' ')));
         });
 
+    /// <summary>Whether the cloud is known to be out of reach: a write then keeps its local answer
+    /// without waiting for the cloud's confirmation.</summary>
+    public Func<bool>? CloudOffline { get; set; }
+
     private readonly KsPass? _hostPass = new();
     private readonly KsPass? _localPass = new();
 
