@@ -288,7 +288,7 @@ public sealed partial class HubTablesEngine : IDisposable
         // The gate serializes writes. It is released in finally, so a throwing route cannot leave
         // it held.
         if (pass != null) await pass.Gate.WaitAsync(ct);
-        try { return DeviceRoute(deviceId, isHub, path, body); }
+        try { return await DispatchAsync(target, method, deviceId, isHub, body, ct).ConfigureAwait(false); }
         finally { pass?.Gate.Release(); }
     }
 
