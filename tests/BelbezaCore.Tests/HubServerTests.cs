@@ -31,6 +31,7 @@ public sealed class HubHarness : IAsyncDisposable
     public HubCloudStub Cloud { get; private set; } = null!;
     public HubRosterStore Roster { get; private set; } = null!;
     public HubTablesEngine Engine { get; private set; } = null!;
+    public HubMirrorStore Mirror { get; private set; } = null!;
     public HubServer Server { get; private set; } = null!;
     public HttpClient Http { get; private set; } = null!;
     public string? Token { get; set; }
@@ -53,16 +54,16 @@ public sealed class HubHarness : IAsyncDisposable
         Roster = new HubRosterStore(Db, Cloud);
         await Roster.RefreshAsync();
         var logins = new HubLoginService(Db, Roster);
-        var mirror = new HubMirrorStore(Db, Cloud);
+        Mirror = new HubMirrorStore(Db, Cloud);
         var catalog = new MemoryHubCatalog { PaymentMethods = [] };
         catalog.Products[ProductId] = new HubProduct(ProductId, "Suco", 1000, true, "0190a1b2-0000-7000-8000-0000000000c1", false);
         Engine = new HubTablesEngine(Db, () => Roster.Current!, catalog, null, () => 1) { HubDeviceId = "hub-1" };
-        mirror.Engine = Engine;
+        Mirror.Engine = Engine;
         Sender = new HubReplaySender(Db, Cloud);
         Engine.OpAppended += (_, _) => Sender.Kick();
         Engine.Confirm = async (op, ct) => { await Sender.SendPendingAsync(ct); return Sender.Result(op.Epoch, op.Seq)!; };
-        await mirror.RefreshAsync("tables");
-        await mirror.RefreshAsync("tabs");
+        await Mirror.RefreshAsync("tables");
+        await Mirror.RefreshAsync("tabs");
 
         using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
         var request = new CertificateRequest("CN=BELBEZA Central, OU=hub-1", key, HashAlgorithmName.SHA256);
@@ -217,15 +218,20 @@ public sealed class HubServerTests
         Assert.Equal(HttpStatusCode.OK, merged);
         Assert.Equal(3000, table!["dueCents"]!.GetValue<long>());
         Assert.Equal("merged", (await h.SendAsync("GET", $"/api/app/tables/accounts/{seven}")).Body!["status"]!.GetValue<string>());
+        var items = table["launches"]!.AsArray().Select(l => (JsonNode)l!["id"]!.GetValue<string>()).ToArray();
+        var (discounted, after) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/items/discount",
+            new JsonObject { ["itemIds"] = new JsonArray(items), ["mode"] = "percent", ["value"] = 1000 });
+        Assert.Equal(HttpStatusCode.OK, discounted);
+        Assert.Equal(2700, after!["dueCents"]!.GetValue<long>());
 
         var (paid, pay) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/pay", new JsonObject
         {
             ["requestId"] = HubHarness.NewId(), ["mode"] = "all", ["depositId"] = null, ["orderId"] = null, ["saleId"] = null,
-            ["payments"] = new JsonArray(new JsonObject { ["method"] = "cash", ["amountCents"] = 3000, ["receivedCents"] = 5000 }),
+            ["payments"] = new JsonArray(new JsonObject { ["method"] = "cash", ["amountCents"] = 2700, ["receivedCents"] = 5000 }),
         });
         Assert.Equal(HttpStatusCode.Created, paid);
         Assert.Equal("paid", pay!["account"]!["status"]!.GetValue<string>());
-        Assert.Equal(2000, pay["sale"]!["payments"]![0]!["changeCents"]!.GetValue<long>());
+        Assert.Equal(2300, pay["sale"]!["payments"]![0]!["changeCents"]!.GetValue<long>());
 
         // Paid in full, the table is closed: it takes nothing more.
         var (late, refused) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/items", Launch(1));
@@ -292,6 +298,21 @@ public sealed class HubServerTests
         await h.Sender.SendPendingAsync();
         Assert.Equal(0, h.Engine.PendingOps());
         Assert.Contains(h.Cloud.Ops, o => o.Path == "/api/app/sales");
+    }
+
+    [Fact]
+    public async Task Snapshot_from_the_cloud_keeps_what_the_hub_wrote_offline()
+    {
+        await using var h = await HubHarness.StartAsync();
+        await h.LoginAsync();
+        h.Cloud.Offline = true;
+        var id = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(5))).Body!["id"]!.GetValue<string>();
+        await h.SendAsync("POST", $"/api/app/tables/accounts/{id}/items", Launch(1));
+
+        Assert.True(await h.Mirror.RefreshAsync("tables"));
+        var (status, account) = await h.SendAsync("GET", $"/api/app/tables/accounts/{id}");
+        Assert.Equal(HttpStatusCode.OK, status);
+        Assert.Equal(1000, account!["dueCents"]!.GetValue<long>());
     }
 
     [Theory]
