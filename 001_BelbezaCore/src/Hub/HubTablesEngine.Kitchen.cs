@@ -161,11 +161,12 @@ public sealed partial class HubTablesEngine
     }
 
     /// <summary>One print job per sector of the items and printer linked to that sector, with the
-    /// ticket as its payload; a job that already exists (a replay) is not made again.</summary>
-    private JsonArray Enqueue(Ctx ctx, KOrderRow order, string kind, string tag, List<(KItemRow Item, JsonObject Payload)> items)
+    /// ticket as its payload; a job that already exists (a replay) is not made again. Answers how
+    /// many jobs were queued.</summary>
+    private int Enqueue(Ctx ctx, KOrderRow order, string kind, string tag, List<(KItemRow Item, JsonObject Payload)> items)
     {
         var k = _kitchen;
-        var jobs = new JsonArray();
+        var jobs = 0;
         if (k.SettingsRow is { PrintEnabled: false }) return jobs;
         foreach (var bySector in items.GroupBy(x => x.Item.SectorId, StringComparer.Ordinal))
         {
@@ -189,7 +190,7 @@ public sealed partial class HubTablesEngine
                 };
                 KTouch(ctx, job);
                 ctx.KitchenJobs.Add(job);
-                jobs.Add(id);
+                jobs++;
             }
         }
         return jobs;
