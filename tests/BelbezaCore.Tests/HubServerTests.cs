@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json.Nodes;
-using Belbeza.Core.Api;
 using Belbeza.Core.Hub;
 using Belbeza.Core.Security;
 using Belbeza.Stubs;
