@@ -20,4 +20,7 @@ internal sealed class CashState : RowStore
         new("sales", r => r.Id, HubCashJson.Default.CashSaleRow);
 
     public CashState() : base(Name) => Tables = [Sessions, Movements, Closures, Sales];
+
+    /// <summary>The end of a session as this hub took it: its closure, or null while it is open.</summary>
+    public CashClosureRow? Ack(string sessionId) => Closures[sessionId];
 }

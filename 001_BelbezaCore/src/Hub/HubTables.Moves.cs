@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.Data.Sqlite;
-using Belbeza.Domain;
 
 namespace Belbeza.Core.Hub;
 
@@ -160,7 +159,7 @@ public sealed partial class HubTablesEngine
         for (var i = 0; i < ids.Count; i++) { itemsOut[i]["eventId"] = ids[i].EventId; itemsOut[i]["newItemId"] = ids[i].NewItemId; }
         // Moving everything out may close the source account. Deposits are then trimmed to its new
         // total.
-        AutoClose(ctx, from);
+        AutoClose(ctx, from, null);
         DepositsWithinTotal(ctx.M, from);
         return Ok(LoadAccount(ctx, id));
     }

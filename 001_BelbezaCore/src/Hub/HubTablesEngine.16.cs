@@ -7,8 +7,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Primitives;
 using Belbeza.Core.Api;
-using Belbeza.Core.Db;
-using SC = Belbeza.Core.Hub.HubSalesCatalog;
 
 namespace Belbeza.Core.Hub;
 
@@ -146,7 +144,7 @@ public sealed partial class HubTablesEngine : IDisposable
     internal sealed partial record SaleBody(
         string RequestId, string CustomerId, long TotalCents, long SubtotalCents, long DiscountCents,
         IReadOnlyList<PayPayment> Payments,
-        IReadOnlyList<(string Pid, string Name, decimal Qty, long UnitCents, long Discount, long Surcharge, string Revenue)> Items,
+        IReadOnlyList<(string? ProductId, string Kind, decimal Quantity, long UnitPriceCents, long DiscountCents, long TotalCents, string? Note)> Items,
         bool Counter)
     {
         public const int MaxItems = 200;
@@ -269,15 +267,15 @@ public sealed partial class HubTablesEngine : IDisposable
     /// </summary>
     internal sealed partial record PayQuote
     {
-        public List<DepositUse> Deposits { get; init; }
+        public List<DepositUse> Deposits { get; init; } = Deposits;
 
-        public long Rest { get; init; }
+        public long Rest { get; init; } = Rest;
 
-        public JsonObject Preview { get; init; }
+        public JsonObject Preview { get; init; } = Preview;
 
-        public bool PaysEverything { get; init; }
+        public bool PaysEverything { get; init; } = PaysEverything;
 
-        public IReadOnlyDictionary<string, long> ItemShares { get; init; }
+        public IReadOnlyDictionary<string, long> ItemShares { get; init; } = ItemShares;
     }
 
     /// <summary>

@@ -127,8 +127,7 @@ public sealed partial class HubTablesEngine : IDisposable
             .Where(o =>
             {
                 if (KitchenTiming.RelevantToBoard(o.DoneAt, byOrder[o.Id].Select(i => i.ReadyAt), cutoff)) return true;
-                // An unparseable DueAt counts as not pending rather than failing the whole read.
-                return DateTimeOffset.TryParse(o.DueAt, out var d) && d.AddMinutes(o.PrepMinutes) > now;
+                return o.DueAt.AddMinutes(o.PrepMinutes) > now;
             })
             .OrderBy(o => o.CreatedAt).ThenBy(o => o.Id, SC.Ordinal).Take(KitchenBoardMax).ToList();
         return BoardJson(true, false, fresh.Select(o => OrderJson(k, o, sectors, now, byOrder)));
@@ -289,7 +288,7 @@ public sealed partial class HubTablesEngine : IDisposable
         // The gate serializes writes. It is released in finally, so a throwing route cannot leave
         // it held.
         if (pass != null) await pass.Gate.WaitAsync(ct);
-        try { return DeviceRoute(deviceId, isHub, path, body); }
+        try { return await DispatchAsync(target, method, deviceId, isHub, body, ct).ConfigureAwait(false); }
         finally { pass?.Gate.Release(); }
     }
 
