@@ -24,12 +24,11 @@ public class KitchenPrintTests
         using var stop = new CancellationTokenSource(TimeSpan.FromSeconds(20));
 
         var run = loop.RunAsync(stop.Token);
-        var bytes = await printer.ReadAsync(stop.Token);
+        var text = await printer.ReadAsync(stop.Token);
         var round = await printed.Task.WaitAsync(stop.Token);
         stop.Cancel();
         await run;
 
-        var text = string.Join("\n", EscPosPreview.Decode(bytes).Select(l => l.Text));
         Assert.Contains("CHAPA", text);
         Assert.Contains("#7", text);
         Assert.Contains("MESA 12", text);
@@ -62,7 +61,7 @@ public class KitchenPrintTests
         var round = await worker.RunOnceAsync(covered, sink);
 
         Assert.Equal((1, 0), (round.Printed, round.Failed));
-        Assert.Contains("CHAPA", string.Join("\n", EscPosPreview.Decode(await fallbackPrinter.ReadAsync(default)).Select(l => l.Text)));
+        Assert.Contains("CHAPA", await fallbackPrinter.ReadAsync(default));
         Assert.Equal(["job-2"], covered.Acked);
     }
 
@@ -130,23 +129,24 @@ public class KitchenPrintTests
             return Task.FromResult("pending");
         }
     }
+}
 
-    /// <summary>A TCP listener on 127.0.0.1 standing in for a network printer: it keeps what one connection sent.</summary>
-    sealed class FakePrinter : IDisposable
+/// <summary>A TCP listener on 127.0.0.1 standing in for a network printer: it keeps what one connection sent.</summary>
+internal sealed class FakePrinter : IDisposable
+{
+    readonly TcpListener _listener = new(IPAddress.Loopback, 0);
+    public FakePrinter() => _listener.Start();
+    public IPEndPoint Endpoint => (IPEndPoint)_listener.LocalEndpoint;
+    public bool Called => _listener.Pending();
+
+    /// <summary>The lines of the next ticket, read back from its ESC/POS bytes.</summary>
+    public async Task<string> ReadAsync(CancellationToken ct)
     {
-        readonly TcpListener _listener = new(IPAddress.Loopback, 0);
-        public FakePrinter() => _listener.Start();
-        public IPEndPoint Endpoint => (IPEndPoint)_listener.LocalEndpoint;
-        public bool Called => _listener.Pending();
-
-        public async Task<byte[]> ReadAsync(CancellationToken ct)
-        {
-            using var client = await _listener.AcceptTcpClientAsync(ct);
-            using var data = new MemoryStream();
-            await client.GetStream().CopyToAsync(data, ct);
-            return data.ToArray();
-        }
-
-        public void Dispose() => _listener.Stop();
+        using var client = await _listener.AcceptTcpClientAsync(ct);
+        using var data = new MemoryStream();
+        await client.GetStream().CopyToAsync(data, ct);
+        return string.Join("\n", EscPosPreview.Decode(data.ToArray()).Select(l => l.Text));
     }
+
+    public void Dispose() => _listener.Stop();
 }

@@ -1,0 +1,80 @@
+using System.Text.Json.Nodes;
+using Belbeza.Core.Api;
+using Belbeza.Core.Hub;
+using Belbeza.Core.Kitchen;
+using Belbeza.Core.Kitchen.Network;
+using Belbeza.Core.Security;
+using Belbeza.Core.Services;
+
+namespace BelbezaCore.Tests;
+
+/// <summary>The kitchen of the store hub: the hub as <see cref="HubHarness"/> serves it on 127.0.0.1,
+/// the back-office <see cref="KitchenService"/> calling it, and the print loop of the store PC (the
+/// hub's own job queue, <see cref="NetPrinterSink"/>) printing on a stand-in network printer.</summary>
+public sealed class KitchenHubTests : IDisposable
+{
+    const string Sector = "0190a1b2-0000-7000-8000-0000000000b1";
+    readonly string _dir = Directory.CreateTempSubdirectory("kitchen").FullName;
+
+    public void Dispose() => Directory.Delete(_dir, true);
+
+    [Fact]
+    public async Task A_table_launch_prints_on_the_sector_printer_shows_on_the_board_until_done_and_reprints()
+    {
+        await using var h = await HubHarness.StartAsync();
+        await h.LoginAsync();
+        // The kitchen as the cloud sends it: one sector, the product routed to it.
+        h.Engine.ApplyKitchenChanges(new JsonObject
+        {
+            ["version"] = 1, ["since"] = 0,
+            ["settings"] = new JsonObject { ["print_enabled"] = true },
+            ["sectors"] = new JsonArray(new JsonObject { ["id"] = Sector, ["name"] = "Chapa", ["kind"] = "kitchen", ["position"] = 1, ["active"] = true }),
+            ["productSectors"] = new JsonArray(new JsonObject { ["product_id"] = HubHarness.ProductId, ["sector_id"] = Sector }),
+        }.ToJsonString());
+        using var printer = new FakePrinter();
+        using var registry = new NetPrinterRegistry(new MemoryNetPrinterStore(), rescanHosts: () => []);
+        var entry = registry.Upsert("Cozinha", null, printer.Endpoint);
+        using var api = new BelbezaApi(new DeviceIdentity(new SecretStore(_dir))) { LocalRoutes = new HubRoutes(h) };
+        var kitchen = new KitchenService(api);
+        var printers = await kitchen.AddNetworkPrinterAsync(
+            new KitchenNetworkPrinterInput(entry.LocalKey, entry.Name, entry.Address, entry.Model.DisplayName, entry.PaperMm));
+        await kitchen.SetPrinterSectorsAsync(printers.Single(p => p.LocalKey == entry.LocalKey).Id, [Sector], 1);
+        using var loop = new KitchenPrintLoop(new KitchenPrintWorker(), () => new HubKitchenJobSource(h.Engine, "hub-1"),
+            new NetPrinterSink(registry), TimeSpan.FromMilliseconds(200));
+        using var stop = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+        var run = loop.RunAsync(stop.Token);
+
+        var table = (await h.SendAsync("POST", "/api/app/tables/accounts", new JsonObject { ["requestId"] = HubHarness.NewId(), ["tableNumber"] = 12 })).Body!["id"]!.GetValue<string>();
+        await h.SendAsync("POST", $"/api/app/tables/accounts/{table}/items", new JsonObject
+        {
+            ["requestId"] = HubHarness.NewId(),
+            ["items"] = new JsonArray(new JsonObject { ["productId"] = HubHarness.ProductId, ["quantity"] = 2 }),
+        });
+        var ticket = await printer.ReadAsync(stop.Token);
+
+        var order = Assert.Single((await kitchen.BoardAsync(null, null)).Orders);
+        Assert.True(order.Active);
+        foreach (var text in new[] { "CHAPA", "#" + order.Number, "MESA 12", "2x  SUCO" }) Assert.Contains(text, ticket);
+
+        await kitchen.DoneAsync(order.Id, null);
+        Assert.DoesNotContain((await kitchen.BoardAsync(null, null)).Orders, o => o.Active);
+
+        Assert.Equal(1, (await kitchen.ReprintAsync(order.Id, null)).Jobs);
+        loop.Kick();
+        var again = await printer.ReadAsync(stop.Token);
+        Assert.Contains("REIMPRESS", again);
+        Assert.Contains("2x  SUCO", again);
+        stop.Cancel();
+        await run;
+    }
+
+    /// <summary>What <c>BelbezaApi</c> sends for the local routes, sent to the hub as a device on the store's network does.</summary>
+    sealed class HubRoutes(HubHarness hub) : IApiLocalRoutes
+    {
+        public async Task<LocalApiResponse> TryHandleAsync(string method, string path, string body, CancellationToken ct = default)
+        {
+            var (status, json) = await hub.SendAsync(method, path, body is null ? null : JsonNode.Parse(body));
+            return new LocalApiResponse((int)status, json?.ToJsonString() ?? "");
+        }
+    }
+}
