@@ -4,6 +4,4 @@ namespace Belbeza.Core.Api;
 // (like EmptyInput).
 public sealed class PartyAddress;
 
-public sealed class PartyPhone;
-
 public sealed class CreditScorePeriod;
