@@ -275,6 +275,32 @@ public sealed class HubServerTests
     }
 
     [Fact]
+    public async Task Roster_cash_session_takes_movements_offline_and_leaves_the_open_list_when_closed()
+    {
+        await using var h = await HubHarness.StartAsync();
+        var roster = JsonNode.Parse(h.Cloud.RosterJson)!;
+        var id = HubHarness.NewId();
+        roster["version"] = "v2";
+        roster["cashSessions"] = new JsonArray(new JsonObject
+        {
+            ["id"] = id, ["number"] = 4, ["userId"] = HubHarness.UserId, ["userName"] = "Ana", ["openedAt"] = DateTimeOffset.UtcNow.ToString("O"),
+        });
+        h.Cloud.RosterJson = roster.ToJsonString();
+        await h.Roster.RefreshAsync();
+        await h.LoginAsync();
+        h.Cloud.Offline = true;
+        foreach (var amount in new[] { 1000, 500 })
+            Assert.Equal(HttpStatusCode.Created, (await h.SendAsync("POST", $"/api/app/cash/sessions/{id}/movements", new JsonObject
+            {
+                ["requestId"] = HubHarness.NewId(), ["kind"] = "supply", ["amountCents"] = amount, ["note"] = null, ["id"] = HubHarness.NewId(),
+            })).Status);
+
+        var (closed, _) = await h.SendAsync("POST", $"/api/app/cash/sessions/{id}/close", new JsonObject { ["countedCents"] = 1500, ["note"] = null });
+        Assert.Equal(HttpStatusCode.OK, closed);
+        Assert.Null((await h.SendAsync("GET", "/api/app/cash")).Body!["current"]);
+    }
+
+    [Fact]
     public async Task Direct_sale_while_offline_is_kept_and_reaches_the_cloud_later()
     {
         await using var h = await HubHarness.StartAsync();

@@ -48,10 +48,10 @@ public sealed partial class HubTablesEngine
         var roster = _roster();
         IReadOnlySet<string>? pending = null;
         IReadOnlySet<string> Pending() => pending ??= _db.PendingAccounts(CashModule);
-        // A roster session whose account still has pending changes is hidden unless its cash has
-        // an ack.
+        // A roster session whose account still has pending changes is hidden once its cash has
+        // an ack (this hub closed it).
         var list = (roster?.CashSessions ?? Array.Empty<HubRosterCashSession>())
-            .Where(s => !Pending().Contains(s.Id) || _cash.Ack(s.Id) != null)
+            .Where(s => !Pending().Contains(s.Id) || _cash.Ack(s.Id) is null)
             .Select(s => new OpenCash(s.Id, s.Number, s.UserId, s.UserName, s.OpenedAt,
                 _cash.Sessions.Rows.TryGetValue(s.Id, out var m) ? m : null, s.StoreCash,
                 s.HubDeviceId, s.ConflictSessionId, BaselineOf(s.Id))).ToList();
