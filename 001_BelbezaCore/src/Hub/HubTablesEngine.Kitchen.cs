@@ -129,7 +129,7 @@ public sealed partial class HubTablesEngine
     };
 
     private JsonObject OrderJson(KitchenState k, KOrderRow o, IReadOnlyList<string>? sectors, DateTimeOffset now,
-        ILookup<string, KItemRow> byOrder) => OrderJson(o, sectors);
+        ILookup<string, KItemRow> byOrder) => OrderJson(o, sectors, byOrder[o.Id].OrderBy(i => i.Line));
 
     /// <summary>A cancel on a table or tab item takes the same quantity off each of its kitchen
     /// copies and prints a cancel ticket where the item went.</summary>

@@ -40,9 +40,9 @@ public sealed partial class HubTablesEngine : IDisposable
     /// <summary>Decimals serialize as a double.</summary>
     private static JsonNode Num(decimal v) => (double)v;
 
-    private JsonObject OrderJson(KOrderRow o, IReadOnlyList<string>? sectors)
+    private JsonObject OrderJson(KOrderRow o, IReadOnlyList<string>? sectors, IEnumerable<KItemRow>? orderItems = null)
     {
-        var items = _kitchen.ItemsOf(o.Id)
+        var items = (orderItems ?? _kitchen.ItemsOf(o.Id))
             .Where(i => sectors is null || sectors.Contains(i.SectorId))
             .ToList();
         return new JsonObject
