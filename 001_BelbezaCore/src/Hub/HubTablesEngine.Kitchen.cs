@@ -181,7 +181,7 @@ public sealed partial class HubTablesEngine
                 var ticket = new KitchenTicketPayload(kind, order.Id, order.Number, order.Source, order.Label,
                     order.AccountNumber, order.WaiterName, order.CreatedAt, order.DueAt, order.PrepMinutes,
                     new KitchenTicketSector(sector.Id, sector.Name, sector.Kind),
-                    new KitchenTicketPrinter(printer.Id, printer.Name, printer.PaperMm ?? 80), lines);
+                    new KitchenTicketPrinter(printer.Id, printer.Name, printer.PaperMm ?? Printing.PrinterModel.Default80.PaperMm), lines);
                 var job = new KJobRow
                 {
                     Id = id, OrderId = order.Id, SectorId = sector.Id, PrinterId = printer.Id, DeviceId = printer.DeviceId,

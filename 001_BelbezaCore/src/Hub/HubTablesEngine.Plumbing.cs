@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -12,14 +11,14 @@ internal readonly record struct ReqParser(JsonElement root);
 /// <summary>Contagem das linhas já feitas dum fechamento.</summary>
 internal readonly record struct Tally(List<JsonObject> done);
 
-/// <summary>A passagem serial das escritas de um lado (a própria central, ou os outros aparelhos)
-/// pela fila de impressão da cozinha.</summary>
 internal static class HubModuleLevel
 {
     /// <summary>The level from which a member serves tables: a waiter launches, so writes.</summary>
     public const int Waiter = 2;
 }
 
+/// <summary>A passagem serial das escritas de um lado (a própria central, ou os outros aparelhos)
+/// pela fila de impressão da cozinha.</summary>
 internal sealed class KsPass
 {
     public SemaphoreSlim Gate { get; } = new(1, 1);
@@ -174,8 +173,7 @@ public sealed partial class HubTablesEngine
     private static HubTablesException Unavailable() => new(503, "hub_not_ready");
 
     /// <summary>ISO-8601 in UTC with milliseconds, as the cloud writes dates.</summary>
-    public static string Iso(DateTimeOffset at) =>
-        at.UtcDateTime.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture);
+    public static string Iso(DateTimeOffset at) => Promotions.ToIso(at);
 
     public static string? Iso(DateTimeOffset? at) => at is { } v ? Iso(v) : null;
 
