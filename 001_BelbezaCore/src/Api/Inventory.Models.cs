@@ -11,6 +11,7 @@ public sealed record StockMovementResult(StockRow Stock, bool Changed);
 /// would drop nulls, so null is always written as an explicit field.
 /// </summary>
 public sealed record StockMinInput([property: JsonIgnore(Condition = JsonIgnoreCondition.Never)] double? MinQuantity);
+/// <summary>
 /// Money values are whole cents held in long integers.
 /// </summary>
 public sealed record PurchaseItem(int Line, string ProductId, string Description, double Quantity, long UnitCostCents, long DiscountCents, long TotalCents);

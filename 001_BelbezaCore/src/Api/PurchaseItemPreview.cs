@@ -4,4 +4,3 @@ using System.Text.Json.Serialization;
 namespace Belbeza.Core.Api;
 
 public sealed record PurchaseItemPreview(string Description, double Quantity);
-/// <summary>
