@@ -230,23 +230,6 @@ public sealed class Sale
     public string? BarName { get; set; }
 }
 
-public sealed class SaleLine
-{
-    public string? Id { get; set; }
-    public int Item { get; set; }
-    public string? SaleId { get; set; }
-    public string? ProductId { get; set; }
-    public string? ProductName { get; set; }
-    public decimal Quantity { get; set; }
-    public decimal UnitValue { get; set; }
-    public decimal TotalValue { get; set; }
-    public decimal Discount { get; set; }
-    public bool ProductCfop { get; set; }
-    public string? VendorId { get; set; }
-    public string? VendorName { get; set; }
-    public string? Station { get; set; }
-}
-
 public sealed class SalePayment
 {
     public string? Id { get; set; }
@@ -524,40 +507,6 @@ public sealed class CnpjImportResult
     public PurchaseExisting? Existing { get; set; }
 }
 
-public sealed class CnpjImportParty
-{
-    public string? Id { get; set; }
-    public string? Name { get; set; }
-    public string? Cpf { get; set; }
-    public string? Cnpj { get; set; }
-}
-
-public sealed class CnpjImportPurchaseDraft
-{
-    public string? AccessKey { get; set; }
-    public string? DocModel { get; set; }
-    public string? DocNumber { get; set; }
-    public string? DocSeries { get; set; }
-    public string? IssueDate { get; set; }
-    public decimal TotalValue { get; set; }
-    public decimal DiscountValue { get; set; }
-    public string? UfCode { get; set; }
-}
-
-public sealed class CnpjImportPartyInput
-{
-    public string? Name { get; set; }
-    public string? TradeName { get; set; }
-    public string? Cpf { get; set; }
-    public string? Cnpj { get; set; }
-}
-
-public sealed class PurchaseExisting
-{
-    public string? Id { get; set; }
-    public double? DocNumber { get; set; }
-}
-
 /// <summary>Endereco por CEP (AwesomeAPI). Numero/complemento o PDV pergunta —
 /// o CEP nao traz. Falha silenciosa no cliente (digitar a mao).</summary>
 public sealed class CepInfo
@@ -708,34 +657,6 @@ public sealed class PurchaseInput
     public List<PurchaseItem>? Items { get; set; }
     /// <summary>true = so calcula os deltas de estoque (nada e gravado).</summary>
     public bool DryRun { get; set; }
-}
-
-/// <summary>Delta de estoque de uma entrada — mesmo shape do corpo do
-/// stock-movements (a tela "Atualizar os estoques" do web chama a rota
-/// variadica com esses dados).</summary>
-public sealed class StockDelta
-{
-    public int? ProductId { get; set; }
-    public double Quantity { get; set; }
-    /// <summary>"Entrada" (nota) / "Saida" (abatimento contra-NFC-e) /
-    /// "Conferencia" (contagem fisica — lista /stock traz a com Type null
-    /// pela LEFT JOIN, sem Type nao e retirada/reposicao).</summary>
-    public string? Type { get; set; }
-    public double Stock { get; set; }
-    // Entrada vinda de mercado local fora do cadastro (sem ProductId, barras):
-    // o servidor cria o produto tipo mercado na nota e echoa a linha com o id
-    // definitivo. O mercado carimba os campos no item antes de gravar.
-    public string? Description { get; set; }
-    public string? BarString { get; set; }
-    public double? PurchaseValue { get; set; }
-    public double? SaleValue { get; set; }
-    public int? StockMin { get; set; }
-    public string? Category { get; set; }
-    public string? OriginType { get; set; }
-    public string? OriginId { get; set; }
-    public double? UnitaryValue { get; set; }
-    // Bonificacao: marca a entrada pra sair do custo medio no relatorio.
-    public bool? Bonus { get; set; }
 }
 
 public sealed class FinanceEntryPage
@@ -1012,18 +933,6 @@ public sealed class TableUnmergeInput
     /// The server requires the whole target; leaving Target null omits the key entirely.
     /// </summary>
     public TableUnlinkTarget? Target { get; set; }
-}
-
-/// <summary>destino do corpo do unlink-mesa: table|suffix|row (suffix/row
-/// como NEGATIVO no PDV; o servidor re-absolutiza).</summary>
-public sealed class TableUnlinkTarget
-{
-    public string? Type { get; set; }
-    /// <summary>
-    /// Per the summary, suffix and row numbers go as negative values and the server makes them
-    /// absolute again. Table numbers keep their sign.
-    /// </summary>
-    public int? Number { get; set; }
 }
 
 /// <summary>

@@ -82,9 +82,6 @@ public sealed record SaleSettings(BillingPolicy? Billing, PrintingPolicy? Printi
 /// <summary>Miniaturas em lote — GET (?urls=1&amp;url=..) ou POST JSON (milhentas,
 /// mesmo limit do hub — AT-004).</summary>
 public sealed record ThumbsRequest(List<string>? Urls);
-/// <summary>Fotos do cache (TTL 30 dias servidor) com a URL original e a caudal
-/// (Quick blur-hash, Width/Height — espelhados no cache).</summary>
-public sealed record ThumbResult(string Url, string Blurry, byte[] Bytes, int Width, int Height);
 /// <summary>Cache serve primeiro; MIGRAÇÃO: a API entrega o Raster antigo
 /// (M=80px) sem caudal quando o blob .small ainda não foi convertido — cai no
 /// loader legado via hint (ET-inst-092, 18/04). Miss completo: ausente.</summary>
@@ -319,20 +316,6 @@ public sealed record PurchaseInput(string CompanyId, string? EntryType, string? 
     decimal Taxes, decimal FreightValue, decimal FeeValue, decimal Discounts, string? Description,
     DateTime CreationDate, long UserId, string EstabId, string? EstabName, string StationId,
     string? StationMac, string? AccessKey, string ProjectId, string? Products);
-/// <summary>Termômetro de cálculos (distância de suplicação).</summary>
-public sealed record CalcDistance(string? Product, string? Ip, decimal? Distance);
-
-/// <summary>Entrega 8 — status de impressão das etiquetas (fora do PDV; T-081).
-/// POST /print/completed (marca tag 1/2 concluída; idempotente) e
-/// POST /print/incomplete (failed -> IncompletePrinting=true; nunca muda venda).
-/// Payload espelhado do Core.Pdv.</summary>
-public sealed record PrintMarkInput(string CompanyId, string AccessKey, string EstabId,
-    int TagNumber = 0, string? Label = null);
-/// <summary>
-/// Message defaults to null, so a failure can be reported with only the three identifiers.
-/// </summary>
-public sealed record PrintFailInput(string CompanyId, string AccessKey, string EstabId,
-    string? Message = null);
 
 /// <summary>
 /// Total is the full match count and Page/PageSize give the window. For example, with Total 45 and
@@ -356,28 +339,7 @@ public sealed record EntryCancelInput(
     string CompanyId, string EntryId, string AccessKey, string StationId, string StationMac,
     string ProjectId, string? CancelReason = null);
 
-/// <summary>
-/// DtBegin and DtEnd are nullable so an empty period can be sent without dates. TotalSales and
-/// Sales are then zero.
-/// </summary>
-public sealed record LastDaysSales(DateTime? DtBegin, DateTime? DtEnd, decimal TotalSales, int Sales);
-public sealed record LastMonthsSales(DateTime? DtBegin, DateTime? DtEnd, decimal TotalSales, int Sales);
-/// <summary>
-/// Average is a per-month figure over Months. For example, a total of 9000 over 3 months gives
-/// 3000.
-/// </summary>
-public sealed record AverageMonthsSales(DateTime? DtBegin, DateTime? DtEnd, decimal Average, int Months);
-public sealed record ScreeningTotals(decimal TotalSales, decimal AllProducts, decimal Fractional);
-
-public sealed record PartyCount(int Total, int Customers, int Suppliers);
-public sealed record ProductCount(int Total, int Promotions);
-public sealed record CostCompliance(int NonCompliant, int Total);
 public sealed record StockSummary(int LowStock, int Zero, int Negative);
-/// <summary>
-/// ShiftFrom is nullable text, not a DateTime. ShiftHours gives the length of the window starting
-/// there.
-/// </summary>
-public sealed record CashToday(decimal Sales, int Count, string? ShiftFrom, int ShiftHours);
 
 /// <summary>Mesas de mesa POST /company/tables/*.</summary>
 public sealed record TableLive(string Id, string Number, decimal Balance, string Status, int ItemCount);
@@ -392,27 +354,9 @@ public sealed record TableAccount(string SaleAccountId, long? WaiterId, string? 
 /// </summary>
 public sealed record TableWaiter(string Id, string Name);
 
-/// <summary>Garçons rankeados por ano — tabela waiter_rank_YYYY do Advanced
-/// (fato T-205 [Prod]; ranking atualiza a cada close de caixa — F-001 staging).
-/// Year null/0 → ano corrente; UserId null = sem dados daquele ano.</summary>
-public sealed record WaiterRankEntry(string Id, string Name, long? UserId, int Sales);
-/// <summary>
-/// Year is returned so a request sent with null or 0 learns which year was actually resolved.
-/// </summary>
-public sealed record WaiterRankResult(List<WaiterRankEntry>? Waiters, int? Year);
-
-/// <summary>GET /company/calcs/distance?product=&amp;ip= — termômetro de
-/// cálculos (ponto 5). Distância de suplicação em % (maior = mais próximo
-/// da cobrança); af/acc 0 = vazio. Optional.</summary>
-public sealed record CalcsDistance(decimal? Af, decimal? Acc, string? Error);
-
 /// <summary>Composições (T-112/113): mapeamento de produtos por terminal e
 /// políticas de demanda. Cada item usa o id explícito da origem.</summary>
 public sealed record CompositionCatalog(List<CompositionProductMap>? Maps, List<CompositionGroupRule>? Rules);
-/// <summary>
-/// Since is the cursor from the previous CompositionPullResult.Next. Sending 0 asks for everything.
-/// </summary>
-public sealed record CompositionPull(string StationId, long Since);
 /// <summary>
 /// Next is the cursor for the following pull. More means another page is pending, so callers should
 /// loop while More is true. Full signals that the reply replaces local state instead of patching
@@ -421,10 +365,6 @@ public sealed record CompositionPull(string StationId, long Since);
 public sealed record CompositionPullResult(List<CompositionMapPatch>? Maps, List<CompositionRulePatch>? Rules,
     long Next, bool Full, bool More);
 public sealed record CompositionPush(List<CompositionMapPatch>? Maps, List<CompositionRulePatch>? Rules);
-/// <summary>
-/// Next lets the pusher advance its cursor past its own changes, so they are not pulled back.
-/// </summary>
-public sealed record CompositionPushResult(bool Ok, long Next, string? Error);
 
 /// <summary>Comandeira: impressão agrupada por estação. Combos saem como
 /// PAI -> fatias, sem valores e com estação "Combos" quando necessário;

@@ -27,7 +27,6 @@ public sealed record OperatorLoginResult(string OperatorId, string Name, string 
 
 /// <summary>Shape de erro da API: <c>{ error: { code, message } }</c>.</summary>
 public sealed record ApiErrorBody(ApiError Error);
-public sealed record ApiError(string Code, string Message);
 
 public sealed record MeInfo(MeCompany Company, bool Open, string? LastOpenDate);
 public sealed record MeCompany(string Id, string Name, string? TradeName, string? Cnpj);
@@ -66,10 +65,8 @@ public sealed record SaleInput(SaleItemInput[] Items, SalePartner Vendedor, Sale
 /// </summary>
 public sealed record SaleItemInput(string ProductId, decimal Quantity, int? UnitPriceSnapshot, int Discount,
     decimal? Weight, string[] ModifierIds, string? Notes);
-public sealed record SalePartner(string Id, string? Name);
 public sealed record SalePaymentInput(string PaymentType, int Amount, int TotalReceived, int ChangeGiven,
     int CardPaymentIndicator, int IntegrationType, string? Cnpj, string? Dcc);
-public sealed record CustomerMiniInput(string Name, string? Cpf, string? Phone);
 
 /// <summary>
 /// SaleNumber is nullable; a sale can exist by Id before it has a number.
@@ -303,9 +300,6 @@ public sealed record PizzaInput(
     int AcaiQuantity = 3,
     string? Combo = null,
     PizzaRulePick? Rules = null);
-
-public sealed record PizzaRulePick(string DrinkId, string DrinkMethod, string? SauceId, string SauceMethod,
-    string[]? AcaiRemove = null, string[]? AcaiToppings = null, decimal AcaiHeightCm = 0, bool? Crispy = null);
 
 public sealed record PizzaComboInput(string Type, string ItemId, PizzaRulePick? Rules = null);
 

@@ -51,33 +51,8 @@ public sealed record SaleInput(
     string? WaiterCode, string? Adjustments, IReadOnlyList<string>? StationTicketsPrinted,
     long? TableTabId);
 
-/// <summary>Item comprado retornado pelo <c>POST /api/sales/cancel</c>.</summary>
-public sealed record SaleCancelItem(
-    long ProductId, double Quantity, double PriceCents, double DiscountCents, double TotalCents);
-
 /// <summary>Entrada das colunas de NFC-e de uma venda (o desktop tem a própria SefazClient).</summary>
 public sealed record SaleNfceTag(string? NfceQr, int NfceLegacy);
-
-/// <summary>Espelho serializável (camelCase) de <c>SaleInput</c>.</summary>
-public sealed record SaleInputDto(
-    long PartyId, double SubtotalCents, double DiscountCents, double? DiscountPercent,
-    double TotalCents, double PaidCents, string? PaidMethod, double? ChangeCents,
-    string? Cpf, int Pubid, double? PubidPercent, long? OriginalSaleId, string? Journal,
-    IReadOnlyList<SaleItem> Items, IReadOnlyList<SalePayment>? Payments,
-    string? WaiterCode, string? Adjustments, IReadOnlyList<string>? StationTicketsPrinted,
-    long? TableTabId, SaleNfceTag? RemoteNfce, string? RequestId);
-
-/// <summary>Corpo de <c>POST /api/sales/create</c>: <c>updateSaleId</c> no topo (só edição).</summary>
-public sealed record SaleInputCreateDto(long? UpdateSaleId,
-    long PartyId, double SubtotalCents, double DiscountCents, double? DiscountPercent,
-    double TotalCents, double PaidCents, string? PaidMethod, double? ChangeCents,
-    string? Cpf, int Pubid, double? PubidPercent, long? OriginalSaleId, string? Journal,
-    IReadOnlyList<SaleItem> Items, IReadOnlyList<SalePayment>? Payments,
-    string? WaiterCode, string? Adjustments, IReadOnlyList<string>? StationTicketsPrinted,
-    long? TableTabId, SaleNfceTag? RemoteNfce, string? RequestId);
-
-/// <summary>Resultado de <c>POST /api/sales/create</c>.</summary>
-public sealed record SaleCreateResult(long Id, bool Ok, bool Edit, Sale? Sale, Danfe? Danfe, bool Cash);
 
 /// <summary>Extrato simplificado: total, método pago, troco (cupom despachado a partir daqui — Fase 12).</summary>
 public sealed record Danfe(double TotalCents, string? PaidMethod, double? ChangeCents);
@@ -151,13 +126,6 @@ public sealed record TableMergeInput(long ParentTabId, long ChildTabId, string? 
 /// output, a null ItemIds is omitted entirely because BelbezaJson uses WhenWritingNull.
 /// </summary>
 public sealed record TableMoveItemsInput(IReadOnlyList<long>? ItemIds, long ChildTabId, string? WaiterCode);
-/// <summary>Cobrança por cliente a partir da mesa (convênio/crédito).</summary>
-public sealed record TableCreditChargeInput(long CustomerId, double Amount,
-    string Mode /* FULL|PARTIAL */, string? Description);
-/// <summary>Pré-autorização de cartão para a mesa (<c>POST /api/tables/card-preauth</c>).</summary>
-public sealed record TableCardPreauthInput(double? AmountCents);
-/// <summary>Baixa de uma conta aberta com meios de pagamento legados.</summary>
-public sealed record TableSettleInput(string Payments, string? WaiterCode, double? DiscountCents, bool? NoFiscalNote, double? Tip);
 /// <summary>Resultado de fechamento com fiscal gerado: inclui o texto do cupom.</summary>
 public sealed record TablePayResult(bool Ok, long Id, string? Receipt, long PaymentId, double PaidCents, double ChangeCents, bool Cash);
 /// <summary>Identidade consolidada pelos aliases da mesa.</summary>
@@ -178,18 +146,6 @@ public sealed record PizzaInput(long ProductId, IReadOnlyList<long>? FlavorIds,
 /// reject a body without the key, so a handler can still get null.
 /// </summary>
 public sealed record PizzaComboInput(long ProductId, IReadOnlyList<long> FlavorIds);
-/// <summary>Calcular preço de KitProduto pela receita (POST /api/products/price).</summary>
-public sealed record ProductPriceInput(long ProductId, IReadOnlyList<long>? ComponentIds);
-/// <summary>
-/// Stored as double cents, so 2590 reads as R$ 25,90 and fractional cents can appear. This type has
-/// no JsonSerializable entry in BelbezaJson.
-/// </summary>
-public sealed record ProductPriceResult(double PriceCents);
-/// <summary>Corpo de exclusão de pessoa do CPF (POST /api/delete/person).</summary>
-public sealed record DeletePersonInput(long PartyId);
-
-/// <summary>Baixar atualização do Docker Hub (POST /api/updates/pull).</summary>
-public sealed record DockerUpdatePullInput(string? ImageRef, string? Operator, string? TargetVersion);
 
 /// <summary>
 /// Prices here are in cents like the rest of the contract, so SizeCents 4500 is R$ 45,00. Both id

@@ -117,14 +117,6 @@ public record NfceEmitInput(int HubId, string Cnpj, IReadOnlyList<NfceEmitItem> 
     IReadOnlyList<SalePayment>? Pagamentos, string? Cpf = null,
     string? ClienteId = null, string? ClienteNome = null, string? ClienteEndereco = null);
 
-/// <summary>
-/// Money and quantity fields are decimal so that cents are not lost to binary floating point on
-/// their way into the receipt.
-/// </summary>
-public record NfceEmitItem(string Gtin, string Codigo, string Nome, string Ncm, string Cfop,
-    string Unidade, decimal Qtd, decimal ValorUnitario, decimal ValorDesconto, decimal ValorAcessorias,
-    string? Cest, decimal PisCofins);
-
 /// <summary>NFC-e emitida — espelha Belbeza.Ui.Api.NfceSummary (GET /api/sales/{hubSaleId} → nfce).</summary>
 public record NfceSummary(int Id, string State, int LojaId, string Chave, int Serie, int Numero,
     int ModFiscal, int Cstat, string? Motivo, bool Sync, int ContingenciaOffline, int Tries,
@@ -287,11 +279,6 @@ public record SettlementInput(decimal? Valor, DateTimeOffset? Fecha, bool UsarCr
 /// A null Reason is left out of the request body.
 /// </summary>
 public record EntryCancelInput(string? Reason);
-
-/// <summary>
-/// Id is a string here, not an int as in the other contracts.
-/// </summary>
-public record ProductSyncCategory(string Id, string? Name, int Position);
 
 /// <summary>Relatório Java — GET /api/relatorios/vendas → SalesReport.</summary>
 public record SalesReport(decimal Total, int TotalNota, string TotalNotaLbl, string MalaDireta, int Atendimentos,

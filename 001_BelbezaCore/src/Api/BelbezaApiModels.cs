@@ -124,8 +124,6 @@ public record SaleInput(
     int? Tabletime = null, bool PaymentsFinalized = false,
     int? PartyCount = null, int? ClosedAt = null);
 
-public record OperatorRebindInput(string Sequencial, string? UserId = null, string? UserName = null);
-
 /// <summary>
 /// Initialized string properties keep their initializer when the key is missing, so Id, Type and
 /// Sequencial are never null after reading.

@@ -16,13 +16,6 @@ public sealed record PairResult(
     int ScalePrecision,
     int Version);
 
-/// <summary>Dados de perfil devolvidos no aparelho tablet (gorjeta/totem). A pareação do
-/// tablet entrega um token cru (legado) e estes dados vêm de um GET /api/pair subsequente;
-/// o login com credenciais de operador já entrega todos no próprio OperatorLoginResult.</summary>
-public sealed record PairInfo(
-    string EmployeeId,
-    string CompanyName);
-
 /// <summary>
 /// DeviceName comes from the client. Only the credentials take part in the login itself.
 /// </summary>
@@ -700,12 +693,6 @@ public sealed record SaleWaiter(
     int Waiter,
     string Name);
 
-/// <summary>Operador de /operator/login — só a identidade (nome) sai pro app; o Password que
-/// casou segue indo na VENDA (contrato preservado), nunca volta pro cliente.</summary>
-public sealed record TableOperator(
-    int Role,
-    string Name);
-
 /// <summary>Comanda é compartilhada: o mesmo cadastro de garçons (robô+chefe+cozinha).</summary>
 public sealed record TableStation(
     long Number,
@@ -771,15 +758,6 @@ public sealed record TableLaunchInput(
     string CustomText = "",
     string? OperatorLogin = null);
 
-/// <summary>Retorno da lançada de mesa: os ids que iriam pra cozinha (ChefeOrder.Add no desktop
-/// vs CP.TableKdsSend "gorjeta/receber") — o app resolve o nome pelo menu e envia ao Koa, o
-/// mesmo caminho do PDV 2.0.</summary>
-public sealed record TableAddResult(
-    bool Ok,
-    string Error,
-    List<string> Kds,
-    string? KdsKind = null);
-
 /// <summary>Cancela um item da mesa. Kinds: ausente = [CANCELADO];
 /// "pos" = [CANCELADO+P]; "rel" = [CANCELADO+R].</summary>
 public sealed record TableCancelItemInput(
@@ -808,29 +786,6 @@ public sealed record TableMoveItemsInput(
     string SourceTableId,
     string TargetTableId,
     List<int> Indexes);
-
-/// <summary>Resultado da mesclagem: o cliente junta os itens das mesas de origem na FICHA
-/// VIVA da mesa_destino (mergeWithTable — só se a mesa estiver aberta pro atendente) e
-/// cancela as demais; AbsentIds são mesas que já não existem no Status 2 (paga/cancelada/
-/// inexistente) — só a FICHA FINANCEIRA delas entra na venda fundida.</summary>
-public sealed record TableLinkResult(
-    bool Ok,
-    string Error,
-    List<string>? AbsentIds);
-
-/// <summary>Cliente passa Error ao Callback.accept (toast do app mostra antes do navigate back).</summary>
-public sealed record TableCancelResult(
-    bool Ok,
-    string Error,
-    double CanceledQt);
-
-/// <summary>
-/// The full ComandeiraConfig travels with the table id, so the quote uses the config the client
-/// sent.
-/// </summary>
-public sealed record TableQuotePrice(
-    string TableId,
-    ComandeiraConfig Config);
 
 /// <summary>Pagamento da mesa com o formato de split do Sale.Payments (meios reais do
 /// cadastro): checker dispara o desktop (CP.Sender v=table&amp;i=pay → sala Send.Pay); koa

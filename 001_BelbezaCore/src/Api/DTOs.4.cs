@@ -17,9 +17,6 @@ public record PairResult(string Uuid, string Name, string AccessToken,
     bool PaymentOnly, bool UiOnlyAndroid, string? OwnerPhone, string? ScaleName,
     string? CompanyName, string Role);
 
-/// <summary>ULID da estação (só interno).</summary>
-public record StationIdResult(string Id);
-
 // ── Conta ──
 
 public record OperatorLoginInput(string Email, string Password, string? DeviceName);

@@ -76,17 +76,6 @@ public sealed class ScaleCompanySettings
 	public decimal WasteToleranceFraction { get; set; }
 }
 
-/// <summary>
-/// Constants for SaleSettings.FiscalKind, which is a plain string. Values outside this set still
-/// deserialize without error.
-/// </summary>
-public static class SaleFiscalKind
-{
-	public const string Esfiha = "esfiha";
-	public const string Normal = "normal";
-	public const string Pizza = "pizza";
-}
-
 public sealed class SaleSettings
 {
 	public bool EligibleSalesTax { get; set; }

@@ -319,15 +319,6 @@ public sealed class CashMovement
     public string? CreatedAt { get; set; }
 }
 
-public sealed class CashSaleResumo
-{
-    public string? Id { get; set; }
-    public int? Number { get; set; }
-    public string? Status { get; set; }
-    public double Total { get; set; }
-    public string? CreatedAt { get; set; }
-}
-
 public sealed class CashSessionPage
 {
     public List<CashSession>? Sessions { get; set; }
@@ -380,45 +371,6 @@ public sealed class DashboardData
     public DashboardPostgres? Postgres { get; set; }
     public List<DashboardPlugin>? Plugins { get; set; }
     public List<string>? Events { get; set; }
-}
-
-public sealed class DashboardSystem
-{
-    /// <summary>
-    /// Counts and sizes are written as 64-bit numbers, so large byte totals do not overflow an int.
-    /// </summary>
-    public long UptimeSeconds { get; set; }
-    public long MemoryTotalBytes { get; set; }
-    public long MemoryUsedBytes { get; set; }
-    public double CpuLoadPercent { get; set; }
-    public string? OsName { get; set; }
-    public int ProcessorCount { get; set; }
-}
-
-public sealed class DashboardCompany
-{
-    public int CompanyId { get; set; }
-    public string? CompanyName { get; set; }
-    public string? ClockUtcOffset { get; set; }
-    public long? AppliedVersion { get; set; }
-    public long? ExpectedVersion { get; set; }
-    public long? SchemaLagVersions { get; set; }
-    public double NfceToday { get; set; }
-    public double NfceThisMonth { get; set; }
-}
-
-public sealed class DashboardPostgres
-{
-    public long SessionsTotal { get; set; }
-    public long SessionsActive { get; set; }
-    public double DbSizeMb { get; set; }
-    public long? ClockSkewSeconds { get; set; }
-}
-
-public sealed class DashboardPlugin
-{
-    public string? Name { get; set; }
-    public string? Version { get; set; }
 }
 
 public sealed class PartyPage
@@ -689,15 +641,6 @@ public sealed class SalesReport
     public List<SalesReportDay>? Days { get; set; }
 }
 
-public sealed class SalesReportDay
-{
-    /// <summary>
-    /// The raw JSON is kept as a JsonElement on read, as with other object-typed members.
-    /// </summary>
-    public object? Hours { get; set; }
-    public string? RefreshedAt { get; set; }
-}
-
 public sealed class TableLive
 {
     /// <summary>
@@ -920,14 +863,6 @@ public sealed class TableItemsServiceInput
     public string? WaiterCode { get; set; }
 }
 
-public sealed class ServiceItem
-{
-    public string? Description { get; set; }
-    public double? Qty { get; set; }
-    public double? ValueUnit { get; set; }
-    public string? Obs { get; set; }
-}
-
 public sealed class TableItemDiscountInput
 {
     /// <summary>
@@ -983,12 +918,6 @@ public sealed class PromotionInput
     public string? Description { get; set; }
     public string? Type { get; set; }
     public string? Mode { get; set; }
-}
-
-public sealed class PizzaVariantOption
-{
-    public string SizeId { get; set; } = "";
-    public string Name { get; set; } = "";
 }
 
 public sealed class ComandeiraConfig

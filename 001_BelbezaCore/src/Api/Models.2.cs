@@ -70,12 +70,6 @@ public record SaleSettings(
     /// <summary>Esta venda: emite NFC-e? null=regime não registrado (sobreviver = omitir o campo no JSON). Vai no payload do syncSale.</summary>
     [property: JsonPropertyName("nfceEmission")] bool? NfceEmission);
 
-/// <summary>IDs oficiais da loja (contrato do server #104 / issue #97). Nullable: default do server = Goiânia/GO ou São Paulo/SP por UF.</summary>
-public record NfceIssuanceSettings(
-    [property: JsonPropertyName("cPais")] int? CPais,
-    [property: JsonPropertyName("cMunFG")] int? CMunFG,
-    [property: JsonPropertyName("cLocEmit")] int? CLocEmit);
-
 /// <summary>Política do pré-checkout (troca de frentista) em lote (issue #122): quais mudanças exigem PIN.</summary>
 public record ThumbsRequest(
     /// <summary>"sale"(padrão)|"future".</summary>
@@ -343,13 +337,6 @@ public record LivePromotions(
     [property: JsonPropertyName("incomeCombos")] JsonElement IncomeCombos,
     [property: JsonPropertyName("incomeCombosGrid")] JsonElement IncomeCombosGrid,
     [property: JsonPropertyName("comboAvulsoPrecoUnitario")] decimal ComboAvulsoPrecoUnitario);
-
-/// <summary>Mensagem preEmit 02/06 (contrato acordado): response = COMPORTAMENTO da orientação — "cancel" = CANCELA (true desfazer aviso) | "mostrar" = usa o texto do WhatsApp DESTE SQUAD (o ?text= da URL é canal de origem, NÃO o comportamento deste squad) | OMITIDO = preview num clique só. documento/nota = método da fonte (id=WA|DF) — discriminador do ramo fixo (ambos os squads). Upload sincronizado em-saída — passo 2 do prazo curto 02/06.</summary>
-public record PreEmitConfig(
-    [property: JsonPropertyName("mode")] bool Mode,
-    [property: JsonPropertyName("response")] string? Response,
-    [property: JsonPropertyName("documento")] JsonElement? Documento,
-    [property: JsonPropertyName("nota")] JsonElement? Nota);
 
 /// <summary>Resposta do create ESTENDIDO (owner-pos #71): campos da emissão no MESMO body. fiscalError = mensagem de status DA EMPRESA (textToast, ASCII) — local resolve, não inventa nem filtra normativa; KO local = Dialog explícito.</summary>
 public record ComandeiraTicketResult(

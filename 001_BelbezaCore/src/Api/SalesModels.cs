@@ -33,10 +33,6 @@ public sealed record NfceEmitInput(
     [property: JsonPropertyName("customerCpf")] string? CustomerCpf,
     [property: JsonPropertyName("paymentMethods")] IReadOnlyList<PaymentSplit>? PaymentMethods);
 
-public sealed record PaymentSplit(
-    [property: JsonPropertyName("method")] string Method,
-    [property: JsonPropertyName("cents")] long Cents);
-
 public sealed record EmptyInput();
 
 public sealed record NfceSummary(

@@ -169,11 +169,6 @@ public sealed record SaleCancelResult(
     [property: JsonPropertyName("canceled_at")] string? CanceledAt,
     [property: JsonPropertyName("canceled_by")] string? CanceledBy);
 
-public sealed record NfceEmitResult(
-    [property: JsonPropertyName("danfe_url")] string? DanfeUrl,
-    [property: JsonPropertyName("invoice_id")] string? InvoiceId,
-    [property: JsonPropertyName("status")] string? Status);
-
 /// <summary>
 /// Body for POST calls that take no data; it serializes to {}.
 /// </summary>

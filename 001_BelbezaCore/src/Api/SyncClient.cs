@@ -24,11 +24,6 @@ public sealed record OperatorLoginResult(string Token, string Name, string Role)
 /// <summary>Corpo da resposta de erro da API (<c>{ "error": { "code", "message" } }</c>).</summary>
 public sealed record ApiErrorBody(ApiErrorDetail? Error);
 
-/// <summary>
-/// Both parts are nullable. An error body may carry a code without a message, or neither.
-/// </summary>
-public sealed record ApiErrorDetail(string? Code, string? Message);
-
 /// <summary>Identificação da empresa na nuvem — mascarada conforme a sessão: tablet autenticado entrega tudo, operador tudo, desconhecido só a razão social (tela de login).</summary>
 /// <param name="LogoUpdatedAt">Quando o logo da empresa mudou por último (ISO-8601) — invalida o cache da imagem.</param>
 public sealed record MeCompany(
@@ -77,18 +72,6 @@ public sealed record MeInfo(
 /// </summary>
 public sealed record ProductSyncPage(IReadOnlyList<Product> Produtos, long NextSince, bool Truncated);
 
-/// <summary>Como a balança deste PDV chega à serial: pela toledo-bridge local (hardwareHealth.bridge.link em <c>src/Belbeza.Server/Toledo/ToledoHardware.cs</c>) ou conectada à serial direto do Core (link <c>direct</c>, ver <c>src/Belbeza.Core/Scales/ScaleManager.cs</c>). Campos de identidade vêm preenchidos do link direto e ficam null no da ponte. Modelo por enquanto fixo no Toledo Prix 3 Fit (protocolo <c>Toledo_3206</c>, PDV de balança envia pelo coletor).</summary>
-public sealed record ScaleLinkInfo(string? Modelo, string? Porta, string? ProtocoloSugerido, bool? PesoEstavel, bool? NoZero, bool? RespostaPingEco, bool? MonitoramentoContinuo);
-
-/// <summary>Saúde do leitor/teclado USB de código de barras acoplado ao PDV (<c>src/Belbeza.Server/Scanner/ScannerManager.cs</c>).</summary>
-public sealed record ScannerHealth(bool Acoplado, long UltimaLeituraEm);
-
-/// <summary>Presença do Player Tupimidia (cliente.exe STANDALONE v1.1.7, namespace Belbeza.Player.* no Core .NET 10) na máquina. <c>pid</c>/<c>porta</c> vêm do watchdog + HttpControlServer no Player, <c>lan.transportes</c>/<c>lan.playlistVersao</c> do SyncCoordinator (CMS pareado).</summary>
-public sealed record PlayerStatus(bool Instalado, string? Versao, int? Pid, int? Porta, bool Rodando = false);
-
-/// <summary>Agregado de saúde das pontes de hardware na sessão.</summary>
-public sealed record HardwareHealth(ScaleLinkInfo? Balanca, ScannerHealth? Scanner, PlayerStatus? Player);
-
 /// <summary>Configuração efetiva da balança pelo Core (GET /api/hardware/scale/settings, POST /scale/apply). Aceita tanto campos na raiz (resposta da ponte, ver <c>src/Belbeza.Server/Toledo/ToledoHardware.cs</c>) quanto aninhados em <c>saidaConfig</c> (forma do patch de aplicação). Modo auto-determinado pelo Core em <c>src/Belbeza.Core/Scales/ScaleManager.cs</c>: enviaPeso=true + autodetect=true = auto; qualquer outro caso = manual. Quando a ponte está ativa, no formato da ponte (campos na raiz), leitura/gravação só em manual e o link real na sessão vira a origem da verdade para modelo/porta/protocolo.</summary>
 public sealed record ScaleCompanySettings
 {
@@ -116,11 +99,6 @@ public sealed record SaleSettings(bool TableMode, bool SimpleOrder, bool Pharmac
 /// subgroup.
 /// </summary>
 public sealed record ThumbsRequest(IReadOnlyList<ThumbItem> Items);
-
-/// <summary>
-/// Grupo and Sub are optional hints next to the barcode.
-/// </summary>
-public sealed record ThumbItem(string Barras, string? Grupo, string? Sub);
 
 /// <summary>
 /// Keyed by the requested barcode. Barcodes with no thumbnail may simply be missing from the map.
@@ -195,9 +173,6 @@ public sealed record SaleCancelInput(
 /// <summary>Resultado do cancelamento de venda no Legado.</summary>
 public sealed record SaleCancelResult(bool Ok, string? ControleId, string? Error, string? Codigo = null, string? Justificativa = null, SaleCancelNfceInfo? Nfce = null);
 
-/// <summary>NFC-e emitida descoberta no Legado durante o cancelamento da venda.</summary>
-public sealed record SaleCancelNfceInfo(string NfceId, string? Chave, string? Status, int? Codigo);
-
 /// <summary>Input do fluxo de sinal de cancelamento fiscal — POST <c>/api/movimento/cancelpendenfce</c>. <c>Acao</c> ∈ {PENDENTE, CANCELADO, DEVIDO_VALIDADE, RECUSADO}.</summary>
 public sealed record NfceEmitInput(int IdR, string Acao, string? ChaveAcesso = null, string? Protocolo = null, string? Xml = null, decimal? ValorNfce = null, string? Erro = null);
 
@@ -219,28 +194,6 @@ public sealed record NfceSummary(
     string? Telefone,
     string Cancelado,
     string CanceladoObs);
-
-/// <summary>NFC-e do período para preencher Vendas como fonte secundária, sem substituir vendas do banco local.</summary>
-/// <param name="Modelo">Tipo de documento fiscal: <c>"65"</c> = NFC-e, <c>"55"</c> = NF-e. Ausente em integrações antigas = null = tratado como NFC-e.</param>
-public sealed record NfceEntry(
-    long IdSangria,
-    string ControleId,
-    string? PdvId,
-    string Data,
-    decimal Total,
-    string Formas,
-    string? ClienteChave,
-    string? Cnpj,
-    string? Nome,
-    string? Email,
-    string? Telefone,
-    bool Cancelado,
-    string CanceladoObs,
-    string? Retorno,
-    string? Protocolo,
-    string? Chave,
-    decimal? Prd,
-    string? Modelo);
 
 /// <summary>DANFE da NFC-e de uma venda para o balcão imprimir — GET /api/movimento/danfe query { idr }, servido como PNG base64. anonymous=true quando a venda foi gerada com a identificação de consumidor pulada — o cupom omite o CPF.</summary>
 public sealed record Danfe(bool Anonymous, string Title, string PngBase64);
@@ -319,11 +272,6 @@ public sealed record CashSession(
 public sealed record CashSessionPage(IReadOnlyList<CashSession> Sectors, decimal Movement, decimal Balance);
 
 /// <summary>
-/// Caixa is nullable: on failure it is usually absent and Erro explains why.
-/// </summary>
-public sealed record CashResult(bool Ok, decimal? Caixa, string? Erro);
-
-/// <summary>
 /// Both fields are optional. Send them only when carrying the previous register and balance into
 /// the new session.
 /// </summary>
@@ -359,37 +307,6 @@ public sealed record DashboardData(
     IReadOnlyList<DashboardReceber>? AReceber = null,
     IReadOnlyList<DashboardAniversariante>? Aniversariantes = null,
     IReadOnlyList<DashboardProdutoVendido>? ProdutosMaisVendidos = null);
-
-/// <summary>
-/// DataCrediario is kept as text, while DataBr is the same due date as a DateTime, so either can
-/// drive display or sorting.
-/// </summary>
-public sealed record DashboardReceber(
-    int Id,
-    string? Cpf,
-    string Nome,
-    string DataCrediario,
-    DateTime DataBr,
-    decimal ValorTotal,
-    decimal Valor);
-
-/// <summary>
-/// Nome may be null, but Email is always expected.
-/// </summary>
-public sealed record DashboardAniversariante(int Id, string? Nome, string DataAniversario, string Email);
-
-/// <summary>
-/// Barras and Cod are nullable, so products without a barcode still appear.
-/// </summary>
-public sealed record DashboardProdutoVendido(
-    string? Barras,
-    string Descricao,
-    decimal Quantidade,
-    decimal Total,
-    decimal ValorUnitario,
-    decimal Custo,
-    decimal Estoque,
-    string? Cod);
 
 /// <summary>
 /// Same paging defaults as the other pages: page 1, size 30, one page when absent.
