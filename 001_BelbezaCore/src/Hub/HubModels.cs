@@ -5,16 +5,6 @@ using System.Text.Json.Serialization;
 namespace Belbeza.Core.Hub;
 
 /// <summary>
-/// No string enum converter is registered, so this travels as its number (Member = 0, Device = 1).
-/// Reordering or inserting members changes what is on the wire.
-/// </summary>
-public enum HubLoginType
-{
-    Member,
-    Device,
-}
-
-/// <summary>
 /// Without JsonPropertyName attributes, the Web defaults in HubJson give camelCase keys such as
 /// "deviceId". Senders must match that casing.
 /// </summary>
@@ -66,14 +56,6 @@ public sealed record HubMe(
     string? BillingSettingsJson,
     string? UserRole);
 
-public sealed record HubPingControl(
-    string DeviceId,
-    long Epoch,
-    long Time,
-    bool HandshakeWanted,
-    bool ReauthWanted,
-    string? LastError = null);
-
 /// <summary>
 /// Every collection here is nullable, so a roster may omit devices, members or sessions entirely.
 /// Callers must null-check before enumerating.
@@ -113,30 +95,6 @@ public sealed record HubRosterCashSession(
     [property: JsonPropertyName("Status")] string? Status,
     [property: JsonPropertyName("CloseDenominationsAtClose")] HubRosterCashCloseDenominations? CloseDenominationsAtClose = null,
     [property: JsonPropertyName("OpeningDenominations")] HubRosterCashOpeningDenominations? OpeningDenominations = null);
-
-/// <summary>
-/// Value, Quantity and CountedTotal are ints. A total such as 250 from 5 × 50 is carried as given,
-/// and nothing here checks it against the listed rows.
-/// </summary>
-public sealed record HubRosterCashCloseDenominations(
-    [property: JsonPropertyName("Denominations")] IReadOnlyList<HubRosterCashCloseDenomination>? Denominations,
-    [property: JsonPropertyName("CountedTotal")] int CountedTotal);
-
-public sealed record HubRosterCashCloseDenomination(
-    [property: JsonPropertyName("Value")] int Value,
-    [property: JsonPropertyName("Quantity")] int Quantity);
-
-/// <summary>
-/// This type is kept separate from the close type even though the shape is the same, so opening and
-/// closing counts can change independently.
-/// </summary>
-public sealed record HubRosterCashOpeningDenominations(
-    [property: JsonPropertyName("Denominations")] IReadOnlyList<HubRosterCashOpeningDenomination>? Denominations,
-    [property: JsonPropertyName("CountedTotal")] int CountedTotal);
-
-public sealed record HubRosterCashOpeningDenomination(
-    [property: JsonPropertyName("Value")] int Value,
-    [property: JsonPropertyName("Quantity")] int Quantity);
 
 /// <summary>
 /// The bool? flags give three states. A null flag is omitted when writing, which differs from an
@@ -202,15 +160,6 @@ public sealed record HubInfoResult(
     [property: JsonPropertyName("HubDeviceId")] string? HubDeviceId,
     [property: JsonPropertyName("ServerTimeUnix")] long ServerTimeUnix,
     [property: JsonPropertyName("Server")] HubServerInfo? Server);
-
-public sealed record HubServerInfo(
-    [property: JsonPropertyName("RuntimeRole")] string? RuntimeRole,
-    [property: JsonPropertyName("TransportProfile")] string? TransportProfile,
-    [property: JsonPropertyName("TransportProfileReason")] string? TransportProfileReason,
-    [property: JsonPropertyName("HttpPort")] int HttpPort,
-    [property: JsonPropertyName("HttpsPort")] int HttpsPort,
-    [property: JsonPropertyName("SoketsPort")] int SoketsPort,
-    [property: JsonPropertyName("SoketsTlsPort")] int SoketsTlsPort);
 
 /// <summary>
 /// The "SoketsPort" and "SoketsTlsPort" keys must match their spelling on every peer. Renaming the

@@ -42,17 +42,6 @@ public sealed record DepositRow
 
 // ---------- Item (contract-hub.md §6.5) ----------
 
-public enum ItemTypeHubRow
-{
-    /// <summary>
-    /// The item_type values are written as these integers, because no string enum converter is
-    /// applied, so reordering or inserting members changes what clients receive.
-    /// </summary>
-    Simple = 0,
-    Kit,
-    Variant,
-}
-
 /// <summary>Item com avg_cost e stock_qty calculados (view). Contrato wire snake_case.</summary>
 public sealed record ItemRow
 {
