@@ -55,9 +55,6 @@ public sealed record KitchenPrinter(
     IReadOnlyList<KitchenPrinterSector> Sectors,
     KitchenPrinterState Status);
 
-/// <summary>Minimal sector ref embedded on a kitchen printer.</summary>
-public sealed record KitchenPrinterSector(string Id, string Name, string Category);
-
 /// <summary>Admin sector-binding input — the printing device plus the sector/
 /// course ids to bind.</summary>
 public sealed record KitchenPrinterSectorsInput(string? DeviceId, IReadOnlyList<string>? Sectors);

@@ -46,26 +46,6 @@ public sealed class KitchenPrinterSectorsInput
     public List<KitchenPrinterSectorDef>? Sectors { get; set; }
 }
 
-public sealed class KitchenPrinterSectorDef
-{
-    /// <summary>
-    /// Each field has a camelCase and a PascalCase twin. The Web defaults would otherwise fold both
-    /// spellings onto one property, and only one of them would be kept.
-    /// </summary>
-    [JsonPropertyName("value")] public string? Value { get; set; }
-    /// <summary>
-    /// Value and Value2 are bound to "value" and "Value" as separate properties, so a body may send
-    /// either spelling and both arrive. Reading code has to pick whichever is non-null.
-    /// </summary>
-    [JsonPropertyName("Value")] public string? Value2 { get; set; }
-    [JsonPropertyName("productLabel")] public string? ProductLabel { get; set; }
-    [JsonPropertyName("ProductLabel")] public string? ProductLabel2 { get; set; }
-    [JsonPropertyName("categoryId")] public string? CategoryId { get; set; }
-    [JsonPropertyName("CategoryId")] public string? CategoryId2 { get; set; }
-    [JsonPropertyName("categoryName")] public string? CategoryName { get; set; }
-    [JsonPropertyName("CategoryName")] public string? CategoryName2 { get; set; }
-}
-
 public sealed class KitchenPrinterUpdateInput
 {
     public string? DeviceName { get; set; }
@@ -105,52 +85,6 @@ public sealed record KitchenDevicePrintersInput
     public string? RequestId { get; init; }
     public List<KitchenJobInput>? Jobs { get; init; }
     public List<KitchenPrinterReportInput>? Printers { get; init; }
-}
-
-public sealed class KitchenJobInput
-{
-    /// <summary>
-    /// The Web defaults with AllowReadingFromString mean a quoted number such as "42" also binds
-    /// here and to the other numeric fields.
-    /// </summary>
-    public long? SequenceId { get; init; }
-    public required string TicketId { get; init; }
-    public string? BoardId { get; set; }
-    public required string SectorId { get; set; }
-    /// <summary>
-    /// When the JSON omits it, this stays 0. CopiesTarget is nullable, so an absent target can be
-    /// told apart from one that was sent.
-    /// </summary>
-    public int PrintCopy { get; init; }
-    public int? CopiesTarget { get; init; }
-    public KitchenTicketPayload? Payload { get; set; }
-    public string? RenderedText { get; init; }
-    public string? RenderedHtml { get; init; }
-    /// <summary>Pedido 7.1 may late: unique per print even for retries after restart/cooldown.</summary>
-    public string? CopyToken { get; init; }
-}
-
-public sealed class KitchenPrinterReportInput
-{
-    public required string Name { get; init; }
-    public int WidthMm { get; init; }
-    public string? Model { get; init; }
-    public string? Kind { get; init; }
-    public string? Address { get; init; }
-    /// <summary>
-    /// A report that omits these gets 0, so zero cannot be told apart from a missing value.
-    /// </summary>
-    public int Port { get; init; }
-    public string? Backend { get; init; }
-    public int MaxCopies { get; init; }
-    public bool Hub { get; init; }
-    public string? DetectedName { get; init; }
-    public string? DeviceId { get; init; }
-    public string? LocalKey { get; init; }
-    /// <summary>LAN-DISCOVERY — MAC normalizado, permite reconciliação 100% automática.</summary>
-    public string? Mac { get; init; }
-    /// <summary>LAN-DISCOVERY — hostname do dispositivo, auxilia reconciliação.</summary>
-    public string? Hostname { get; init; }
 }
 
 /// <summary>

@@ -44,15 +44,6 @@ public sealed record KitchenDevicePrintersResult(
     int Saved, IReadOnlyList<KitchenPrinterSaved> Printers);
 
 /// <summary>
-/// Echoes each saved printer by its Target and Kind, with the LocalKey it was stored under.
-/// </summary>
-public sealed record KitchenPrinterSaved(
-    string Target, string Kind,
-    string LocalKey,
-    string? Name,
-    IReadOnlyList<string> SectorIds);
-
-/// <summary>
 /// Through KitchenJson, TicketId is read from either a JSON number or a numeric string, so "42" and
 /// 42 both bind.
 /// </summary>
