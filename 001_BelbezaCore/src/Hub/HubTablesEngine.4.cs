@@ -34,6 +34,9 @@ public sealed partial class HubTablesEngine : IDisposable
 
     public event EventHandler<HubOp>? OpAppended;
 
+    /// <summary>A write that queued print jobs for the kitchen, with those jobs, once they are on disk.</summary>
+    public event EventHandler<IReadOnlyList<KJobRow>>? KitchenJobsQueued;
+
     public Func<HubOp, CancellationToken, Task<HubReplayItem>>? Confirm
     {
         get; set;

@@ -67,7 +67,8 @@ public sealed partial class HubTablesEngine
     }
 
     /// <summary>Every write: the check and the write under the gate, then the changed rows of every
-    /// module and the write's own operation in ONE database transaction, then <see cref="OpAppended"/>.
+    /// module and the write's own operation in ONE database transaction, then <see cref="OpAppended"/> and, when it
+    /// queued print jobs, <see cref="KitchenJobsQueued"/>.
     /// A failure puts the memory image back as it is on disk.</summary>
     private async Task<HubTablesResponse> CommitAsync(HubActor actor, ModuleState m, Route r, Action check,
         Func<Ctx, HubTablesResponse> write, string module, bool bodyIds, CancellationToken ct,
@@ -75,6 +76,7 @@ public sealed partial class HubTablesEngine
     {
         HubOp? op;
         HubTablesResponse response;
+        List<KJobRow>? jobs = null;
         await EnterAsync(ct).ConfigureAwait(false);
         try
         {
@@ -103,6 +105,7 @@ public sealed partial class HubTablesEngine
                         ctx.Accounts)
                     : null;
                 op = commits.Count > 0 || draft != null ? _db.CommitMany(commits, _epoch(), draft) : null;
+                jobs = ctx.KitchenJobs;
             }
             catch
             {
@@ -116,6 +119,7 @@ public sealed partial class HubTablesEngine
             onOp?.Invoke(op);
             OpAppended?.Invoke(this, op);
         }
+        if (jobs is { Count: > 0 }) KitchenJobsQueued?.Invoke(this, jobs);
         return response;
     }
 

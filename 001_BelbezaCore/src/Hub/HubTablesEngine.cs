@@ -245,6 +245,7 @@ public sealed partial class HubTablesEngine : IDisposable
             .Select(x => (JsonNode)new JsonObject
             {
                 ["id"] = x.p.Id,
+                ["deviceId"] = x.p.DeviceId,
                 ["localKey"] = x.p.LocalKey,
                 ["name"] = x.p.Name,
                 ["customName"] = x.p.CustomName,

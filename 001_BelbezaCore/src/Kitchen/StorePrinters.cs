@@ -1,0 +1,84 @@
+using System.Text.RegularExpressions;
+using Belbeza.Core.Kitchen.Network;
+
+namespace Belbeza.Core.Kitchen;
+
+/// <summary>
+/// As impressoras da loja como a tela de Impressoras as mostra: as da loja, casadas com as de rede
+/// que este computador central conhece, mais as achadas na rede que a loja ainda não tem; e o que um
+/// cartão editado muda nelas.
+/// </summary>
+public static partial class StorePrinters
+{
+    /// <summary>O maior nome que a loja aceita para uma impressora.</summary>
+    public const int NameMax = 60;
+
+    /// <summary>
+    /// Uma linha por impressora da loja (as deste computador primeiro, depois por computador e por
+    /// nome) e, no computador central (<paramref name="hubId"/>), uma linha nova para cada
+    /// impressora de rede daqui que a loja ainda não tem. <paramref name="here"/> diz, pela chave
+    /// local, se as impressoras deste computador (<paramref name="me"/>) respondem agora.
+    /// </summary>
+    public static IReadOnlyList<StorePrinterRow> Rows(IReadOnlyList<KitchenPrinter> store,
+        IReadOnlyList<NetPrinterEntry>? net, string? hubId, string? me, IReadOnlyDictionary<string, bool>? here)
+    {
+        ArgumentNullException.ThrowIfNull(store);
+        var local = hubId is null ? [] : net ?? [];
+        var rows = new List<StorePrinterRow>();
+        foreach (var p in store.OrderByDescending(p => me is not null && p.DeviceId == me)
+                     .ThenBy(p => p.DeviceName ?? "", StringComparer.CurrentCulture)
+                     .ThenBy(p => p.Name, StringComparer.CurrentCulture))
+        {
+            var entry = p.DeviceId == hubId ? local.FirstOrDefault(e => e.LocalKey == p.LocalKey) : null;
+            bool? on = me is not null && p.DeviceId == me && here is not null && here.TryGetValue(p.LocalKey, out var v) ? v : null;
+            rows.Add(new StorePrinterRow(p, entry, on));
+        }
+        foreach (var e in local.Where(e => !store.Any(p => p.DeviceId == hubId && p.LocalKey == e.LocalKey)))
+            rows.Add(new StorePrinterRow(null, e));
+        return rows;
+    }
+
+    /// <summary>Os setores ativos que nenhuma linha imprime.</summary>
+    public static IReadOnlyList<KitchenSector> Orphans(IReadOnlyList<KitchenSector> sectors, IReadOnlyList<StorePrinterRow> rows)
+    {
+        ArgumentNullException.ThrowIfNull(sectors);
+        ArgumentNullException.ThrowIfNull(rows);
+        return [.. sectors.Where(s => s.Active && !rows.Any(r => r.SectorIds.Contains(s.Id)))];
+    }
+
+    /// <summary>
+    /// O que salvar do cartão: o nome, quando limpo ele difere do atual; os setores com as vias,
+    /// quando os setores mudaram ou as vias foram mexidas (a loja só aceita as vias junto com os
+    /// setores). Null quando nada mudou.
+    /// </summary>
+    public static KitchenPrinterUpdateInput? Change(StorePrinterRow row, StorePrinterDraft draft, int copies, bool copiesChanged)
+    {
+        ArgumentNullException.ThrowIfNull(row);
+        ArgumentNullException.ThrowIfNull(draft);
+        var name = Clean(draft.Name);
+        var renamed = name != row.Name;
+        var sectors = copiesChanged || !draft.SectorIds.ToHashSet(StringComparer.Ordinal).SetEquals(row.SectorIds);
+        if (!renamed && !sectors) return null;
+        return new KitchenPrinterUpdateInput(renamed ? name : null,
+            sectors ? draft.SectorIds : null,
+            sectors ? Math.Clamp(copies, 1, 5) : null);
+    }
+
+    /// <summary>O nome como a loja o guarda: sem espaço nas pontas e com os espaços seguidos num só.</summary>
+    public static string Clean(string? name) => Spaces().Replace((name ?? "").Trim(), " ");
+
+    /// <summary>Por que a loja recusaria esse nome, ou null quando ele serve.</summary>
+    internal static string? NameError(string? name)
+    {
+        var clean = Clean(name);
+        if (clean.Length == 0) return "Digite o nome da impressora.";
+        if (clean.Length > NameMax) return "Use no máximo " + NameMax + " letras no nome.";
+        return Unsafe().IsMatch(clean) ? "O nome não pode ter < nem >." : null;
+    }
+
+    [GeneratedRegex(@"\s+", RegexOptions.CultureInvariant)]
+    private static partial Regex Spaces();
+
+    [GeneratedRegex(@"[<>\x00-\x1F\x7F]", RegexOptions.CultureInvariant)]
+    private static partial Regex Unsafe();
+}
