@@ -280,7 +280,7 @@ public sealed partial class ScalesViewModel
             var x = await _s.Scale.ReadOnceAsync(settings, CancellationToken.None);
             // A fresh stabilizer gets this single reading, so no earlier reads influence the
             // result.
-            var w = new ScaleStabilizer(ScaleStabilitySource.Scale, settings.EffectiveRules).Push(x.Reading);
+            var w = new ScaleStabilizer(ScaleStabilitySource.Flag, settings.EffectiveRules).Push(x.Reading);
             AddLog(x, w);
             // Empty also counts as success; missing grams are shown as 0.
             Message = x.Reading.State is ScaleState.Stable or ScaleState.Empty
