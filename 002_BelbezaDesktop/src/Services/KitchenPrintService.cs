@@ -6,6 +6,7 @@ using Belbeza.Core.Hub;
 using Belbeza.Core.Kitchen;
 using Belbeza.Core.Kitchen.Network;
 using Belbeza.Core.Printing;
+using Belbeza.Core.Services;
 using Belbeza.Desktop.Services.Printing;
 
 namespace Belbeza.Desktop.Services;
@@ -224,6 +225,12 @@ public sealed class KitchenPrintService : IDisposable
 
     /// <summary>Na central, os pedidos que um lançamento gera e a lista das de rede acordam a impressão.</summary>
     private void Attach(HubRuntime? runtime)
+    {
+        lock (_stop)
+            Swap(runtime);
+    }
+
+    private void Swap(HubRuntime? runtime)
     {
         if (ReferenceEquals(runtime, _runtime)) return;
         if (_runtime is { } old)
