@@ -160,4 +160,21 @@ public class SalesCartTests
         Assert.False(Payments.ZeroTotalBlocked(0, true));
         Assert.True(Payments.Check(State("cash", ""), 0, false, null, Today).Ok);
     }
+    [Fact]
+    public void Pos_entry_reads_quantity_value_or_code_and_the_value_buys_a_quantity()
+    {
+        Assert.Equal((PosEntryKind.Plain, "7891000315507"), (PosEntry.Parse(" 7891000315507 ").Kind, PosEntry.Parse("7891000315507").Code));
+        var three = PosEntry.Parse("3 * 789");
+        Assert.Equal((PosEntryKind.Quantity, "789", 3000L), (three.Kind, three.Code, three.QuantityMilli));
+        Assert.Equal(100, PosEntry.Parse("0,100X789").QuantityMilli);
+        var value = PosEntry.Parse("10,20 / 789");
+        Assert.Equal((PosEntryKind.Value, "789", 1020L), (value.Kind, value.Code, value.ValueCents));
+        Assert.Equal(PosEntryKind.Error, PosEntry.Parse("0 * 789").Kind);
+        Assert.Equal(PosEntryKind.Error, PosEntry.Parse("3 *").Kind);
+
+        // R$ 10,20 of a R$ 40,80/kg product is 250 g; of a R$ 5,10 unit, 2 units; R$ 10,00 of it, none
+        Assert.Equal(250, PosEntry.QuantityForValue(1020, 4080, true, "Queijo").Quantity);
+        Assert.Equal(2000, PosEntry.QuantityForValue(1020, 510, false, "Pão").Quantity);
+        Assert.NotNull(PosEntry.QuantityForValue(1000, 510, false, "Pão").Error);
+    }
 }

@@ -173,4 +173,25 @@ public class SalesPizzaTests
         Assert.Equal([(1, "1"), (2, "1/2")], input.Pizzas.Select(p => (p.Slot, p.Pizza.Flavors[0].Fraction)));
         Assert.Equal(7000, draft.Quote()!.Value.TotalCents);
     }
+    [Fact]
+    public void Table_launch_sends_the_pizza_priced_and_products_by_id_and_finds_the_typed_table()
+    {
+        var input = Pizza(("cal", "1/2"), ("mus", "1/2"));
+        var pizza = PizzaCart.PizzaLine(1, input, PizzaPricing.Quote(Catalog(), input).Value, 2, null);
+        var coca = new CartLine(2, "coca", "Coca 2L", "789", 1000, 800, 0, Note: "gelada");
+
+        var plan = PizzaTableLaunch.Items([pizza, coca], 0);
+        Assert.Null(plan.Problem);
+        Assert.Equal(("pizza", 2d, 4500L), (plan.Items[0].Kind, plan.Items[0].Quantity, plan.Items[0].UnitPriceCents));
+        Assert.Equal(("coca", 1d, "gelada"), (plan.Items[1].ProductId, plan.Items[1].Quantity, plan.Items[1].Note));
+        Assert.NotNull(PizzaTableLaunch.Items([pizza, coca], 100).Problem);
+
+        TableSummary Account(string id, int n, string status) =>
+            new(id, n, n, status, "w1", "Ana", 2, "", "", "", 1, 1000, 0, false);
+        IReadOnlyList<TableSummary> all = [Account("a8", 8, "prebill"), Account("a7", 7, "open"), Account("a9", 9, "paid")];
+        Assert.Equal(["a7"], PizzaTableLaunch.Open(all).Select(a => a.Id));
+        Assert.Equal((PizzaTableTarget.Existing, "a7"), (PizzaTableLaunch.Find(all, 7).Target, PizzaTableLaunch.Find(all, 7).Found?.Id));
+        Assert.Equal(PizzaTableTarget.Locked, PizzaTableLaunch.Find(all, 8).Target);
+        Assert.Equal(PizzaTableTarget.OpenNew, PizzaTableLaunch.Find(all, 9).Target);
+    }
 }

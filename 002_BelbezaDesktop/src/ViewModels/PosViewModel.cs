@@ -511,7 +511,7 @@ public sealed partial class PosViewModel : ObservableObject
             Message = entry.Error;
             return false;
         }
-        var isCode = entry.Kind == PosEntryKind.Code;
+        var isCode = entry.Kind == PosEntryKind.Plain;
         var code = entry.Code;
         // A scanned code is read as a scale label only when the scales module is on; otherwise it
         // goes straight to the code lookup.
