@@ -463,4 +463,26 @@ public sealed partial class TablesViewModel : ObservableObject, IActivatable, ID
             return Words.W("Não foi possível abrir a mesa agora. Tente de novo.");
         }
     }
+
+    /// <summary>Abre a conta pelo número (sem número, a próxima da sequência), em nome do garçom que se identificou,
+    /// e segue para o lançamento nela; devolve a mensagem de erro, ou nulo.</summary>
+    public async Task<string?> OpenAndLaunchAsync(int? number, TableWaiterResolved? waiter = null)
+    {
+        try
+        {
+            var opened = _tabs || number is null
+                ? await Service.OpenTabAsync(_tabs, 1, null, null, waiter?.UserId, number)
+                : await Service.OpenAsync(number.Value, 1, null, waiter?.UserId);
+            // The map shows the new account without waiting for the next tick.
+            _ = RefreshAsync(true);
+            LaunchOn(opened, waiter?.Name, waiter);
+            return null;
+        }
+        catch (ApiException e) { return number is { } n ? Words.Error(e, n) : Words.Error(e); }
+        catch (Exception e) when (e is not OutOfMemoryException and not StackOverflowException)
+        {
+            App.Log(e);
+            return Words.W("Não foi possível abrir a mesa agora. Tente de novo.");
+        }
+    }
 }
