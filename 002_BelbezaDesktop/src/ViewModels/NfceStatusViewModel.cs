@@ -42,8 +42,9 @@ public sealed partial class NfceStatusViewModel : ObservableObject
     [ObservableProperty, NotifyCanExecuteChangedFor(nameof(PrintCommand), nameof(RetryCommand))]
     public partial NfceSummary? Summary { get; private set; }
 
-    /// <summary>Emitir a nota é do módulo fiscal, com nível de operação.</summary>
-    public static bool Enabled(MeInfo? me) => me is not null && me.HasModule("fiscal") && me.Level("fiscal") >= 2;
+    /// <summary>Emitir a nota é do módulo fiscal, com nível de operação (e o módulo ativo neste caixa, quando a lista vem).</summary>
+    public static bool Enabled(MeInfo? me) =>
+        me is not null && me.Level("fiscal") >= 2 && (me.EffectiveModules is null || me.HasModule("fiscal"));
 
     /// <summary>Pede a NFC-e da venda e acompanha até a SEFAZ responder; autorizada, imprime se a impressão é automática.</summary>
     public async Task StartAsync(string saleId)
