@@ -104,8 +104,8 @@ public sealed partial class TableAccountViewModel : ObservableObject, IDisposabl
 
     private void OnVersionChanged(object? sender, EventArgs e)
     {
-        // Enquanto uma ação está no ar, a resposta dela é que redesenha a conta.
-        if (!Busy) _ = LoadAsync();
+        // Enquanto uma ação está no ar, a resposta dela é que redesenha a conta; fora da tela, nada.
+        if (!Busy && ReferenceEquals(_s.Dialog, this)) _ = LoadAsync();
     }
 
     private void Apply(TableAccount account)
@@ -113,6 +113,7 @@ public sealed partial class TableAccountViewModel : ObservableObject, IDisposabl
         if (!Tables.IsActive(account.Status))
         {
             // Paga, encerrada ou juntada em outra: a conta sai da tela com o aviso do porquê.
+            if (!ReferenceEquals(_s.Dialog, this)) return;
             _s.CloseDialog();
             if (TableRequests.ClosedNotice(account, _owner.IsTabs) is { } notice) _s.ShowNotice(notice);
             return;
