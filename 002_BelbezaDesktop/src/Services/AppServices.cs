@@ -349,6 +349,8 @@ public sealed class AppServices : ObservableObject, IDisposable
         CompanyPayMethods = [];
         Operator = null;
         Me = null;
+        // Leaving from the login screen changes no operator: the window is told all the same.
+        OnPropertyChanged(nameof(Operator));
     }
 
     /// <summary>Confirma a senha do operador no computador da loja; devolve o erro, ou nulo.</summary>
