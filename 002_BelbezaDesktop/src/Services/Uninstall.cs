@@ -28,7 +28,7 @@ internal static class Uninstall
         try
         {
             SecretStore store = new(dir, "pdv.dat");
-            DeviceIdentity identity = new(store, "BELBEZA.PDV.DeviceSign", enabled: true);
+            DeviceIdentity identity = new(store, "BELBEZA.PDV.DeviceSign", preferTpm: true);
             try
             {
                 // The count runs before anything is deleted, because the key that opens the
