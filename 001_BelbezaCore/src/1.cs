@@ -49,6 +49,7 @@ namespace Belbeza.Core.Hub {
         Outdated,
         PublicNetwork,
         ProfilesOnly,
+        NoNetwork,
     }
     public interface IOfflineAuthenticator
     {

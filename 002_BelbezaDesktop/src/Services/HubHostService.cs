@@ -259,8 +259,8 @@ public sealed class HubHostService : IDisposable
             await CheckFirewallAsync().ConfigureAwait(false);
             return Firewall?.State switch
             {
-                HubFirewallState.Allowed or HubFirewallState.FirewallOff => "Pronto: o BELBEZA está liberado no firewall do Windows.",
-                HubFirewallState.NeedsPrivateNetwork => "Regras criadas. Falta marcar a rede deste computador como Privada no Windows.",
+                HubFirewallState.Ok or HubFirewallState.Off => "Pronto: o BELBEZA está liberado no firewall do Windows.",
+                HubFirewallState.PublicNetwork => "Regras criadas. Falta marcar a rede deste computador como Privada no Windows.",
                 _ => code == 0
                     ? "As regras foram criadas, mas a conferência não confirmou. Se os celulares não acharem a central, avise o suporte."
                     : "Não foi possível liberar (código " + code.ToString(CultureInfo.InvariantCulture) + "). Avise o suporte.",

@@ -120,8 +120,8 @@ public sealed partial class HubCentralCardViewModel : ObservableObject
             FirewallNeedsRules = fw?.NeedsRules ?? false;
             // Rechecking is only offered while the state is unknown or needs attention. A null
             // firewall state yields false here and in the warning flag below.
-            FirewallCanRecheck = fw?.State is HubFirewallState.Unknown or HubFirewallState.NeedsAttention;
-            FirewallWarning = fw?.State is HubFirewallState.Off or HubFirewallState.NeedsAttention or HubFirewallState.NeedsAdmin;
+            FirewallCanRecheck = fw?.State is HubFirewallState.Unknown or HubFirewallState.Outdated;
+            FirewallWarning = fw?.State is HubFirewallState.Off or HubFirewallState.Outdated or HubFirewallState.Missing;
             // This is read back from the hub, which clears the busy flag that AllowFirewallAsync
             // set on the view model. If the hub still reports busy, the allow command stays
             // disabled.
