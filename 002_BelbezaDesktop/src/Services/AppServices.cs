@@ -231,6 +231,11 @@ public sealed class AppServices : ObservableObject, IDisposable
     public async Task RefreshMeAsync()
     {
         if (Operator is null || OfflineSession) return;
+        await LoadMeAsync();
+    }
+
+    async Task LoadMeAsync()
+    {
         MeInfo me;
         try { me = await Api.GetAsync("/me", BelbezaJson.Default.MeInfo); }
         catch (ApiException e) when (e.Offline) { Online = false; throw; }
@@ -280,8 +285,9 @@ public sealed class AppServices : ObservableObject, IDisposable
             }
             OfflineSession = false;
             Online = true;
+            // The store and permissions come first, so the shell opens with its menu.
+            try { await LoadMeAsync(); } catch (ApiException) { }
             Operator = Identity.OperatorEmail;
-            try { await RefreshMeAsync(); } catch (ApiException) { }
             // A mesma senha abre a sessão no computador da loja, para ele atender sem internet.
             if (_hubClient.Active) _ = _hubClient.LoginAsync(email, password);
         }
