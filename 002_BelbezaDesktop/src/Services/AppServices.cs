@@ -12,6 +12,7 @@ using Belbeza.Core.Printing;
 using Belbeza.Core.Sales;
 using Belbeza.Core.Security;
 using Belbeza.Core.Services;
+using Belbeza.Desktop.Services.Printing;
 using Belbeza.Desktop.ViewModels;
 using Microsoft.Data.Sqlite;
 
@@ -64,6 +65,8 @@ public sealed class AppServices : ObservableObject, IDisposable
 
         Scale = new ScaleService(Store);
         Printer = new PrinterService(Store);
+        // The scale search skips the serial port the receipt printer is on.
+        Scale.BusyPorts = () => Printer.Target is { Link: PrinterLink.Com } target ? new[] { target.Address } : Array.Empty<string>();
         Devices = new DeviceStatus(Printer, Scale, () => Me?.HasModule("scales") == true,
             route => Sections.CanOpenFromStatus(Me, route));
         Updates = new UpdateService(Api);
