@@ -39,6 +39,8 @@ public sealed class AppServices : ObservableObject, IDisposable
     readonly SemaphoreSlim _syncGate = new(1, 1);
     ObservationService _observations = null!;
     bool _refreshingMe;
+    /// <summary>The offline sign-in and who granted it, so sign-out closes it there.</summary>
+    (IOfflineAuthenticator Auth, OfflineLoginResult Session)? _offline;
 
     public AppServices()
     {
@@ -311,6 +313,7 @@ public sealed class AppServices : ObservableObject, IDisposable
             throw new ApiException(result.Error ?? "error", OfflineLogin.Message(result) ?? "");
         var normalized = email.Trim().ToLowerInvariant();
         Identity.SaveOfflineOperator(normalized);
+        _offline = (auth, result);
         OfflineSession = true;
         Me = OfflineLogin.Me(result.Me!, CachedMe()?.Company);
         Operator = normalized;
@@ -321,6 +324,8 @@ public sealed class AppServices : ObservableObject, IDisposable
         CloseOverlay();
         CloseAllDialogs();
         await Api.OperatorLogoutAsync();
+        if (_offline is { } offline) await offline.Auth.LogoutAsync(offline.Session);
+        _offline = null;
         await _hubClient.LogoutAsync();
         Identity.ClearOperator();
         OfflineSession = false;
