@@ -528,7 +528,7 @@ public sealed class AppServices : ObservableObject, IDisposable
             {
                 var parents = (await Products.CategoriesAsync())
                     .Where(c => c.ParentId is not null).ToDictionary(c => c.Id, c => c.ParentId!);
-                options = _observations.OptionsFor(categoryId, parents);
+                options = _observations.OptionsFor(categoryId, parents) ?? [];
             }
             catch (SqliteException e) { App.Log(e); }
         }
