@@ -129,6 +129,7 @@ public sealed class AppServices : ObservableObject, IDisposable
         Db = LocalDb.Open(Path.Combine(AppInfo.DataDir, LocalDb.FileName), Identity.DatabaseKey());
         Sales = new SalesService(Api, Db, () => Operator);
         Products = new ProductService(Api, Db);
+        _ = new ProductThumbs(Products); // the product images' photo source (ProductThumbs.Current)
         Promotions = new PromotionService(Api, Db);
         _observations = new ObservationService(Api, Db);
         _observations.Changed += (_, _) => Ui.Post(() => OnPropertyChanged(nameof(ObservationsOn)));

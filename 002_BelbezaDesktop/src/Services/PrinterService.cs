@@ -242,6 +242,15 @@ public sealed class PrinterService : ObservableObject
         return EscPosPreview.Decode(Receipts.Sale(sale, company, model, Width, null, ColumnsFor(model)));
     }
 
+    /// <summary>O DANFE da NFC-e da venda.</summary>
+    public Task<string?> PrintNfceAsync(Danfe danfe)
+        => PrintAsync(m => Receipts.Nfce(danfe, m, Width, ColumnsFor(m)), "NFC-e");
+
+    /// <summary>A pré-conta da mesa ou comanda.</summary>
+    public Task<string?> PrintPrebillAsync(TableAccount account, MeCompany? company, bool tab)
+        => PrintAsync(m => Receipts.Prebill(account, company, m, Width, DateTimeOffset.Now.ToString("o", CultureInfo.InvariantCulture),
+            ColumnsFor(m), tab), "Pré-conta");
+
     public Task<string?> PrintCashOpenAsync(CashSession session, MeCompany? company)
         => PrintAsync(m => Receipts.CashOpen(session, company, m, Width, ColumnsFor(m)), "Abertura de caixa");
 
