@@ -255,6 +255,26 @@ public sealed class HubServerTests
     }
 
     [Fact]
+    public async Task Items_move_and_a_merge_comes_apart_into_new_accounts_without_the_target_key()
+    {
+        await using var h = await HubHarness.StartAsync();
+        await h.LoginAsync();
+        var seven = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(7))).Body!["id"]!.GetValue<string>();
+        var item = (await h.SendAsync("POST", $"/api/app/tables/accounts/{seven}/items", Launch(2))).Body!["launches"]![0]!["id"]!.GetValue<string>();
+        var (moved, _) = await h.SendAsync("POST", $"/api/app/tables/accounts/{seven}/move-items", new JsonObject
+        {
+            ["newAccount"] = new JsonObject { ["tableNumber"] = 9 },
+            ["items"] = new JsonArray(new JsonObject { ["itemId"] = item, ["quantity"] = 1 }),
+        });
+        Assert.Equal(HttpStatusCode.OK, moved);
+
+        var eight = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(8))).Body!["id"]!.GetValue<string>();
+        await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/merge", new JsonObject { ["fromAccountId"] = seven });
+        var (unmerged, _) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/unmerge", new JsonObject { ["fromAccountId"] = seven });
+        Assert.Equal(HttpStatusCode.OK, unmerged);
+    }
+
+    [Fact]
     public async Task Cash_session_opens_takes_a_movement_and_closes_counted()
     {
         await using var h = await HubHarness.StartAsync();

@@ -21,7 +21,7 @@ internal sealed record MoveItemsInput(
     public static MoveItemsInput Parse(ReadOnlyMemory<byte> body)
     {
         var i = Input.Parse(body);
-        string? toAccountId = i.Uuid("toAccountId", nullable: true);
+        string? toAccountId = i.Uuid("toAccountId", optional: true, nullable: true);
         NewAccountInput? newAccount = null;
         if (i.Element("newAccount") is { } na)
         {

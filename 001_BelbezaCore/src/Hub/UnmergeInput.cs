@@ -19,7 +19,7 @@ internal sealed record UnmergeInput(
         var i = Input.Parse(body);
         string? fromAccountId = i.Uuid("fromAccountId");
         // newAccountId may be null or absent.
-        string? newAccountId = i.Uuid("newAccountId", nullable: true);
+        string? newAccountId = i.Uuid("newAccountId", optional: true, nullable: true);
         // This reads the "items" key, not "itemIds", but applies the same entry rules and the same
         // 2000 limit.
         var ids = MergeInput.ParseItemIds(i, "items");
