@@ -1,3 +1,4 @@
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using Belbeza.Core.Api;
 using Belbeza.Core.Hub;
@@ -58,6 +59,10 @@ public sealed class KitchenHubTests : IDisposable
 
         await kitchen.DoneAsync(order.Id, null);
         Assert.DoesNotContain((await kitchen.BoardAsync(null, null)).Orders, o => o.Active);
+        // The mark reaches the cloud with the event id the hub recorded for it.
+        await h.Sender.SendPendingAsync();
+        var done = Assert.Single(h.Cloud.Ops, o => o.Path.EndsWith("/done", StringComparison.Ordinal));
+        Assert.Equal(JsonValueKind.String, done.Body.GetProperty("eventId").ValueKind);
 
         Assert.Equal(1, (await kitchen.ReprintAsync(order.Id, null)).Jobs);
         loop.Kick();

@@ -97,6 +97,7 @@ public sealed partial class HubTablesEngine
         }
         RefreshKitchenOrder(ctx, order);
         AddKitchenEvent(ctx, eventId, orderId, kind);
+        ctx.Body["eventId"] = eventId;
         return Ok(OrderJson(order, null));
     }
 
