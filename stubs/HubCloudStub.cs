@@ -19,23 +19,32 @@ public sealed class HubCloudStub(string rosterJson, IReadOnlyDictionary<string, 
 
     public string RosterJson { get; set; } = rosterJson;
 
-    /// <summary>While set, the cloud cannot be reached: a replay fails as the network would.</summary>
+    /// <summary>While set, the cloud cannot be reached: every call fails as the network would.</summary>
     public bool Offline { get; set; }
+
+    private void Reach()
+    {
+        // The cloud client turns a network failure into this error (BelbezaApi's transport).
+        if (Offline) throw new Belbeza.Core.Api.ApiException("offline", "Sem conexão com a internet.", 0);
+    }
 
     public Task<HubInfo> InfoAsync(CancellationToken ct = default)
     {
+        Reach();
         var hb = _heartbeat;
         return Task.FromResult(new HubInfo("", "", "", hb?.LanAddrs ?? [], hb?.Port, hb?.TlsSpkiSha256 ?? "", null, _epoch));
     }
 
     public Task<HubHeartbeatResult> HeartbeatAsync(HubHeartbeat body, CancellationToken ct = default)
     {
+        Reach();
         _heartbeat = body;
         return Task.FromResult(new HubHeartbeatResult(_epoch, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()));
     }
 
     public Task<HubRosterFetch> RosterAsync(string? knownVersion, CancellationToken ct = default)
     {
+        Reach();
         var version = JsonNode.Parse(RosterJson)!["version"]!.GetValue<string>();
         return Task.FromResult(version == knownVersion
             ? new HubRosterFetch(true, version, null)
@@ -45,6 +54,7 @@ public sealed class HubCloudStub(string rosterJson, IReadOnlyDictionary<string, 
     /// <summary>The module as the cloud holds it: its settings, at the count of operations applied to it.</summary>
     public Task<string> TablesSnapshotAsync(string moduleId, CancellationToken ct = default)
     {
+        Reach();
         if (!moduleSettings.TryGetValue(moduleId, out var settings))
             throw new Belbeza.Core.Api.ApiException("module_inactive", "Módulo inativo.", 403);
         long version;
@@ -59,7 +69,7 @@ public sealed class HubCloudStub(string rosterJson, IReadOnlyDictionary<string, 
     /// <summary>Takes each operation once: a repeated op id answers as a duplicate of the first.</summary>
     public Task<HubReplayResult> ReplayAsync(HubReplayRequest body, CancellationToken ct = default)
     {
-        if (Offline) throw new HttpRequestException("Sem conexão com a nuvem.");
+        Reach();
         var results = new List<HubReplayItem>();
         lock (_lock)
         {

@@ -354,6 +354,7 @@ public sealed class HubServerTests
         var id = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(5))).Body!["id"]!.GetValue<string>();
         await h.SendAsync("POST", $"/api/app/tables/accounts/{id}/items", Launch(1));
 
+        h.Cloud.Offline = false;
         Assert.True(await h.Mirror.RefreshAsync("tables"));
         var (status, account) = await h.SendAsync("GET", $"/api/app/tables/accounts/{id}");
         Assert.Equal(HttpStatusCode.OK, status);
