@@ -5,6 +5,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json.Nodes;
 using Belbeza.Core.Hub;
+using Belbeza.Core.Hub.Client;
 using Belbeza.Core.Security;
 using Belbeza.Stubs;
 
@@ -12,8 +13,9 @@ namespace BelbezaCore.Tests;
 
 /// <summary>The store hub as <c>HubRuntime.StartAsync</c> builds it (HubDb in a temporary folder, the
 /// roster, the login service, the engine, the replay sender, an in-memory P-256 certificate), served
-/// on 127.0.0.1 and called over HTTPS with signed device requests. HubRuntime itself needs Windows
-/// key storage.</summary>
+/// on 127.0.0.1 and called over HTTPS with device requests signed as <c>HubClient</c> signs them.
+/// HubRuntime needs Windows key storage, and HubClient keeps the hub's address and the operator's
+/// token in the DPAPI <c>SecretStore</c>, which is Windows only.</summary>
 public sealed class HubHarness : IAsyncDisposable
 {
     public const string DeviceId = "dev-1";
@@ -77,7 +79,7 @@ public sealed class HubHarness : IAsyncDisposable
         var pin = HubCertificate.SpkiPin(cert);
         Http = new HttpClient(new HttpClientHandler
         {
-            ServerCertificateCustomValidationCallback = (_, c, _, _) => c is not null && HubCertificate.SpkiPin(c) == pin,
+            ServerCertificateCustomValidationCallback = (_, c, _, _) => HubClient.PinMatches(c, pin),
         }) { BaseAddress = new Uri($"https://127.0.0.1:{Server.Port}") };
     }
 
@@ -111,24 +113,31 @@ public sealed class HubHarness : IAsyncDisposable
 
     private static JsonObject Level(int n) => new() { ["level"] = n };
 
-    /// <summary>A request signed as the roster's device: the same text <c>BelbezaApi</c> signs.
+    /// <summary>The roster device's signer: its key and pairing secret.</summary>
+    private sealed class DeviceSigner(ECDsa key, string secret) : IHubDeviceSigner
+    {
+        public string Authorization() => $"Device {DeviceId}.{secret}";
+        public string Sign(string payload) => Convert.ToBase64String(
+            key.SignData(Encoding.UTF8.GetBytes(payload), HashAlgorithmName.SHA256, DSASignatureFormat.Rfc3279DerSequence));
+        public long ClockOffsetMs { get; set; }
+    }
+
+    /// <summary>A request signed as the roster's device, as <c>HubClient</c> signs it.
     /// <paramref name="fault"/> spoils one part: "signature" (signs another target), "clock" (a time
     /// ten minutes off), "secret" (a wrong pairing secret), "replay" (sends the same request twice).</summary>
     public async Task<(HttpStatusCode Status, JsonNode? Body)> SendAsync(string method, string target, JsonNode? body = null,
         string? fault = null)
     {
+        var signer = new DeviceSigner(_deviceKey, fault == "secret" ? "other" : Secret) { ClockOffsetMs = fault == "clock" ? -600_000 : 0 };
         var bytes = body is null ? [] : Encoding.UTF8.GetBytes(body.ToJsonString());
-        var at = DateTimeOffset.UtcNow.AddMinutes(fault == "clock" ? -10 : 0).ToUnixTimeMilliseconds();
-        var time = at.ToString(System.Globalization.CultureInfo.InvariantCulture);
-        var payload = $"{time}\n{method}\n{(fault == "signature" ? target + "x" : target)}\n{DeviceIdentity.Sha256Hex(bytes)}";
-        var signature = Convert.ToBase64String(
-            _deviceKey.SignData(Encoding.UTF8.GetBytes(payload), HashAlgorithmName.SHA256, DSASignatureFormat.Rfc3279DerSequence));
-        if (fault == "replay") await SendOnceAsync(method, target, bytes, time, signature, Secret);
-        return await SendOnceAsync(method, target, bytes, time, signature, fault == "secret" ? "other" : Secret);
+        var time = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + signer.ClockOffsetMs).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        var signature = signer.Sign(HubDeviceAuthenticator.SigningPayload(time, method, fault == "signature" ? target + "x" : target, bytes));
+        if (fault == "replay") await SendOnceAsync(method, target, bytes, time, signature, signer.Authorization());
+        return await SendOnceAsync(method, target, bytes, time, signature, signer.Authorization());
     }
 
     private async Task<(HttpStatusCode Status, JsonNode? Body)> SendOnceAsync(string method, string target, byte[] bytes,
-        string time, string signature, string secret)
+        string time, string signature, string authorization)
     {
         using var req = new HttpRequestMessage(new HttpMethod(method), target);
         if (bytes.Length > 0 || method is "POST" or "PUT")
@@ -136,7 +145,7 @@ public sealed class HubHarness : IAsyncDisposable
             req.Content = new ByteArrayContent(bytes);
             req.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
         }
-        req.Headers.TryAddWithoutValidation("Authorization", $"Device {DeviceId}.{secret}");
+        req.Headers.TryAddWithoutValidation("Authorization", authorization);
         req.Headers.Add("X-Device-Time", time);
         req.Headers.Add("X-Device-Signature", signature);
         if (Token is not null) req.Headers.Add("X-Operator-Token", Token);
@@ -241,20 +250,6 @@ public sealed class HubServerTests
     }
 
     [Fact]
-    public async Task Tab_opens_under_its_number_and_takes_items()
-    {
-        await using var h = await HubHarness.StartAsync();
-        await h.LoginAsync();
-        var (opened, tab) = await h.SendAsync("POST", "/api/app/tabs/accounts", Open(15));
-        Assert.Equal(HttpStatusCode.Created, opened);
-        var id = tab!["id"]!.GetValue<string>();
-        Assert.Equal(1000, (await h.SendAsync("POST", $"/api/app/tabs/accounts/{id}/items", Launch(1))).Body!["dueCents"]!.GetValue<long>());
-        var live = (await h.SendAsync("GET", "/api/app/tabs/live")).Body!;
-        var listed = Assert.Single(live["accounts"]!.AsArray());
-        Assert.Equal(15, listed!["tableNumber"]!.GetValue<int>());
-    }
-
-    [Fact]
     public async Task Items_move_and_a_merge_comes_apart_into_new_accounts_without_the_target_key()
     {
         await using var h = await HubHarness.StartAsync();
@@ -272,6 +267,20 @@ public sealed class HubServerTests
         await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/merge", new JsonObject { ["fromAccountId"] = seven });
         var (unmerged, _) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/unmerge", new JsonObject { ["fromAccountId"] = seven });
         Assert.Equal(HttpStatusCode.OK, unmerged);
+    }
+
+    [Fact]
+    public async Task Tab_opens_under_its_number_and_takes_items()
+    {
+        await using var h = await HubHarness.StartAsync();
+        await h.LoginAsync();
+        var (opened, tab) = await h.SendAsync("POST", "/api/app/tabs/accounts", Open(15));
+        Assert.Equal(HttpStatusCode.Created, opened);
+        var id = tab!["id"]!.GetValue<string>();
+        Assert.Equal(1000, (await h.SendAsync("POST", $"/api/app/tabs/accounts/{id}/items", Launch(1))).Body!["dueCents"]!.GetValue<long>());
+        var live = (await h.SendAsync("GET", "/api/app/tabs/live")).Body!;
+        var listed = Assert.Single(live["accounts"]!.AsArray());
+        Assert.Equal(15, listed!["tableNumber"]!.GetValue<int>());
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Belbeza.Core.Api;
 using Belbeza.Core.Hub;
+using Belbeza.Core.Hub.Client;
 using Belbeza.Core.Kitchen;
 using Belbeza.Core.Kitchen.Network;
 using Belbeza.Core.Security;
@@ -73,11 +74,13 @@ public sealed class KitchenHubTests : IDisposable
         await run;
     }
 
-    /// <summary>What <c>BelbezaApi</c> sends for the local routes, sent to the hub as a device on the store's network does.</summary>
+    /// <summary>What <c>BelbezaApi</c> sends for the local routes, sent to the hub as a device on the store's network does:
+    /// the routes <see cref="HubRemoteRoutes"/> gives the hub (which itself needs HubClient's Windows-only store).</summary>
     sealed class HubRoutes(HubHarness hub) : IApiLocalRoutes
     {
         public async Task<LocalApiResponse> TryHandleAsync(string method, string path, string body, CancellationToken ct = default)
         {
+            if (HubRemoteRoutes.ModuleOf(method, path) is null) return null!;
             var (status, json) = await hub.SendAsync(method, path, body is null ? null : JsonNode.Parse(body));
             return new LocalApiResponse((int)status, json?.ToJsonString() ?? "");
         }
