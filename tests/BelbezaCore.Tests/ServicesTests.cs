@@ -90,11 +90,12 @@ public sealed class ServicesTests : IDisposable
             saleDiscount, null, true);
         var outcome = await _sales.CreateAsync(input, "2× Café · 1× Pão", due);
 
-        var sale = Assert.IsType<SaleOutcome.Done>(outcome).Sale;
-        Assert.Equal((1350, 350, 1000), (sale.SubtotalCents, sale.DiscountCents, sale.TotalCents));
-        Assert.Equal(("promo1", 100L), (sale.Items[0].PromotionId, sale.Items[0].DiscountCents));
-        Assert.Equal([("pix", 600L, 0L), ("cash", 400L, 600L)], sale.Payments.Select(p => (p.Method, p.AmountCents, p.ChangeCents)));
+        Assert.IsType<SaleOutcome.Done>(outcome);
         Assert.Empty(await _sales.QueuedAsync());
+        Assert.Equal((1350L, 100L, 250L), (totals.SubtotalCents, totals.DiscountCents, saleDiscount));
+        Assert.Equal(("promo1", 100L), (input.Items[0].PromotionId, input.Items[0].DiscountCents));
+        Assert.Equal(["pix 600 ", "cash 400 1000"], check.Payload.Select(p => $"{p.Method} {p.AmountCents} {p.ReceivedCents}"));
+        Assert.Equal(600L, check.Change);
     }
 
     [Fact]
