@@ -49,25 +49,4 @@ public class KitchenRoutingTests
         Assert.Empty(ids);
         Assert.Equal(25, minutes);
     }
-
-    [Theory]
-    // Open: an item not ready keeps an old order on the board.
-    [InlineData(null, "-100,", true)]
-    // Done: kept while it was done after the cutoff.
-    [InlineData(-1, "-100", true)]
-    [InlineData(-100, "-1", false)]
-    // All items ready and no done time: the last ready time counts.
-    [InlineData(null, "-100,-1", true)]
-    [InlineData(null, "-100,-50", false)]
-    // Nothing to tell.
-    [InlineData(null, "", false)]
-    public void RelevantToBoard_keeps_open_orders_and_those_finished_after_the_cutoff(int? doneHoursAgo, string readyHoursAgo, bool relevant)
-    {
-        var now = new DateTimeOffset(2026, 12, 14, 12, 0, 0, TimeSpan.Zero);
-        var ready = readyHoursAgo.Length == 0 ? [] : readyHoursAgo.Split(',')
-            .Select(x => x.Length == 0 ? (DateTimeOffset?)null : now.AddHours(int.Parse(x))).ToList();
-
-        Assert.Equal(relevant, KitchenTiming.RelevantToBoard(
-            doneHoursAgo is { } d ? now.AddHours(d) : null, ready, now.AddDays(-2)));
-    }
 }

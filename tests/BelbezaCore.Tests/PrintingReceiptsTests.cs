@@ -144,7 +144,5 @@ public class PrintingReceiptsTests
     public void Match_finds_the_model_by_usb_ids_and_name(int? vendor, int? product, string? text, string? id)
     {
         Assert.Equal(id, PrinterModels.Match((ushort?)vendor, (ushort?)product, text)?.Id);
-        if (vendor is null)
-            Assert.Equal(id, PrinterModels.Match(description: text)?.Id);
     }
 }

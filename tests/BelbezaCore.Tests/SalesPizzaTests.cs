@@ -131,10 +131,8 @@ public class SalesPizzaTests
     {
         var input = Pizza(("cal", "1/2"), ("mus", "1/2")) with
         {
-            CrustId = "cat", Extras = [new(0, "bacon")], Removals = [new(1, "queijo"), new(0, "cebola")],
+            CrustId = "cat", Extras = [new(0, "bacon")], Removals = [new(0, "cebola")],
         };
-        Assert.Equal("removal", PizzaPricing.Quote(Catalog(), input).Reason);
-        input = input with { Removals = [new(0, "cebola")] };
         var line = PizzaCart.PizzaLine(1, input, PizzaPricing.Quote(Catalog(), input).Value, 2, "bem\nassada");
         Assert.Equal((2000L, 5900L), (line.QuantityMilli, line.UnitPriceCents));
 

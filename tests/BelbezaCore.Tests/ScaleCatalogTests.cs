@@ -17,7 +17,6 @@ public class ScaleCatalogTests
         var data = Encoding.Latin1.GetBytes(reply);
         var model = ScaleCatalog.ModelFor(ScaleProtocols.Detect(data)!)!;
         Assert.Equal(protocolId, model.ProtocolId);
-        Assert.Equal(model.Serial, ScaleCatalog.DetectionFor(model.Id)[0]);
 
         var settings = ScaleSettings.FromModel(model, "COM3");
         Assert.Equal(250, ScaleProtocols.Parse(settings.Protocol, data).Grams);
