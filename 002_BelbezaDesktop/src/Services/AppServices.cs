@@ -664,7 +664,6 @@ public sealed class AppServices : ObservableObject, IDisposable
         Hub.Dispose();
         Updates.Dispose();
         Scale.Dispose();
-        (Printer as IDisposable)?.Dispose();
         _hubClient.Dispose();
         CloseData();
         Api.Dispose();
