@@ -122,6 +122,8 @@ public sealed partial class PurchaseEditorViewModel : ObservableObject
         SaveCommand.NotifyCanExecuteChanged();
     }
 
+    private bool CanSave => !Busy && Lines.Count > 0 && Lines.All(l => l.QtyMilli > 0);
+
     [RelayCommand(CanExecute = nameof(CanSave))]
     private async Task SaveAsync()
     {

@@ -44,6 +44,8 @@ public sealed partial class ComandeiraNumberViewModel : ObservableObject
     /// </summary>
     private int? Parsed => int.TryParse(Number, NumberStyles.None, CultureInfo.InvariantCulture, out var n) && n is >= 1 and <= 9999 ? n : null;
 
+    private bool CanConfirm => Parsed is not null;
+
     [RelayCommand(CanExecute = nameof(CanConfirm))]
     private void Confirm()
     {

@@ -199,14 +199,3 @@ public static class Denied
         return "Acesso negado. " + Sections.DeniedText(route);
     }
 }
-
-/// <summary>
-/// One day's bar of the sales chart: <see cref="Label"/> its caption,
-/// <see cref="Tooltip"/> its hover text, <see cref="Height"/> the bar's height.
-/// </summary>
-public sealed record DayBar(string Label, string Tooltip, double Height, bool Today);
-
-/// <summary>One sale of the day for the dashboard list.</summary>
-public sealed record RecentRow(
-    string Id, string Number, string When, string Items,
-    string Total, bool Canceled);

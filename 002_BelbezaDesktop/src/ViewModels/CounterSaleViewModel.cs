@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Belbeza.Core;
 using Belbeza.Core.Api;
-using Belbeza.Core.Hardware;
 using Belbeza.Core.Sales;
 using Belbeza.Desktop.Services;
 

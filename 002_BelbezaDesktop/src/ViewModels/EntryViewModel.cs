@@ -129,6 +129,8 @@ public sealed partial class EntryViewModel : ObservableObject
         SettleCommand.NotifyCanExecuteChanged();
     }
 
+    private bool CanSettleNow => CanSettle && !Busy && Money.MaskToCents(Amount) > 0 && Docs.ParseDateBr(PaidOn) is not null;
+
     [RelayCommand(CanExecute = nameof(CanSettleNow))]
     private async Task SettleAsync()
     {

@@ -5,10 +5,8 @@ using System.Globalization;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Belbeza.Core.Api;
-using Belbeza.Core.Catalog;
 using Belbeza.Core.Sales;
 using Belbeza.Desktop.Services;
-using Belbeza.Desktop.Shell;
 
 namespace Belbeza.Desktop.ViewModels;
 
@@ -331,6 +329,8 @@ public sealed partial class FlavorTile(PizzaFlavor flavor, int code, string pric
     /// </summary>
     [ObservableProperty, NotifyPropertyChangedFor(nameof(IsChosen))]
     public partial int? Slot { get; set; }
+
+    public bool IsChosen => Slot is not null;
 
     [ObservableProperty]
     public partial string? SlotText { get; set; }

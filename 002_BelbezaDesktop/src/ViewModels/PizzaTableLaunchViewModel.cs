@@ -121,6 +121,8 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 	[ObservableProperty] [NotifyPropertyChangedFor(nameof(Confirming), nameof(ConfirmText))]
 	public partial int? ConfirmNumber { get; private set; }
 
+	public bool Confirming => ConfirmNumber is not null;
+
 	public string ConfirmText => ConfirmNumber is { } n
 		? $"A mesa {n} não está aberta. Abrir a mesa {n} (garçom: você) e lançar o pedido?"
 		: "";
@@ -133,6 +135,8 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 	/// <summary>Com sucesso: conta, nº e se é comanda — só mostra a mensagem.</summary>
 	[ObservableProperty] [NotifyPropertyChangedFor(nameof(IsDone), nameof(DoneText), nameof(OpenAccountText))]
 	public partial (string Id, int Number, bool Tab)? Done { get; private set; }
+
+	public bool IsDone => Done is not null;
 
 	public string DoneText => Done is { } d ? PizzaTableLaunch.LaunchedText(d.Tab, d.Number) : "";
 
@@ -167,6 +171,8 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 	}
 
 	/// <summary>Abre a mesa digitada (mostrando a confirmação antes, se ainda for o caso) ou lança nela.</summary>
+	private bool CanLaunchNumber() => !Busy && Parsed is not null;
+
 	[RelayCommand(CanExecute = nameof(CanLaunchNumber))]
 	private async Task LaunchNumberAsync()
 	{
@@ -194,6 +200,8 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 	private Task EnterNumberAsync() => Confirming ? OpenAndLaunchAsync() : LaunchNumberAsync();
 
 	/// <summary>Aceitou abrir a mesa do número digitado: abre (garçom da conta: você) e lança o trecho nela.</summary>
+	private bool CanOpenAndLaunch() => !Busy;
+
 	[RelayCommand(CanExecute = nameof(CanOpenAndLaunch))]
 	private async Task OpenAndLaunchAsync()
 	{

@@ -1,8 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Belbeza.Core.Catalog;
-using Belbeza.Core.Identity;
-using Belbeza.Core.Logging;
 using Belbeza.Core.Sales;
 
 namespace Belbeza.Desktop.ViewModels;
@@ -67,6 +64,8 @@ public sealed partial class PromotionItemViewModel : ObservableObject
     // Aviso no próprio armado (orientação, não bloqueio): desconto igual ou maior que o preço zera o item.
     public string? Warning => IsAmount && PriceCents is { } price && Units is { } units && units >= price
         ? "Desconto igual ou maior que o preço: o produto sai de graça." : null;
+
+    public bool Valid => Units is not null;
 
     [RelayCommand] private void Remove() => _owner.RemoveItem(this);
 

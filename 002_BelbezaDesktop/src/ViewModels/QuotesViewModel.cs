@@ -1,4 +1,5 @@
 namespace Belbeza.Desktop.ViewModels;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 /// <summary>
 /// The Orçamentos page's view model.

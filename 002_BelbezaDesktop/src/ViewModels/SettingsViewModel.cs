@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Data.Sqlite;
 using Belbeza.Core;
-using Belbeza.Core.Sections;
 using Belbeza.Desktop.Services;
 
 namespace Belbeza.Desktop.ViewModels;

@@ -128,6 +128,8 @@ namespace Belbeza.Desktop.ViewModels {
                 : Money.ParseQuantity(Quantity) is { } c ? c / 1000.0 : null)
             : Money.ParseQuantity(Quantity) is { } q ? q / 1000.0 : null;
 
+        private bool CanMoveNow => CanMove && !Busy && Qty is not null;
+
         [RelayCommand(CanExecute = nameof(CanMoveNow))]
         private async Task MoveAsync() {
             Busy = true;

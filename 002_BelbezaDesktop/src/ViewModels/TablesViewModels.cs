@@ -6,7 +6,6 @@ using CommunityToolkit.Mvvm.Input;
 using Belbeza.Core.Api;
 using Belbeza.Core.Sales;
 using Belbeza.Core.Services;
-using Belbeza.Core.Timing;
 using Belbeza.Desktop.Services;
 
 namespace Belbeza.Desktop.ViewModels;
@@ -119,6 +118,8 @@ public sealed partial class TableFeeSettingsViewModel : ObservableObject
         MessageIsError = true;
         Message = e.Offline ? "Sem internet: a taxa de serviço só muda online." : Tables.Error(e, Module == "tabs");
     }
+
+    private bool CanSave => CanEdit && Tables.ParseFeePercent(Percent) is not null;
 
     [RelayCommand(CanExecute = nameof(CanSave))]
     private async Task SaveAsync()

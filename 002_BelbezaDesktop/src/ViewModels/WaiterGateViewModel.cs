@@ -1,4 +1,6 @@
 namespace Belbeza.Desktop.ViewModels;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 
 using System.Windows.Input;
 using Belbeza.Core.Sales;

@@ -1,5 +1,7 @@
 using System.Globalization;
 using System.Linq;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using Belbeza.Core.Sales;
 using Belbeza.Core.Scales;
 using Belbeza.Desktop.Services;
