@@ -17,7 +17,7 @@ public sealed class TableService(BelbezaApi api, string module = "tables")
     /// <param name="version">Poll cursor; pass null for the full read.</param>
     /// <param name="ct">Cancels the request.</param>
     /// <returns>The live state.</returns>
-    public Task<TableLive> LiveAsync(long? version, CancellationToken ct = default) =>
+    public Task<TableLive> LiveAsync(long? version = null, CancellationToken ct = default) =>
         api.GetAsync($"{B}/live{BelbezaApi.Query(("version", version?.ToString(CultureInfo.InvariantCulture)))}", BelbezaJson.Default.TableLive, ct);
 
     /// <summary>Replaces the module settings.</summary>
@@ -41,7 +41,7 @@ public sealed class TableService(BelbezaApi api, string module = "tables")
     /// <param name="waiterId">Who serves (employee login); null or blank for none.</param>
     /// <param name="ct">Cancels the request.</param>
     /// <returns>The opened graph.</returns>
-    public Task<TableAccount> OpenAsync(int tableNumber, int people, bool? coverCharged, string? waiterId = null, CancellationToken ct = default) =>
+    public Task<TableAccount> OpenAsync(int tableNumber, int people, bool? coverCharged = null, string? waiterId = null, CancellationToken ct = default) =>
         api.PostAsync($"{B}/accounts", OpenInput(tableNumber, people, coverCharged, waiterId: waiterId), BelbezaJson.Default.TableOpenInput, BelbezaJson.Default.TableAccount, ct);
 
     /// <summary>Opens a tab (individual or shared, optionally linked, optionally with a number).</summary>
@@ -53,8 +53,8 @@ public sealed class TableService(BelbezaApi api, string module = "tables")
     /// <param name="tabNumber">Tab number; null lets the server assign.</param>
     /// <param name="ct">Cancels the request.</param>
     /// <returns>The opened graph.</returns>
-    public Task<TableAccount> OpenTabAsync(bool individual, int people, bool? coverCharged,
-        string? linkedTableId, string? waiterId = null, int? tabNumber = null, CancellationToken ct = default) =>
+    public Task<TableAccount> OpenTabAsync(bool individual, int people, bool? coverCharged = null,
+        string? linkedTableId = null, string? waiterId = null, int? tabNumber = null, CancellationToken ct = default) =>
         api.PostAsync($"{B}/accounts", OpenInput(tabNumber, individual ? 1 : people,
             coverCharged, individual, linkedTableId, waiterId),
             BelbezaJson.Default.TableOpenInput, BelbezaJson.Default.TableAccount, ct);
