@@ -169,7 +169,7 @@ public sealed class BurgerStackBoard : Viewbox
         var count = Math.Clamp(Patties, 1, 3);
         var variant = p.Variant(count);
         // No sectors: one default patty.
-        var src = Sectors ?? new[] { new PizzaSector(Kit.Flavor("classico"), 0, 12, "default") };
+        var src = Sectors ?? new[] { new PizzaSector(Kit.Flavor("classico"), 0, 12, "default", "") };
         var groups = BurgerLayers.SlotLooks(src, s => s.Twelfths, variant.Slots.Count);
         // Layers match by key strings, so an unchanged ingredient is reused
         // instead of replaying its fall-in.

@@ -1,3 +1,4 @@
+using System.IO;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Threading;
@@ -212,7 +213,7 @@ public sealed class DeviceStatus
     }
 
     private static bool Answered(ScaleState state) =>
-        state is not (ScaleState.Unreachable or ScaleState.Error);
+        state is not (ScaleState.NoResponse or ScaleState.Invalid);
 
     private static void Set(DeviceIndicator i, bool ok, string tip)
     {

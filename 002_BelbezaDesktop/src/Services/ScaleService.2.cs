@@ -241,7 +241,7 @@ public sealed partial class ScaleService : ObservableObject, IDisposable
             return false;
         }
 
-        static bool Alive(ScaleState state) => state is not (ScaleState.NoResponse or ScaleState.Offline);
+        static bool Alive(ScaleState state) => state is not ScaleState.NoResponse;
     }
 
     /// <summary>Há tela ouvindo o peso agora.</summary>
@@ -357,7 +357,7 @@ public sealed partial class ScaleService : ObservableObject, IDisposable
             {
                 // Porta some/trava no meio: zera a estabilização e tenta de novo.
                 stabilizer.Reset();
-                Publish(new ScaleLive(new ScaleWeight(ScaleState.Offline, null, false, false, e.Message),
+                Publish(new ScaleLive(new ScaleWeight(ScaleState.NoResponse, null, false, false, e.Message),
                     null, e.Message, DateTime.Now));
                 // Two seconds between reconnect attempts keeps a missing port from being reopened
                 // in a tight loop.

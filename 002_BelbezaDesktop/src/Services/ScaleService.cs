@@ -15,7 +15,7 @@ public sealed record ScalePort(
     string? FriendlyName,
     ushort? Vendor,
     ushort? Product,
-    string Chip,
+    string? Chip = null,
     UsbScaleDevice? Device = null)
 {
     /// <summary>Título da porta, montado pelo catálogo de balanças.</summary>

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -179,7 +180,7 @@ public sealed partial class CashViewModel : ObservableObject, IActivatable
             // Once the screen has shown data, a later failed refresh keeps the last view on screen
             // instead of replacing it with an error.
             if (!Loaded)
-                Error = Denied.Of(_s, e, global::Belbeza.Core.Route.Caixa) ?? (e.Offline || e.HubOffline
+                Error = Denied.Of(_s, e, global::Belbeza.Core.Route.Cash) ?? (e.Offline || e.HubOffline
                 ? "Sem internet: o caixa aparece quando a conexão voltar."
                 : e.Message);
         }

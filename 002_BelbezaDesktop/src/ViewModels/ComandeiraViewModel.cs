@@ -170,7 +170,7 @@ public sealed partial class ComandeiraViewModel : ObservableObject, IActivatable
         {
             // The colour index advances for every product, matching or not, so a product keeps the
             // same colour whatever the search text.
-            string cat = Belbeza.Core.Sales.CategoryColors.All[i++ % Belbeza.Core.Sales.CategoryColors.All.Count];
+            var cat = Belbeza.Core.Sales.CategoryColors.All[i++ % Belbeza.Core.Sales.CategoryColors.All.Count];
             TilePaint paint = CategoryPaints.Of(cat);
             // An empty normalized query shows every weighed product; matching is ordinal on the
             // normalized description plus code.
@@ -385,7 +385,7 @@ public sealed partial class ComandeiraViewModel : ObservableObject, IActivatable
             ComandeiraTap tap = ComandeiraScale.Tap(w, fresh, warmUp, p.TareGrams, _awaitClear);
             switch (tap.Action)
             {
-                case ComandeiraTapAction.Print:
+                case ComandeiraTapAction.Issue:
                     // Set before issuing so a second tap on the same still reading is refused
                     // until a fresh reading shows the scale cleared again.
                     _awaitClear = true; // the same (still) reading cannot fire a second ticket

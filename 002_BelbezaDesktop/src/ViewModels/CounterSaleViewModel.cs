@@ -26,7 +26,7 @@ public sealed partial class CounterSaleViewModel : ObservableObject, IDialogAnch
         // A sale left finished from an earlier use is cleared, so the dialog opens on an empty
         // sale.
         if (Pos.Done is not null) Pos.Restart();
-        Pdv = new PdvViewModel(s, pos, counter: true);
+        Pdv = new PdvViewModel(s, pos, inDialog: true);
         onPos = (_, e) =>
         {
             // Only records the finish; closing and the done callback happen in Returned.

@@ -45,7 +45,7 @@ public sealed partial class HomeViewModel : ObservableObject, IActivatable, IDis
     /// <summary>Quem pode abrir a venda: esta aba so aparece para isso.</summary>
     public bool CanPdv => Shell.CanOpen(Route.Pdv);
     /// <summary>Quem abre gaveta e faz Suprimento/Sangria: so aparece para isso.</summary>
-    public bool CanCash => Shell.CanOpen(Route.CashReport);
+    public bool CanCash => Shell.CanOpen(Route.Cash);
 
     [ObservableProperty] public partial DashboardData? Data { get; private set; }
     [ObservableProperty] public partial string? Error { get; private set; }

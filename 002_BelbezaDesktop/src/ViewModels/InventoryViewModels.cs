@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Belbeza.Core;
 using Belbeza.Core.Api;
 using Belbeza.Core.Sales;
 using Belbeza.Desktop.Services;

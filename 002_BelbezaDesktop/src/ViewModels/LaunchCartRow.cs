@@ -35,6 +35,7 @@ public sealed partial class LaunchCartRow : ObservableObject
     public string Price => Product.PriceCents is { } p ? Money.Brl(p) : "sem preço";
     /// <summary>The weighed amount in grams, set once at add: what the OrderItem sends.</summary>
     public long? Grams { get; }
+    public bool Weighed => Grams is not null;
     /// <summary>How many of the item, on a line sold by the unit.</summary>
     [ObservableProperty, NotifyPropertyChangedFor(nameof(QuantityText), nameof(Total))]
     public partial int Quantity { get; set; } = 1;

@@ -100,7 +100,7 @@ public sealed partial class ObservationPickerViewModel : ObservableObject, IOver
 
   public bool HasText => Picker.Text.Length > 0;
   public string Note => Picker.Note;
-  public bool HasQuantity => Picker.HasQuantity;
+  public bool HasQuantity => Picker.Quantity is not null;
   /// <summary>
   /// Without a quantity set in the picker, the sale uses 1.
   /// </summary>

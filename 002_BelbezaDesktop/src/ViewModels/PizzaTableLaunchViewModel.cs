@@ -33,8 +33,8 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 	{
 		_s = s;
 		_owner = owner;
-		CanTables = Allowed(s.Me, Route.Mesas, "tables");
-		CanTabs = Allowed(s.Me, Route.Comandas, "tabs");
+		CanTables = Allowed(s.Me, Route.Tables, "tables");
+		CanTabs = Allowed(s.Me, Route.Tabs, "tabs");
 		// Mesa primeiro se o garçom pode; senão a comanda.
 		_tabs = !CanTables && CanTabs;
 		_ = LoadAsync();
@@ -46,7 +46,7 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 
 	/// <summary>Há alguma das duas contas (mesa ou comanda) em que lançar.</summary>
 	public static bool Available(MeInfo? me) =>
-		Allowed(me, Route.Mesas, "tables") || Allowed(me, Route.Comandas, "tabs");
+		Allowed(me, Route.Tables, "tables") || Allowed(me, Route.Tabs, "tabs");
 
 	/// <summary>Pode lançar na mesa (rota + módulo).</summary>
 	public bool CanTables { get; }
@@ -186,9 +186,9 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 		var (target, found) = PizzaTableLaunch.Find(_all, n);
 		switch (target)
 		{
-			case PizzaTableTarget.Valid: await LaunchAsync(found!.Id, n); break;
+			case PizzaTableTarget.Existing: await LaunchAsync(found!.Id, n); break;
 			// Em pré-conta o servidor bloqueia o lançamento; não adianta perguntar.
-			case PizzaTableTarget.Blocked: Error = $"A mesa {n} está em pré-conta (bloqueada para lançamentos). Peça ao caixa para reabrir ou escolha outra."; break;
+			case PizzaTableTarget.Locked: Error = $"A mesa {n} está em pré-conta (bloqueada para lançamentos). Peça ao caixa para reabrir ou escolha outra."; break;
 			// Any other result is treated as not open, and the user is asked to confirm before the
 			// table is opened.
 			default: ConfirmNumber = n; break;

@@ -372,7 +372,7 @@ public sealed partial class PizzeriaViewModel : ObservableObject, IActivatable, 
         _comboEditors.Clear();
         foreach (var (position, builder) in Draft.Builders)
         {
-            _comboEditors[position] = Watch(new PizzaEditorViewModel(builder, combo: true));
+            _comboEditors[position] = Watch(new PizzaEditorViewModel(builder, inCombo: true));
         }
         RefreshCombo();
         RefreshEditor();

@@ -11,6 +11,14 @@ namespace Belbeza.Desktop.ViewModels;
 public sealed partial class ConfirmedPayRow : ObservableObject
 {
     private PaymentViewModel _host = null!; // setado por quem cria
+    public ConfirmedPayRow(PaymentViewModel host, int index, Belbeza.Core.Sales.PayLine line)
+    {
+        _host = host;
+        Key = line.Key;
+        Label = $"{index}. {line.Label}";
+        Amount = Belbeza.Core.Sales.Money.Brl(line.AmountCents);
+        Detail = line.ReceivedCents is { } r && r > line.AmountCents ? "Troco " + Belbeza.Core.Sales.Money.Brl(r - line.AmountCents) : null;
+    }
     public long Key { get; }
     public string? Label { get; }
     public string? Amount { get; }

@@ -454,8 +454,8 @@ public sealed partial class PromotionEditorViewModel : ObservableObject
         if (cat is null || BulkUnits is not { } units) return;
         // An empty query with categoryId lists the whole category. The 5000 limit is above the
         // 1,000-item cap, so the cap check below sees the full count.
-        var found = await _s.Products.SearchAsync("", active: true,
-            limit: 5000, categoryId: cat.Id);
+        var found = await _s.Products.SearchAsync("", onlyActive: true,
+            limit: 5000, category: cat.Id);
         if (found.Count == 0)
         {
             CategoryMessage = cat.Name + ": nenhum produto ativo nesta categoria.";

@@ -205,7 +205,7 @@ public sealed partial class SalesViewModel : ObservableObject, IActivatable, ICo
         {
             "today" => Belbeza.Core.Sales.SalePeriod.Today,
             "yesterday" => Belbeza.Core.Sales.SalePeriod.Yesterday,
-            "7d" => Belbeza.Core.Sales.SalePeriod.Last7,
+            "7d" => Belbeza.Core.Sales.SalePeriod.Week,
             "custom" => Belbeza.Core.Sales.SalePeriod.Custom,
             _ => Belbeza.Core.Sales.SalePeriod.Month,
         };

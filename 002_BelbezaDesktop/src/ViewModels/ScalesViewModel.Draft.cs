@@ -283,7 +283,7 @@ public sealed partial class ScalesViewModel
             var w = new ScaleStabilizer(ScaleStabilitySource.Scale, settings.EffectiveRules).Push(x.Reading);
             AddLog(x, w);
             // Empty also counts as success; missing grams are shown as 0.
-            Message = x.Reading.State is ScaleState.Stable or ScaleState.Empty
+            Message = x.Reading.State is ScaleState.Weight or ScaleState.Zero
                 ? "Funcionou: " + ScaleFormat.Kg(x.Reading.Grams ?? 0) + ". Toque em Salvar para usar estes ajustes."
                 : ScaleStabilizer.Describe(x.Reading.State);
         }

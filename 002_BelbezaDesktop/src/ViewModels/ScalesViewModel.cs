@@ -140,15 +140,15 @@ public sealed partial class ScalesViewModel : ObservableObject, IActivatable
     {
         var w = live.Weight;
         // Unstable with grams shows the number; unstable without grams shows "instável".
-        WeightText = w.Grams is { } g && w.State is ScaleState.Stable or ScaleState.Unstable or ScaleState.Empty
+        WeightText = w.Grams is { } g && w.State is ScaleState.Weight or ScaleState.Unstable or ScaleState.Zero
             ? ScaleFormat.Kg(g)
             : w.State switch { ScaleState.Negative => "— negativo", ScaleState.Overload => "— sobrecarga", ScaleState.Unstable => "instável", _ => "—" };
         StatusText = w.Message;
         StatusKind = w.State switch
         {
-            ScaleState.Stable => w.Usable ? "stable" : "unstable",
+            ScaleState.Weight => w.Usable ? "stable" : "unstable",
             ScaleState.Unstable => "unstable",
-            ScaleState.Empty => "empty",
+            ScaleState.Zero => "empty",
             _ => "error"
         };
 
@@ -158,7 +158,7 @@ public sealed partial class ScalesViewModel : ObservableObject, IActivatable
             _totalMs += x.ElapsedMs;
             // A faulted exchange counts as a read and as a failure. A missing exchange counts only
             // as a failure, so failures can exceed reads.
-            if (x.Reading.State is ScaleState.Fault or ScaleState.Disconnected) _fails++;
+            if (x.Reading.State is ScaleState.Invalid or ScaleState.NoResponse) _fails++;
             LiveDetail = $"{Summary} · resposta em {x.ElapsedMs} ms";
             AddLog(x, w);
         }
@@ -204,7 +204,7 @@ public sealed partial class ScalesViewModel : ObservableObject, IActivatable
             x.Sent.Length == 0 ? "—" : ScaleBytes.Readable(x.Sent),
             raw.Length == 0 ? "(nada)" : (ascii.Length > 90 ? ascii[..90] + "…" : ascii),
             w.Message + (w.Grams is { } g ? " · " + ScaleFormat.Kg(g) : "") + " · " + x.ElapsedMs + " ms",
-            x.Reading.State is not (ScaleState.Fault or ScaleState.Disconnected),
+            x.Reading.State is not (ScaleState.Invalid or ScaleState.NoResponse),
             ScaleBytes.Hex(raw)));
         while (Log.Count > GraphPoints) Log.RemoveAt(Log.Count - 1);
     }

@@ -48,7 +48,7 @@ public sealed partial class SettingsViewModel : ObservableObject, IActivatable
     public bool CanManagePrinters => s.Me?.IsManager ?? false;
 
     [RelayCommand]
-    private void OpenPrinters() => shell.Open(Route.PdvPrinters);
+    private void OpenPrinters() => shell.Open(Route.Printers);
 
     /// <summary>A linha so aparece para quem pode ver a balanca.</summary>
     public bool ShowScale => s.Me?.CanSeeScale ?? false;
@@ -63,7 +63,7 @@ public sealed partial class SettingsViewModel : ObservableObject, IActivatable
         : "Só gerente ou administrador configuram a balança.";
 
     [RelayCommand]
-    private void OpenScales() => shell.Open(Route.PdvScales);
+    private void OpenScales() => shell.Open(Route.Scales);
 
     /// <summary>
     /// Writes straight through to the printer service, so the setting takes effect without a save

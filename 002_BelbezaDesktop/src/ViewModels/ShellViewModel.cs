@@ -326,7 +326,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
             [
                 Item(Route.Cash, "Caixa", "Icon.Cash"),
                 Item(Route.Pdv, "PDV", "Icon.Scan"),
-                Item(Route.Pizzaria, "Pizzaria", "Icon.Pizza"),
+                Item(Route.Pizzeria, "Pizzaria", "Icon.Pizza"),
                 Item(Route.Acai, "Açaí", "Icon.Acai"),
                 Item(Route.Sorveteria, "Sorveteria", "Icon.Sorvete"),
                 Item(Route.Hamburgueria, "Hamburgueria", "Icon.Burger"),
@@ -334,7 +334,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
                 Item(Route.Tables, "Mesas", "Icon.Table", Route.Sales),
                 Item(Route.Tabs, "Comandas", "Icon.Tab", Route.Sales),
                 Item(Route.Comandeira, "Comandeira", "Icon.Scale", Route.Sales),
-                Item(Route.Cozinha, "Cozinha", "Icon.Chef", Route.Sales),
+                Item(Route.Kitchen, "Cozinha", "Icon.Chef", Route.Sales),
                 Item(Route.Quotes, "Orçamentos", "Icon.Bag"),
                 Item(Route.Promotions, "Promoções", "Icon.PercentTag"),
             ]),
@@ -432,8 +432,8 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
 
     /// <summary>Whether the current screen CAN be brought full screen at all.</summary>
     public static bool SupportsFullScreen(Route route) => route is Route.Pdv
-        or Route.Tables or Route.Tabs or Route.Comandeira or Route.Pizzaria
-        or Route.Acai or Route.Sorveteria or Route.Hamburgueria or Route.Cozinha;
+        or Route.Tables or Route.Tabs or Route.Comandeira or Route.Pizzeria
+        or Route.Acai or Route.Sorveteria or Route.Hamburgueria or Route.Kitchen;
 
     /// <summary>Depends on `Current` too: going off to the not-allowed screen has to release
     /// the whole-window presentation, since that notice belongs to the normal window.</summary>
@@ -507,11 +507,11 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
                 Route.Tables => new TablesViewModel(_s, tabs: false) { Shell = this },
                 Route.Tabs => new TablesViewModel(_s, tabs: true) { Shell = this },
                 Route.Comandeira => new ComandeiraViewModel(_s) { Shell = this },
-                Route.Pizzaria => new PizzeriaViewModel(_s) { Shell = this },
+                Route.Pizzeria => new PizzeriaViewModel(_s) { Shell = this },
                 Route.Acai => new PizzeriaViewModel(_s, ComposedLine.Acai) { Shell = this },
                 Route.Sorveteria => new PizzeriaViewModel(_s, ComposedLine.Sorvete) { Shell = this },
                 Route.Hamburgueria => new PizzeriaViewModel(_s, ComposedLine.Burger) { Shell = this },
-                Route.Cozinha => new KitchenViewModel(_s) { Shell = this },
+                Route.Kitchen => new KitchenViewModel(_s) { Shell = this },
                 _ => new ReportsViewModel(_s),
             };
             _pages[route] = page;

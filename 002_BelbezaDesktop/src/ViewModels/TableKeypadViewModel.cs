@@ -45,7 +45,7 @@ public sealed partial class TableKeypadViewModel : ObservableObject, IWaiterPad
     }
 
     /// <summary>True while the waiter is identifying themselves: the visor shows the login.</summary>
-    public bool AskingLogin => _flow.Stage == TableKeypadStage.AskingLogin;
+    public bool AskingLogin => _flow.Stage == TableKeypadStage.Login;
 
     /// <summary>True while the waiter is typing the table itself.</summary>
     public bool AskingNumber => !AskingLogin;
@@ -255,11 +255,11 @@ public sealed partial class TableKeypadViewModel : ObservableObject, IWaiterPad
         var required = _owner.Services.Me?.WaiterLoginRequired ?? true;
         switch (_flow.Confirm(_owner.Accounts, sequential: _owner.Sequential, required, resolved))
         {
-            case TableKeypadStep.NothingToOpen:
+            case TableKeypadStep.NotOpen:
                 // On the empty-pad path Number is null and the text gets zero.
                 Message = TableKeypad.NotOpenText(Words, _flow.Pad.Number.GetValueOrDefault());
                 break;
-            case TableKeypadStep.RequestLogin: // no login typed yet — back to asking it
+            case TableKeypadStep.AskLogin: // no login typed yet — back to asking it
                 // A fresh login replaces the old one, and NewLogin hooks its Changed event to the
                 // confirm command again.
                 Login = NewLogin();
@@ -283,13 +283,13 @@ public sealed partial class TableKeypadViewModel : ObservableObject, IWaiterPad
         try
         {
             // Any kind other than the two opens goes to an existing account; only
-            // EnterAccountWithWaiter passes the waiter on.
+            // Open passes the waiter on.
             error = decision.Kind switch
             {
-                TableKeypadKind.OpenNumbered => await _owner.OpenAndLaunchAsync(decision.Number, waiter),
+                TableKeypadKind.New or TableKeypadKind.Capture => await _owner.OpenAndLaunchAsync(decision.Number, waiter),
                 TableKeypadKind.OpenNext => await _owner.OpenAndLaunchAsync(null, waiter),
                 _ => await _owner.GoToAccountAsync(decision.AccountId!,
-                    decision.Kind == TableKeypadKind.EnterAccountWithWaiter ? waiter : null),
+                    decision.Kind == TableKeypadKind.Open ? waiter : null),
             };
         }
         finally { Busy = false; }

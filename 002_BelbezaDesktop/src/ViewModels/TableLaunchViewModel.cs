@@ -77,8 +77,8 @@ public sealed partial class TableLaunchViewModel : ObservableObject, IWideDialog
         try {
             if (delayMs > 0) await Task.Delay(delayMs, cts.Token);
             var q = Query.Trim();
-            var rows = await _s.Products.SearchAsync(q, stockItem: true, limit: 120,
-                categoryId: q.Length == 0 && Category.Length > 0 ? Category : null);
+            var rows = await _s.Products.SearchAsync(q, onlyActive: true, limit: 120,
+                category: q.Length == 0 && Category.Length > 0 ? Category : null);
             // A newer search may have started while this one was awaiting; this check keeps older
             // results from overwriting newer ones.
             if (cts.IsCancellationRequested) return;
@@ -132,7 +132,7 @@ public sealed partial class TableLaunchViewModel : ObservableObject, IWideDialog
         if (q.Length == 0) return;
         LocalProduct? p = await _s.Products.ByCodeAsync(q);
         if (p is null) {
-            var found = await _s.Products.SearchAsync(q, stockItem: true, limit: 2);
+            var found = await _s.Products.SearchAsync(q, onlyActive: true, limit: 2);
             // A limit of 2 is enough to tell a single match from several; with two or more results
             // nothing is added.
             if (found is { Count: 1 }) p = found[0];

@@ -150,7 +150,7 @@ public sealed partial class TableOptionsSettingsViewModel : ObservableObject
         MessageIsError = true;
         // Offline failures get their own message, since these settings only change through the
         // server.
-        Message = exception.Offline ? "Sem internet: estes ajustes só mudam online." : Tables.Error(exception);
+        Message = exception.Offline ? "Sem internet: estes ajustes só mudam online." : Tables.Error(exception, false);
     }
 }
 
@@ -245,6 +245,15 @@ public sealed partial class SplitPersonRow : ObservableObject
 public sealed partial class TablePayRow : ObservableObject
 {
     TableReceiveViewModel _owner;
+
+    public TablePayRow(TableReceiveViewModel owner, int index, PayLine line)
+    {
+        _owner = owner;
+        Key = line.Key;
+        Label = $"{index}. {line.Label}";
+        Amount = Money.Brl(line.AmountCents);
+        Detail = line.ReceivedCents is { } r && r > line.AmountCents ? "Troco " + Money.Brl(r - line.AmountCents) : "";
+    }
 
     public long Key { get; }
     public string Label { get; }

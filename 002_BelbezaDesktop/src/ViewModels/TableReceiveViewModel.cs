@@ -369,7 +369,7 @@ public sealed partial class TableReceiveViewModel : ObservableObject, IDisposabl
             var baseMethod = BaseOf(g.Key);
             return baseMethod == "cash"
                 ? new SalePaymentInput(baseMethod, total, Math.Max(SplitReceivedCents, total), null, IdOf(g.Key))
-                : new SalePaymentInput(baseMethod, total, MethodId: IdOf(g.Key));
+                : new SalePaymentInput(baseMethod, total, PaymentMethodId: IdOf(g.Key));
         })
         .ToList();
 
@@ -478,7 +478,7 @@ public sealed partial class TableReceiveViewModel : ObservableObject, IDisposabl
                         "amount",
                         [AmountIsCash
                             ? new SalePaymentInput("cash", AmountCents, AmountReceivedCents, null, IdOf(AmountMethod))
-                            : new SalePaymentInput(BaseOf(AmountMethod), AmountCents, MethodId: IdOf(AmountMethod))]),
+                            : new SalePaymentInput(BaseOf(AmountMethod), AmountCents, PaymentMethodId: IdOf(AmountMethod))]),
                     "items" => new TablePayInput(
                         _requestId,
                         "items",

@@ -447,7 +447,7 @@ public sealed partial class TablesViewModel : ObservableObject, IActivatable, ID
         }
         else if (!CanOperate || !TableRequests.AcceptsItems(account.Status))
             ShowAccount(account.Id);        // só vê (ou já está paga): a conta, sem abrir seleção que vai ser recusada
-        else if (waiter is null && WaiterGate.Start(_s.Me?.WaiterLoginRequired ?? true) == WaiterGateStep.Gate)
+        else if (waiter is null && WaiterGate.Start(_s.Me?.WaiterLoginRequired ?? true) == WaiterGateStep.Ask)
             _s.ShowOverlay(new WaiterGateViewModel(_s, this, account));
         else _s.ShowDialog(new TableLaunchViewModel(_s, this, account, waiter));
     }

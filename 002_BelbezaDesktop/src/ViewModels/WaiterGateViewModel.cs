@@ -74,7 +74,7 @@ public sealed partial class WaiterGateViewModel : ObservableObject, IWaiterPad, 
     {
         if (Busy) return;
         // WaiterGate decides whether Esc clears the typed login or closes the keypad.
-        if (WaiterGate.Escape(Login.Text) == WaiterGateStep.Close) Cancel();
+        if (WaiterGate.Escape(Login.Text) == WaiterGateStep.Cancel) Cancel();
         else
         {
             Login.Reset();
@@ -113,7 +113,7 @@ public sealed partial class WaiterGateViewModel : ObservableObject, IWaiterPad, 
         // Ready alone is not enough to open; a resolved waiter must also be present.
         switch (WaiterGate.Confirm(Login.Text, ready && Login.Resolved is not null))
         {
-            case WaiterGateStep.Open:
+            case WaiterGateStep.Launch:
                 // The overlay may have been closed or replaced while the lookup ran; launching
                 // then would open a table nobody is looking at.
                 if (_s.Overlay != (IOverlay)this) return;   // Esc/Cancel raced the call
@@ -124,7 +124,7 @@ public sealed partial class WaiterGateViewModel : ObservableObject, IWaiterPad, 
                 _s.CloseOverlay();
                 _owner.LaunchOn(_account, null, Launched);
                 return;
-            case WaiterGateStep.Wrong:
+            case WaiterGateStep.Missing:
                 Message = "Digite o login do garçom.";
                 break;
             default:

@@ -71,8 +71,8 @@ public sealed partial class WeighViewModel : ObservableObject, IDisposable
         Show(gross, net, live.Weight.Usable && net > 0);
         // A usable reading at or under the tare gets its own message instead of the scale's.
         Status = live.Weight.Usable && net <= 0 ? "Peso igual ou menor que a tara" : live.Weight.Message;
-        StatusKind = live.Weight.Usable && net > 0 ? "stable" : live.Weight.State is ScaleState.Ready or ScaleState.Stable or ScaleState.InMotion ? "unstable" : "error";
-        ScaleDown = live.Weight.State is ScaleState.PortDown or ScaleState.NoConfig;
+        StatusKind = live.Weight.Usable && net > 0 ? "stable" : live.Weight.State is ScaleState.Zero or ScaleState.Weight or ScaleState.Unstable ? "unstable" : "error";
+        ScaleDown = live.Weight.State is ScaleState.NoResponse;
     });
 
     [RelayCommand]

@@ -7,7 +7,7 @@ using Belbeza.Desktop.ViewModels;
 
 namespace Belbeza.Desktop.Views;
 
-public partial class ObservationPickerView
+public partial class ObservationPickerView : UserControl
 {
     private IInputElement? _focusBefore;
     private ObservationPickerViewModel? _vm;

@@ -1,3 +1,4 @@
+using System.IO;
 using System.ComponentModel;
 using System.Printing;
 using Belbeza.Core.Printing;
