@@ -5,6 +5,7 @@ using System.Windows.Threading;
 using Belbeza.Core.Scales;
 using Belbeza.Core.Security;
 using Belbeza.Desktop.Services.Printing;
+using Belbeza.Desktop.Services.Scales;
 
 namespace Belbeza.Desktop.Services;
 
