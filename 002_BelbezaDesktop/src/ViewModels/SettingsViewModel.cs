@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Data.Sqlite;
 using Belbeza.Core;
-using Belbeza.Core.Sections;
 using Belbeza.Desktop.Services;
 
 namespace Belbeza.Desktop.ViewModels;
@@ -49,7 +48,7 @@ public sealed partial class SettingsViewModel : ObservableObject, IActivatable
     public bool CanManagePrinters => s.Me?.IsManager ?? false;
 
     [RelayCommand]
-    private void OpenPrinters() => shell.Open(Route.PdvPrinters);
+    private void OpenPrinters() => shell.Open(Route.Printers);
 
     /// <summary>A linha so aparece para quem pode ver a balanca.</summary>
     public bool ShowScale => s.Me?.CanSeeScale ?? false;
@@ -64,7 +63,7 @@ public sealed partial class SettingsViewModel : ObservableObject, IActivatable
         : "Só gerente ou administrador configuram a balança.";
 
     [RelayCommand]
-    private void OpenScales() => shell.Open(Route.PdvScales);
+    private void OpenScales() => shell.Open(Route.Scales);
 
     /// <summary>
     /// Writes straight through to the printer service, so the setting takes effect without a save
