@@ -123,6 +123,12 @@ public partial class PosView : UserControl
         if ((sender as FrameworkElement)?.DataContext is CartRow row) Vm?.EditLineCommand.Execute(row);
     }
 
+    // Category tiles: a click picks the category, a second click on it closes the browse
+    void Tile_Click(object sender, MouseButtonEventArgs e)
+    {
+        if ((sender as FrameworkElement)?.DataContext is CategoryTile tile) Vm?.ClickTile(tile);
+    }
+
     static T? FindParent<T>(DependencyObject? d) where T : DependencyObject
     {
         while (d is not null)
