@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -19,7 +18,7 @@ namespace Belbeza.Desktop.Controls;
 public sealed class PizzaBoard : Viewbox
 {
     public static readonly DependencyProperty KitProperty = DependencyProperty.Register(
-        nameof(Kit), typeof(ArtKit), typeof(PizzaBoard), new PropertyMetadata(ArtKit.Pizza, (d, _) => ((PizzaBoard)d).Rebuild()));
+        nameof(Kit), typeof(ArtKit), typeof(PizzaBoard), new PropertyMetadata(ArtKit.Pizza, (d, _) => { ((PizzaBoard)d).Rebuild(); ((PizzaBoard)d).ApplyScale(false); }));
 
     public static readonly DependencyProperty SectorsProperty = DependencyProperty.Register(
         nameof(Sectors), typeof(IReadOnlyList<PizzaSector>), typeof(PizzaBoard), new PropertyMetadata(null, (d, _) => ((PizzaBoard)d).Rebuild()));
@@ -115,7 +114,7 @@ public sealed class PizzaBoard : Viewbox
         _board.Source = kit.Board;
 
         // No sectors: the whole pie (or cup) waits for its first choice.
-        var sectors = Sectors is { Count: > 0 } list ? list : [new PizzaSector(null!, 0, 12, "none", null!, false, false)];
+        IReadOnlyList<PizzaSector> sectors = Sectors is { Count: > 0 } list ? list : [new PizzaSector(null!, 0, 12, "none", null!, false, false)];
         foreach (var s in sectors)
         {
             var shape = Shape(kit, s.Start, s.Twelfths);
@@ -127,7 +126,6 @@ public sealed class PizzaBoard : Viewbox
         if (kit.Profile is not null && kit.Front is { } front)
             _food.Children.Add(new Image { Source = front, Width = frame.Width, Height = frame.Height, Stretch = Stretch.Fill, IsHitTestVisible = false });
         if (sectors.Count > 1) AddLabels(kit, sectors);
-        ApplyScale(false);
     }
 
     /// <summary>The area a sector covers: a wedge of the pie out to the board, or a band of the
