@@ -34,6 +34,7 @@ public sealed class AppServices : ObservableObject, IDisposable
     readonly AccessWatch _access = new();
     readonly Dictionary<string, PizzaService> _menus = new(StringComparer.Ordinal);
     readonly Dictionary<string, DateTime> _menuSyncedAt = new(StringComparer.Ordinal);
+    readonly Dictionary<(string, EventHandler), EventHandler> _menuHandlers = [];
     readonly List<IDialogAnchor> _anchors = [];
     readonly DispatcherTimer _noticeTimer;
     readonly SemaphoreSlim _syncGate = new(1, 1);
@@ -502,11 +503,12 @@ public sealed class AppServices : ObservableObject, IDisposable
         return menu.Catalog;
     }
 
-    /// <summary>Liga (ou, com <paramref name="add"/> falso, desliga) quem ouve as mudanças de um cardápio.</summary>
+    /// <summary>Liga (ou, com <paramref name="add"/> falso, desliga) quem ouve as mudanças de um cardápio,
+    /// avisado na thread da tela (a sincronização termina fora dela).</summary>
     public void OnMenuChanged(ComposedLine line, EventHandler handler, bool add = true)
     {
-        if (add) Menu(line).Changed += handler;
-        else Menu(line).Changed -= handler;
+        if (add) Menu(line).Changed += _menuHandlers[(line.Key, handler)] = (sender, e) => Ui.Post(() => handler(sender, e));
+        else if (_menuHandlers.Remove((line.Key, handler), out var posted)) Menu(line).Changed -= posted;
     }
 
     // ----------------------------------------------------------------- observações e produção
