@@ -62,7 +62,7 @@ namespace Belbeza.Desktop.ViewModels {
         public string Balance => StockText.Qty(Row.Quantity);
 
         // What is being done: in, out or adjust.
-        [ObservableProperty, NotifyPropertyChangedFor(nameof(QuantityLabel), nameof(IsIn))]
+        [ObservableProperty, NotifyPropertyChangedFor(nameof(QuantityLabel), nameof(IsIn)), NotifyCanExecuteChangedFor(nameof(MoveCommand))]
         public partial string Kind { get; set; } = "in";
 
         public bool IsIn => Kind == "in";
