@@ -393,6 +393,27 @@ public sealed partial class KitchenViewModel : ObservableObject, IActivatable, I
         }
     }
 
+    /// <summary>Toque num item (a dica da linha): pendente ou cancelado fica pronto (visto); pronto volta a pendente.</summary>
+    [RelayCommand]
+    private async Task ItemAsync(KitchenItemRow row)
+    {
+        if (row is null || Cards.FirstOrDefault(c => c.Items.Contains(row)) is not { } card) return;
+        try
+        {
+            var order = row.IsReady
+                ? await _s.Kitchen.UndoAsync(card.Id, row.Id).ConfigureAwait(true)
+                : await _s.Kitchen.ReadyAsync(card.Id, row.Id).ConfigureAwait(true);
+            _last = row.IsReady ? null : ("item", card.Id, row.Id, null);
+            CanUndo = _last is not null;
+            ApplyAction(order);
+            Error = null;
+        }
+        catch (ApiException ex)
+        {
+            Error = ex.Message;
+        }
+    }
+
     /// <summary>Desfaz a última ação: o item volta a pendente ou o pedido reabre.</summary>
     [RelayCommand(CanExecute = nameof(CanUndo))]
     private async Task UndoAsync()
