@@ -242,14 +242,30 @@ public sealed partial class HubTablesEngine : IDisposable
             .Select(p => (p, host: r.Host(p.DeviceId)))
             .OrderBy(x => x.host != null ? 0 : 1).ThenBy(x => x.host ?? "", SC.Ordinal)
             .ThenBy(x => x.p.Name, SC.Ordinal).ThenBy(x => x.p.LocalKey, SC.Ordinal)
-            .Select(x => (JsonNode)new JsonObject
+            .Select(x =>
             {
-                ["id"] = x.p.Id,
-                ["deviceId"] = x.p.DeviceId,
-                ["localKey"] = x.p.LocalKey,
-                ["name"] = x.p.Name,
-                ["customName"] = x.p.CustomName,
-                ["sectorIds"] = new JsonArray(PrinterSectors(x.p.Id).Select(s => (JsonNode)s).ToArray()),
+                var o = new JsonObject
+                {
+                    ["id"] = x.p.Id,
+                    ["deviceId"] = x.p.DeviceId,
+                    ["deviceName"] = x.host,
+                    ["localKey"] = x.p.LocalKey,
+                    ["name"] = x.p.Name,
+                    ["customName"] = x.p.CustomName,
+                    ["detectedName"] = x.p.DetectedName,
+                    ["hostname"] = x.p.Hostname,
+                    ["kind"] = x.p.Kind,
+                    ["address"] = x.p.Address,
+                    ["model"] = x.p.Model,
+                    ["online"] = PrinterOnline(x.p, now),
+                    ["reachable"] = PrinterReachable(x.p),
+                    ["hub"] = HubDeviceId != null && x.p.DeviceId == HubDeviceId,
+                    ["sectorIds"] = new JsonArray(PrinterSectors(x.p.Id).Select(s => (JsonNode)s).ToArray()),
+                };
+                // The client's record takes no null for these two: an unknown one is left out.
+                if (x.p.PaperMm is { } mm) o["paperMm"] = mm;
+                if (x.p.LastSeenAt is { } seen) o["lastSeenAt"] = Iso(seen);
+                return (JsonNode)o;
             }).ToArray());
     }
 
