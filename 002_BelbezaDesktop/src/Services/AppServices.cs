@@ -248,6 +248,12 @@ public sealed class AppServices : ObservableObject, IDisposable
         Online = true;
         _access.MeReceived(DateTimeOffset.UtcNow);
         Me = me;
+        await SaveMeAsync(me);
+    }
+
+    /// <summary>Guarda o /me de quem está dentro, para a próxima abertura sem internet.</summary>
+    async Task SaveMeAsync(MeInfo me)
+    {
         try
         {
             await Db.SaveViewAsync(MeView, JsonSerializer.Serialize(me, BelbezaJson.Default.MeInfo),
@@ -316,7 +322,10 @@ public sealed class AppServices : ObservableObject, IDisposable
         Identity.SaveOfflineOperator(normalized);
         _offline = (auth, result);
         OfflineSession = true;
-        Me = OfflineLogin.Me(result.Me!, CachedMe()?.Company);
+        var session = OfflineLogin.Me(result.Me!, CachedMe()?.Company);
+        Me = session;
+        // The remembered session reopens with the saved /me: it must be this operator's, not the last cloud one.
+        await SaveMeAsync(session);
         Operator = normalized;
     }
 
