@@ -196,8 +196,9 @@ public sealed class KitchenPrintService : IDisposable
     /// <summary>A fila da rodada: a da central aqui, a da loja quando este computador tem impressora com setor.</summary>
     private IKitchenJobSource? Source()
     {
-        if (_s.Me?.HasModule("kitchen") != true) return null;
+        // The store PC prints the store's queue whoever is signed in, or nobody: the hub loads the kitchen by the company's modules.
         if (_s.Hub.Runtime is { } runtime) return runtime.KitchenJobs();
+        if (_s.Me?.HasModule("kitchen") != true) return null;
         return PrintEnabled && Links.Any(l => l.SectorIds.Count > 0) ? Device() : null;
     }
 
