@@ -346,6 +346,17 @@ public record ComandeiraTicketResult(
     [property: JsonPropertyName("nfce")] JsonElement? Nfce = null,
     [property: JsonPropertyName("fiscalError")] string? FiscalError = null,
     [property: JsonPropertyName("localConfig")] PreEmitConfig? LocalConfig = null);
+
+/// <summary>
+/// One page of promotions, with counts for total items, page size and page count.
+/// </summary>
+public record PromotionPage(
+    [property: JsonPropertyName("items")] List<Promotion> Items,
+    [property: JsonPropertyName("total")] int Total,
+    [property: JsonPropertyName("page")] int Page,
+    [property: JsonPropertyName("pageSize")] int PageSize,
+    [property: JsonPropertyName("pageCount")] int PageCount);
+
 /// <summary>
 /// Promotion as returned by the server. Alerts stays raw JSON, so its shape is not checked here.
 /// </summary>
@@ -358,6 +369,31 @@ public record Promotion(
     [property: JsonPropertyName("validUntil")] string? ValidUntil,
     [property: JsonPropertyName("alerts")] JsonElement Alerts,
     [property: JsonPropertyName("active")] bool Active);
+
+/// <summary>
+/// Create body. Mode and Title are required, and the other fields are left out when null.
+/// </summary>
+public record PromotionInput(
+    [property: JsonPropertyName("title")] string Title,
+    /// <summary>"once" | "far-future" | "forever".</summary>
+    [property: JsonPropertyName("mode")] string Mode,
+    [property: JsonPropertyName("percentOff")] decimal? PercentOff = null,
+    [property: JsonPropertyName("validFrom")] string? ValidFrom = null,
+    [property: JsonPropertyName("validUntil")] string? ValidUntil = null,
+    [property: JsonPropertyName("alerts")] List<long>? Alerts = null);
+
+/// <summary>
+/// Partial update. Only the fields that are not null are sent, so Active = false alone toggles the
+/// promotion without touching the other fields.
+/// </summary>
+public record PromotionUpdate(
+    [property: JsonPropertyName("active")] bool? Active = null,
+    [property: JsonPropertyName("title")] string? Title = null,
+    [property: JsonPropertyName("percentOff")] decimal? PercentOff = null,
+    [property: JsonPropertyName("validFrom")] string? ValidFrom = null,
+    [property: JsonPropertyName("validUntil")] string? ValidUntil = null,
+    [property: JsonPropertyName("alerts")] List<long>? Alerts = null);
+
 /// <summary>
 /// Outgoing sale body. Every optional field defaults to null and is left out when null, because of
 /// the context's WhenWritingNull. Items is a non-nullable JsonElement, so a default (undefined)
@@ -643,6 +679,25 @@ public record Party(
 public record PartyInput(
     [property: JsonPropertyName("kind")] string Kind,
     [property: JsonPropertyName("data")] Dictionary<string, JsonElement>? Data);
+
+/// <summary>
+/// RazaoSocial is required. The address parts may be missing.
+/// </summary>
+public record CnpjImportResult(
+    [property: JsonPropertyName("razaoSocial")] string RazaoSocial,
+    [property: JsonPropertyName("cep")] string? Cep,
+    [property: JsonPropertyName("rua")] string? Rua,
+    [property: JsonPropertyName("bairro")] string? Bairro,
+    [property: JsonPropertyName("cidade")] string? Cidade,
+    [property: JsonPropertyName("uf")] string? Uf);
+
+/// <summary>
+/// AsFornecedor is always sent, false included.
+/// </summary>
+public record CnpjImportInput(
+    [property: JsonPropertyName("cnpj")] string Cnpj,
+    [property: JsonPropertyName("asFornecedor")] bool AsFornecedor = false);
+
 /// <summary>
 /// Address looked up by postal code. Only Cep is required.
 /// </summary>
@@ -716,6 +771,45 @@ public record StockRow(
 public record StockMovementPage(
     [property: JsonPropertyName("movements")] IReadOnlyList<StockMovementInput> Movements,
     [property: JsonPropertyName("total")] int Total);
+
+/// <summary>
+/// Each value has a current key and a legacy key: inventoryItemName/itemName,
+/// inventoryItemId/itemId and movementType/type. Each pair binds to separate properties, so a
+/// reader has to fall back from one to the other. Quantity and BalanceAfter default to 0 when
+/// absent.
+/// </summary>
+public record StockMovementInput(
+    [property: JsonPropertyName("id")] string? Id,
+    [property: JsonPropertyName("idClient")] string Id_legacy = "",
+    [property: JsonPropertyName("inventoryItemName")] string? ItemName = null,
+    [property: JsonPropertyName("itemName")] string? ItemName_legacy = null,
+    [property: JsonPropertyName("inventoryItemId")] string? ItemId = null,
+    [property: JsonPropertyName("itemId")] string? ItemId_legacy = null,
+    [property: JsonPropertyName("movementType")] string? Type = null,
+    [property: JsonPropertyName("type")] string? Type_legacy = null,
+    [property: JsonPropertyName("createdAt")] string? CreatedAt = null,
+    [property: JsonPropertyName("date")] string? Date = null,
+    [property: JsonPropertyName("status")] string? Status = null,
+    [property: JsonPropertyName("quantity")] decimal Quantity = 0,
+    [property: JsonPropertyName("balanceAfter")] decimal BalanceAfter = 0,
+    [property: JsonPropertyName("reason")] string? Reason = null);
+
+/// <summary>
+/// MovementId and Id are separate keys, and either one may carry the created id.
+/// </summary>
+public record StockMovementResult(
+    [property: JsonPropertyName("id")] string? Id,
+    [property: JsonPropertyName("idClient")] string Id_legacy = "",
+    [property: JsonPropertyName("movementId")] string? MovementId = null);
+
+/// <summary>
+/// MinimumQuantity is always written, even at 0, because it is not nullable.
+/// </summary>
+public record StockMinInput(
+    [property: JsonPropertyName("id")] string? Id,
+    [property: JsonPropertyName("idClient")] string Id_legacy = "",
+    [property: JsonPropertyName("minimumQuantity")] decimal MinimumQuantity = 0);
+
 // ---- Financeiro (F6): compras/contas a pagar e receber.
 public record PurchasePage(
     [property: JsonPropertyName("items")] IReadOnlyList<Purchase> Items,
