@@ -40,9 +40,14 @@ public sealed class KitchenHubTests : IDisposable
         var kitchen = new KitchenService(api);
         var printers = await kitchen.AddNetworkPrinterAsync(
             new KitchenNetworkPrinterInput(entry.LocalKey, entry.Name, entry.Address, entry.Model.DisplayName, entry.PaperMm));
-        await kitchen.SetPrinterSectorsAsync(printers.Single(p => p.LocalKey == entry.LocalKey).Id, [Sector], 1);
+        // The hub's printers list names the device the printer hangs on: the hub itself.
+        var mine = Assert.Single(printers);
+        Assert.Equal("hub-1", mine.DeviceId);
+        await kitchen.SetPrinterSectorsAsync(mine.Id, [Sector], 1);
+        // Rounds an hour apart: a ticket prints in time only as the store PC wakes the loop, when a write queued jobs.
         using var loop = new KitchenPrintLoop(new KitchenPrintWorker(), () => new HubKitchenJobSource(h.Engine, "hub-1"),
-            new NetPrinterSink(registry), TimeSpan.FromMilliseconds(200));
+            new NetPrinterSink(registry), TimeSpan.FromHours(1));
+        h.Engine.KitchenJobsQueued += (_, _) => loop.Kick();
         using var stop = new CancellationTokenSource(TimeSpan.FromSeconds(30));
         var run = loop.RunAsync(stop.Token);
 
@@ -66,7 +71,6 @@ public sealed class KitchenHubTests : IDisposable
         Assert.Equal(JsonValueKind.String, done.Body.GetProperty("eventId").ValueKind);
 
         Assert.Equal(1, (await kitchen.ReprintAsync(order.Id, null)).Jobs);
-        loop.Kick();
         var again = await printer.ReadAsync(stop.Token);
         Assert.Contains("REIMPRESS", again);
         Assert.Contains("2x  SUCO", again);
