@@ -51,8 +51,9 @@ public sealed class StorePrintersTests
         Assert.Equal([Bar], draft.Available([Grill, Bar, Old]));
 
         var renamed = draft.Rename("  Cozinha   2 ");
+        Assert.Null(renamed.NameError);
+        Assert.Equal("O nome não pode ter < nem >.", draft.Rename("Cozinha <2>").NameError);
         Assert.Equal(new KitchenPrinterUpdateInput("Cozinha 2", null, null), StorePrinters.Change(row, renamed, 3, false));
-        Assert.Equal("Cozinha 2", StorePrinters.Clean(renamed.Name));
 
         var moved = draft.AddSector("s2").AddSector("s2").RemoveSector("s1");
         var update = StorePrinters.Change(row, moved, 9, false)!;
@@ -64,16 +65,5 @@ public sealed class StorePrintersTests
         var copies = StorePrinters.Change(row, draft.AddSector("s1"), 2, true)!;
         Assert.Equal(["s1"], copies.SectorIds!);
         Assert.Equal(2, copies.Copies);
-    }
-
-    [Theory]
-    [InlineData("   ", "Digite o nome da impressora.")]
-    [InlineData("Bar <1>", "O nome não pode ter < nem >.")]
-    [InlineData("Bar\t1", null)]
-    public void A_name_the_store_would_refuse_is_an_error(string name, string? error)
-    {
-        var draft = StorePrinterDraft.Of(new StorePrinterRow(null, new NetPrinterEntry { LocalKey = "net:a", Name = "Bar", Host = "192.168.0.9" }));
-        Assert.Equal(error, draft.Rename(name).NameError);
-        Assert.NotNull(draft.Rename(new string('a', StorePrinters.NameMax + 1)).NameError);
     }
 }

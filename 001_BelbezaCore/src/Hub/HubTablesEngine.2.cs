@@ -296,7 +296,7 @@ public sealed partial class HubTablesEngine : IDisposable
     private static partial Regex NetKeyPattern();
 
     [GeneratedRegex(@"^[^<>\x00-\x1F\x7F]*$", RegexOptions.CultureInvariant)]
-    private static partial Regex SafeName();
+    internal static partial Regex SafeName();
 
     // Whether kitchen printing is live; offline when the gate does not open in time.
     public bool KitchenPrintingLiveNow()

@@ -1,4 +1,4 @@
-using System.Text.RegularExpressions;
+using Belbeza.Core.Hub;
 using Belbeza.Core.Kitchen.Network;
 
 namespace Belbeza.Core.Kitchen;
@@ -8,11 +8,8 @@ namespace Belbeza.Core.Kitchen;
 /// que este computador central conhece, mais as achadas na rede que a loja ainda não tem; e o que um
 /// cartão editado muda nelas.
 /// </summary>
-public static partial class StorePrinters
+public static class StorePrinters
 {
-    /// <summary>O maior nome que a loja aceita para uma impressora.</summary>
-    public const int NameMax = 60;
-
     /// <summary>
     /// Uma linha por impressora da loja (as deste computador primeiro, depois por computador e por
     /// nome) e, no computador central (<paramref name="hubId"/>), uma linha nova para cada
@@ -65,20 +62,15 @@ public static partial class StorePrinters
     }
 
     /// <summary>O nome como a loja o guarda: sem espaço nas pontas e com os espaços seguidos num só.</summary>
-    public static string Clean(string? name) => Spaces().Replace((name ?? "").Trim(), " ");
+    public static string Clean(string? name) => Input.Collapse(name ?? "");
 
-    /// <summary>Por que a loja recusaria esse nome, ou null quando ele serve.</summary>
+    /// <summary>Por que a loja recusaria esse nome (a regra de nome de impressora do computador
+    /// central), ou null quando ele serve.</summary>
     internal static string? NameError(string? name)
     {
         var clean = Clean(name);
         if (clean.Length == 0) return "Digite o nome da impressora.";
-        if (clean.Length > NameMax) return "Use no máximo " + NameMax + " letras no nome.";
-        return Unsafe().IsMatch(clean) ? "O nome não pode ter < nem >." : null;
+        if (clean.Length > 60) return "Use no máximo 60 letras no nome.";
+        return HubTablesEngine.SafeName().IsMatch(clean) ? null : "O nome não pode ter < nem >.";
     }
-
-    [GeneratedRegex(@"\s+", RegexOptions.CultureInvariant)]
-    private static partial Regex Spaces();
-
-    [GeneratedRegex(@"[<>\x00-\x1F\x7F]", RegexOptions.CultureInvariant)]
-    private static partial Regex Unsafe();
 }
