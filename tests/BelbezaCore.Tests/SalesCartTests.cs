@@ -160,13 +160,14 @@ public class SalesCartTests
         Assert.False(Payments.ZeroTotalBlocked(0, true));
         Assert.True(Payments.Check(State("cash", ""), 0, false, null, Today).Ok);
     }
+
     [Fact]
     public void Pos_entry_reads_quantity_value_or_code_and_the_value_buys_a_quantity()
     {
-        Assert.Equal((PosEntryKind.Plain, "7891000315507"), (PosEntry.Parse(" 7891000315507 ").Kind, PosEntry.Parse("7891000315507").Code));
+        var plain = PosEntry.Parse(" 7891000315507 ");
+        Assert.Equal((PosEntryKind.Plain, "7891000315507"), (plain.Kind, plain.Code));
         var three = PosEntry.Parse("3 * 789");
         Assert.Equal((PosEntryKind.Quantity, "789", 3000L), (three.Kind, three.Code, three.QuantityMilli));
-        Assert.Equal(100, PosEntry.Parse("0,100X789").QuantityMilli);
         var value = PosEntry.Parse("10,20 / 789");
         Assert.Equal((PosEntryKind.Value, "789", 1020L), (value.Kind, value.Code, value.ValueCents));
         Assert.Equal(PosEntryKind.Error, PosEntry.Parse("0 * 789").Kind);

@@ -171,6 +171,7 @@ public class SalesPizzaTests
         Assert.Equal([(1, "1"), (2, "1/2")], input.Pizzas.Select(p => (p.Slot, p.Pizza.Flavors[0].Fraction)));
         Assert.Equal(7000, draft.Quote()!.Value.TotalCents);
     }
+
     [Fact]
     public void Table_launch_sends_the_pizza_priced_and_products_by_id_and_finds_the_typed_table()
     {
