@@ -1,2 +1,0 @@
-namespace Belbeza.Core.Kitchen;
-public sealed record KitchenPrinterAlert(string PrinterId, string Name, int Pending, DateTimeOffset Since);
