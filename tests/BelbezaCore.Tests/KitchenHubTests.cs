@@ -40,9 +40,9 @@ public sealed class KitchenHubTests : IDisposable
         var kitchen = new KitchenService(api);
         var printers = await kitchen.AddNetworkPrinterAsync(
             new KitchenNetworkPrinterInput(entry.LocalKey, entry.Name, entry.Address, entry.Model.DisplayName, entry.PaperMm));
-        // The hub's printers list names the device the printer hangs on: the hub itself.
+        // The hub's printers list names the device the printer hangs on (the hub itself) and how it stands.
         var mine = Assert.Single(printers);
-        Assert.Equal("hub-1", mine.DeviceId);
+        Assert.Equal(("hub-1", true, "network", true), (mine.DeviceId, mine.Hub, mine.Kind, mine.Online));
         await kitchen.SetPrinterSectorsAsync(mine.Id, [Sector], 1);
         // Rounds an hour apart: a ticket prints in time only as the store PC wakes the loop, when a write queued jobs.
         using var loop = new KitchenPrintLoop(new KitchenPrintWorker(), () => new HubKitchenJobSource(h.Engine, "hub-1"),
