@@ -1,4 +1,5 @@
 using Belbeza.Core.Api;
+using Belbeza.Core.Kitchen.Network;
 using Belbeza.Core.Printing;
 using Belbeza.Core.Sales;
 
@@ -18,7 +19,7 @@ public class PrintingReceiptsTests
     static List<string> Text(byte[] bytes) => EscPosPreview.Decode(bytes).Select(l => l.Text).ToList();
 
     [Fact]
-    public void Sale_receipt_lays_out_cart_items_totals_and_change()
+    public async Task Sale_receipt_lays_out_cart_items_totals_and_change()
     {
         var cart = new List<CartLine>
         {
@@ -31,8 +32,13 @@ public class PrintingReceiptsTests
             [new SalePayment("cash", totals.TotalCents, 5000, 5000 - totals.TotalCents, null)],
             "Ana", null, null, null, 0, PromoDiscountCents: totals.PromoCents);
 
-        var preview = EscPosPreview.Decode(Receipts.Sale(sale, Company, Model, 80));
+        var bytes = Receipts.Sale(sale, Company, Model, 80);
+        var preview = EscPosPreview.Decode(bytes);
         var lines = preview.Select(l => l.Text).ToList();
+        // A receipt printer on the network gets the same bytes through the Core's TCP transport.
+        using var printer = new FakePrinter();
+        await TcpNetPrinterTransport.Instance.SendAsync(printer.Endpoint, bytes, CancellationToken.None);
+        Assert.Equal(string.Join("\n", lines), await printer.ReadAsync(CancellationToken.None));
 
         Assert.Equal(new PreviewLine("Pizzaria Boa", true, true, 1), preview[0]);
         Assert.Equal("Pizzaria Boa Ltda", lines[1]);
