@@ -107,20 +107,27 @@ public sealed class BurgerStackBoard : Viewbox
         // Non-finite values such as NaN or infinity fall back to 1.0 before clamping, so the stage
         // scale always stays within 0.3 to 1.2.
         var target = Math.Clamp(double.IsFinite(StackScale) ? StackScale : 1.0, 0.3, 1.2);
+        ScaleTo(_scale, target, animate);
+    }
+
+    /// <summary>Tweens a scale to the target, or snaps it there when not animating; PizzaBoard's
+    /// cup scales the same way.</summary>
+    internal static void ScaleTo(ScaleTransform scale, double target, bool animate)
+    {
         if (!animate || !Animate)
         {
             // A running or held animation overrides the local value, so both axis animations are
             // cleared first; without this, the snapped value set below would not show.
-            _scale.BeginAnimation(ScaleTransform.ScaleXProperty, null);
-            _scale.BeginAnimation(ScaleTransform.ScaleYProperty, null);
-            _scale.ScaleX = _scale.ScaleY = target;
+            scale.BeginAnimation(ScaleTransform.ScaleXProperty, null);
+            scale.BeginAnimation(ScaleTransform.ScaleYProperty, null);
+            scale.ScaleX = scale.ScaleY = target;
             return;
         }
 
         var duration = TimeSpan.FromMilliseconds(250);
         var ease = new CubicEase { EasingMode = EasingMode.EaseInOut };
-        _scale.BeginAnimation(ScaleTransform.ScaleXProperty, new DoubleAnimation(target, duration) { EasingFunction = ease });
-        _scale.BeginAnimation(ScaleTransform.ScaleYProperty, new DoubleAnimation(target, duration) { EasingFunction = ease });
+        scale.BeginAnimation(ScaleTransform.ScaleXProperty, new DoubleAnimation(target, duration) { EasingFunction = ease });
+        scale.BeginAnimation(ScaleTransform.ScaleYProperty, new DoubleAnimation(target, duration) { EasingFunction = ease });
     }
 
     protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
@@ -320,50 +327,8 @@ public sealed class BurgerStackBoard : Viewbox
         // A look without an image gets the drawn plate. It is the only piece that can pulse, so
         // only plates ever enter the pulses list.
         if (s.Image is null)
-        {
-            var canvas = new Canvas { Width = p.Width, Height = p.PattyHeight };
-            var plate = new Path
-            {
-                Data = new RectangleGeometry(r, radius, radius),
-                Fill = EmptyFill,
-                Stroke = s.Active ? ActiveStroke : EmptyStroke,
-                StrokeThickness = s.Active ? 5 : 3,
-                StrokeDashArray = new DoubleCollection { 3, 2 },
-            };
-            canvas.Children.Add(plate);
-            if (s.Active && Animate)
-            {
-                // The pulse runs forever, so it must be stopped explicitly when its layer is
-                // dropped or remade.
-                plate.BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation(1, 0.55, TimeSpan.FromMilliseconds(900))
-                {
-                    AutoReverse = true,
-                    RepeatBehavior = RepeatBehavior.Forever,
-                    EasingFunction = new SineEase(),
-                });
-                pulses.Add(plate);
-            }
-            // When a label will be overlaid on this slice, the "?" is left out so the two don't
-            // overlap.
-            if (s.Label is not null) return canvas;
-
-            var mark = new TextBlock
-            {
-                Text = "?",
-                FontSize = 40,
-                FontWeight = FontWeights.Bold,
-                Foreground = s.Active ? ActiveStroke : EmptyInk,
-                IsHitTestVisible = false,
-            };
-            mark.SetResourceReference(TextBlock.FontFamilyProperty, "Font.Display");
-            // The text is measured by hand because it is positioned before any layout pass, and
-            // DesiredSize is needed right away to center it.
-            mark.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-            Canvas.SetLeft(mark, r.Left + r.Width / 2 - mark.DesiredSize.Width / 2);
-            Canvas.SetTop(mark, r.Top + r.Height / 2 - mark.DesiredSize.Height / 2);
-            canvas.Children.Add(mark);
-            return canvas;
-        }
+            return Plate(s, new RectangleGeometry(r, radius, radius), p.Width, p.PattyHeight,
+                new Point(r.Left + r.Width / 2, r.Top + r.Height / 2), 40, pulses);
         if (s.IsPhoto)
         {
             var clip = new RectangleGeometry(new Rect(0, 0, r.Width, r.Height), radius, radius);
@@ -374,6 +339,54 @@ public sealed class BurgerStackBoard : Viewbox
             return photo;
         }
         return new Image { Source = s.Image, Width = p.Width, Height = p.PattyHeight, Stretch = Stretch.Fill };
+    }
+
+    // The drawn plate over a shape (a patty, or a PizzaBoard sector): dashed, pulsing when
+    // active, with a "?" at its middle unless a label covers it.
+    internal static Canvas Plate(PizzaSector s, Geometry shape, double width, double height, Point middle, double markSize, List<Path> pulses)
+    {
+        var canvas = new Canvas { Width = width, Height = height };
+        var plate = new Path
+        {
+            Data = shape,
+            Fill = EmptyFill,
+            Stroke = s.Active ? ActiveStroke : EmptyStroke,
+            StrokeThickness = s.Active ? 5 : 3,
+            StrokeDashArray = new DoubleCollection { 3, 2 },
+        };
+        canvas.Children.Add(plate);
+        if (s.Active && Animate)
+        {
+            // The pulse runs forever, so it must be stopped explicitly when its layer is
+            // dropped or remade.
+            plate.BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation(1, 0.55, TimeSpan.FromMilliseconds(900))
+            {
+                AutoReverse = true,
+                RepeatBehavior = RepeatBehavior.Forever,
+                EasingFunction = new SineEase(),
+            });
+            pulses.Add(plate);
+        }
+        // When a label will be overlaid on this slice, the "?" is left out so the two don't
+        // overlap.
+        if (s.Label is not null) return canvas;
+
+        var mark = new TextBlock
+        {
+            Text = "?",
+            FontSize = markSize,
+            FontWeight = FontWeights.Bold,
+            Foreground = s.Active ? ActiveStroke : EmptyInk,
+            IsHitTestVisible = false,
+        };
+        mark.SetResourceReference(TextBlock.FontFamilyProperty, "Font.Display");
+        // The text is measured by hand because it is positioned before any layout pass, and
+        // DesiredSize is needed right away to center it.
+        mark.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+        Canvas.SetLeft(mark, middle.X - mark.DesiredSize.Width / 2);
+        Canvas.SetTop(mark, middle.Y - mark.DesiredSize.Height / 2);
+        canvas.Children.Add(mark);
+        return canvas;
     }
 
     // Labels centered over each run of equal sectors in a slot; a sector
@@ -403,28 +416,34 @@ public sealed class BurgerStackBoard : Viewbox
                 // The vertical position is the slot's offset plus the middle of the patty
                 // rectangle, matching where the patty itself is drawn.
                 var y = v.Slots[i] + p.Patty.Top + p.Patty.Height / 2;
-                var text = new TextBlock
-                {
-                    Text = s.Label,
-                    FontSize = 20,
-                    FontWeight = FontWeights.Bold,
-                    Foreground = Brushes.White,
-                };
-                text.SetResourceReference(TextBlock.FontFamilyProperty, "Font.Display");
-                var chip = new Border
-                {
-                    Background = LabelBg,
-                    CornerRadius = new CornerRadius(16),
-                    Padding = new Thickness(10, 2, 10, 4),
-                    Child = text,
-                };
-                // As with the "?" mark, the chip is measured so it can be centered before layout.
-                chip.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                Canvas.SetLeft(chip, x - chip.DesiredSize.Width / 2);
-                Canvas.SetTop(chip, y - chip.DesiredSize.Height / 2);
-                _labels.Children.Add(chip);
+                _labels.Children.Add(Chip(s.Label, 20, new Point(x, y)));
             }
         }
+    }
+
+    // A label's chip centered on a point; PizzaBoard labels its sectors with it too.
+    internal static Border Chip(string label, double fontSize, Point at)
+    {
+        var text = new TextBlock
+        {
+            Text = label,
+            FontSize = fontSize,
+            FontWeight = FontWeights.Bold,
+            Foreground = Brushes.White,
+        };
+        text.SetResourceReference(TextBlock.FontFamilyProperty, "Font.Display");
+        var chip = new Border
+        {
+            Background = LabelBg,
+            CornerRadius = new CornerRadius(16),
+            Padding = new Thickness(10, 2, 10, 4),
+            Child = text,
+        };
+        // As with the "?" mark, the chip is measured so it can be centered before layout.
+        chip.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+        Canvas.SetLeft(chip, at.X - chip.DesiredSize.Width / 2);
+        Canvas.SetTop(chip, at.Y - chip.DesiredSize.Height / 2);
+        return chip;
     }
 
     private static void FallIn(UIElement element, int step, double rise)
@@ -451,17 +470,20 @@ public sealed class BurgerStackBoard : Viewbox
     /// <summary>Sweeps the stack to the right, shrinking about the anchor,
     /// then fades it back in place. The board stays behind; the labels hide
     /// during the sweep.</summary>
-    public void FlyOut()
+    public void FlyOut() => Sweep(_stack, _labels, Profile.Anchor);
+
+    /// <summary>The fly-out of a stack (or PizzaBoard's pieces) shrinking about a center, with
+    /// its labels hidden during the sweep.</summary>
+    internal static void Sweep(UIElement stack, UIElement labels, Point center)
     {
-        var p = Profile;
         var span = TimeSpan.FromMilliseconds(Visuals.IsRich ? 380 : 220);
-        var scale = new ScaleTransform(1, 1, p.Anchor.X, p.Anchor.Y);
+        var scale = new ScaleTransform(1, 1, center.X, center.Y);
         var fly = new TranslateTransform();
         // Only the stack is transformed, so the board behind it stays put during the sweep.
-        _stack.RenderTransform = new TransformGroup { Children = [scale, fly] };
+        stack.RenderTransform = new TransformGroup { Children = [scale, fly] };
         // Labels are hidden rather than moved, because they live on a separate canvas that doesn't
         // follow the stack's transform.
-        _labels.Visibility = Visibility.Hidden;
+        labels.Visibility = Visibility.Hidden;
         var ease = new CubicEase { EasingMode = EasingMode.EaseIn };
         scale.BeginAnimation(ScaleTransform.ScaleXProperty, new DoubleAnimation(1, 0.35, span) { EasingFunction = ease });
         scale.BeginAnimation(ScaleTransform.ScaleYProperty, new DoubleAnimation(1, 0.35, span) { EasingFunction = ease });
@@ -470,14 +492,14 @@ public sealed class BurgerStackBoard : Viewbox
         {
             // Replacing the transform discards the scale and sweep animations together with it,
             // returning the stack to its rest position in one step.
-            _stack.RenderTransform = Transform.Identity;
-            _labels.Visibility = Visibility.Visible;
+            stack.RenderTransform = Transform.Identity;
+            labels.Visibility = Visibility.Visible;
             // The fade-in holds at 1 once it completes, leaving the stack's opacity owned by this
             // animation until another one replaces it.
-            _stack.BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation(0, 1, TimeSpan.FromMilliseconds(200)));
+            stack.BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation(0, 1, TimeSpan.FromMilliseconds(200)));
         };
         fly.BeginAnimation(TranslateTransform.XProperty, sweep);
     }
 
-    private static SolidColorBrush Frozen(Color c) { var b = new SolidColorBrush(c); b.Freeze(); return b; }
+    internal static SolidColorBrush Frozen(Color c) { var b = new SolidColorBrush(c); b.Freeze(); return b; }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using Belbeza.Desktop.Services;
 
@@ -31,13 +30,6 @@ public sealed class PizzaBoard : Viewbox
 
     public static readonly DependencyProperty CupScaleProperty = DependencyProperty.Register(
         nameof(CupScale), typeof(double), typeof(PizzaBoard), new PropertyMetadata(1.0, (d, _) => ((PizzaBoard)d).ApplyScale(true)));
-
-    // The same frozen looks as the burger's empty plate.
-    private static readonly Brush EmptyFill = Frozen(Color.FromArgb(230, 246, 231, 201));
-    private static readonly Brush EmptyStroke = Frozen(Color.FromRgb(201, 162, 107));
-    private static readonly Brush ActiveStroke = Frozen(Color.FromRgb(208, 88, 63));
-    private static readonly Brush LabelBg = Frozen(Color.FromArgb(230, 31, 44, 61));
-    private static readonly Brush EmptyInk = Frozen(Color.FromRgb(154, 91, 54));
 
     private readonly Canvas _canvas = new() { ClipToBounds = false };
     private readonly Canvas _stage = new();
@@ -70,28 +62,12 @@ public sealed class PizzaBoard : Viewbox
     /// <summary>A null kit draws the pizza.</summary>
     private ArtKit Art => Kit ?? ArtKit.Pizza;
 
-    private static bool Animate => SystemParameters.ClientAreaAnimation;
-
     /// <summary>The frame: the cup's own, or the square pizza board.</summary>
     private Size Frame => Art.Profile is { } cup ? new Size(cup.Width, cup.Height) : new Size(ArtKit.Size, ArtKit.Size);
 
     /// <summary>Tweens a cup to the clamped CupScale about its anchor; a pizza keeps its size.</summary>
-    private void ApplyScale(bool animate)
-    {
-        var target = Art.Profile is null ? 1.0 : Math.Clamp(double.IsFinite(CupScale) ? CupScale : 1.0, 0.3, 1.2);
-        if (!animate || !Animate)
-        {
-            // A held animation overrides the local value, so it is cleared before snapping.
-            _scale.BeginAnimation(ScaleTransform.ScaleXProperty, null);
-            _scale.BeginAnimation(ScaleTransform.ScaleYProperty, null);
-            _scale.ScaleX = _scale.ScaleY = target;
-            return;
-        }
-        var duration = TimeSpan.FromMilliseconds(250);
-        var ease = new CubicEase { EasingMode = EasingMode.EaseInOut };
-        _scale.BeginAnimation(ScaleTransform.ScaleXProperty, new DoubleAnimation(target, duration) { EasingFunction = ease });
-        _scale.BeginAnimation(ScaleTransform.ScaleYProperty, new DoubleAnimation(target, duration) { EasingFunction = ease });
-    }
+    private void ApplyScale(bool animate) => BurgerStackBoard.ScaleTo(_scale,
+        Art.Profile is null ? 1.0 : Math.Clamp(double.IsFinite(CupScale) ? CupScale : 1.0, 0.3, 1.2), animate);
 
     private void Rebuild()
     {
@@ -164,46 +140,7 @@ public sealed class PizzaBoard : Viewbox
     private UIElement Piece(PizzaSector s, Geometry shape, Size frame, ArtKit kit)
     {
         if (s.Image is null)
-        {
-            var canvas = new Canvas { Width = frame.Width, Height = frame.Height };
-            var plate = new Path
-            {
-                Data = shape,
-                Fill = EmptyFill,
-                Stroke = s.Active ? ActiveStroke : EmptyStroke,
-                StrokeThickness = s.Active ? 5 : 3,
-                StrokeDashArray = new DoubleCollection { 3, 2 },
-            };
-            canvas.Children.Add(plate);
-            if (s.Active && Animate)
-            {
-                // Runs until the next rebuild stops it.
-                plate.BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation(1, 0.55, TimeSpan.FromMilliseconds(900))
-                {
-                    AutoReverse = true,
-                    RepeatBehavior = RepeatBehavior.Forever,
-                    EasingFunction = new SineEase(),
-                });
-                _pulses.Add(plate);
-            }
-            // A label will cover the plate's middle, so the "?" stays out.
-            if (s.Label is not null) return canvas;
-            var mark = new TextBlock
-            {
-                Text = "?",
-                FontSize = 48,
-                FontWeight = FontWeights.Bold,
-                Foreground = s.Active ? ActiveStroke : EmptyInk,
-                IsHitTestVisible = false,
-            };
-            mark.SetResourceReference(TextBlock.FontFamilyProperty, "Font.Display");
-            mark.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-            var at = Middle(kit, s.Start, s.Twelfths);
-            Canvas.SetLeft(mark, at.X - mark.DesiredSize.Width / 2);
-            Canvas.SetTop(mark, at.Y - mark.DesiredSize.Height / 2);
-            canvas.Children.Add(mark);
-            return canvas;
-        }
+            return BurgerStackBoard.Plate(s, shape, frame.Width, frame.Height, Middle(kit, s.Start, s.Twelfths), 48, _pulses);
         if (s.IsPhoto && kit.Profile is null)
         {
             // A real photo is square-ish and uncropped: it fills the circle inside the crust, and
@@ -238,7 +175,7 @@ public sealed class PizzaBoard : Viewbox
     private void AddSplits(ArtKit kit, IReadOnlyList<PizzaSector> sectors, Size frame)
     {
         if (sectors.Count < 2 || kit.SplitThickness <= 0) return;
-        var stroke = Frozen(kit.SplitColor);
+        var stroke = BurgerStackBoard.Frozen(kit.SplitColor);
         foreach (var s in sectors)
         {
             // A full pie has no edge; each other sector draws its starting edge, so n sectors
@@ -273,47 +210,10 @@ public sealed class PizzaBoard : Viewbox
     private void AddLabels(ArtKit kit, IReadOnlyList<PizzaSector> sectors)
     {
         foreach (var s in sectors)
-        {
-            if (s.Label is null) continue;
-            var text = new TextBlock { Text = s.Label, FontSize = 22, FontWeight = FontWeights.Bold, Foreground = Brushes.White };
-            text.SetResourceReference(TextBlock.FontFamilyProperty, "Font.Display");
-            var chip = new Border
-            {
-                Background = LabelBg,
-                CornerRadius = new CornerRadius(16),
-                Padding = new Thickness(10, 2, 10, 4),
-                Child = text,
-            };
-            chip.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-            var at = Middle(kit, s.Start, s.Twelfths);
-            Canvas.SetLeft(chip, at.X - chip.DesiredSize.Width / 2);
-            Canvas.SetTop(chip, at.Y - chip.DesiredSize.Height / 2);
-            _labels.Children.Add(chip);
-        }
+            if (s.Label is not null) _labels.Children.Add(BurgerStackBoard.Chip(s.Label, 22, Middle(kit, s.Start, s.Twelfths)));
     }
 
     /// <summary>Sends the finished pizza (or cup) away to the right, shrinking about its center,
     /// then fades it back in place. The board stays behind; the labels hide during the sweep.</summary>
-    public void FlyOut()
-    {
-        var frame = Frame;
-        var span = TimeSpan.FromMilliseconds(Visuals.IsRich ? 380 : 220);
-        var scale = new ScaleTransform(1, 1, frame.Width / 2, frame.Height / 2);
-        var fly = new TranslateTransform();
-        _food.RenderTransform = new TransformGroup { Children = [scale, fly] };
-        _labels.Visibility = Visibility.Hidden;
-        var ease = new CubicEase { EasingMode = EasingMode.EaseIn };
-        scale.BeginAnimation(ScaleTransform.ScaleXProperty, new DoubleAnimation(1, 0.35, span) { EasingFunction = ease });
-        scale.BeginAnimation(ScaleTransform.ScaleYProperty, new DoubleAnimation(1, 0.35, span) { EasingFunction = ease });
-        var sweep = new DoubleAnimation(0, 420, span) { EasingFunction = ease };
-        sweep.Completed += (_, _) =>
-        {
-            _food.RenderTransform = Transform.Identity;
-            _labels.Visibility = Visibility.Visible;
-            _food.BeginAnimation(UIElement.OpacityProperty, new DoubleAnimation(0, 1, TimeSpan.FromMilliseconds(200)));
-        };
-        fly.BeginAnimation(TranslateTransform.XProperty, sweep);
-    }
-
-    private static SolidColorBrush Frozen(Color c) { var b = new SolidColorBrush(c); b.Freeze(); return b; }
+    public void FlyOut() => BurgerStackBoard.Sweep(_food, _labels, new Point(Frame.Width / 2, Frame.Height / 2));
 }
