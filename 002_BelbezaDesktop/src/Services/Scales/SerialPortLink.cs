@@ -63,27 +63,42 @@ public sealed class SerialPortLink : IScaleLink
 
     public void Discard()
     {
-        _port.DiscardInBuffer();
-        _port.DiscardOutBuffer();
+        try
+        {
+            _port.DiscardInBuffer();
+            _port.DiscardOutBuffer();
+        }
+        catch (InvalidOperationException e) { throw Vanished(e); }
     }
 
     public void Write(ReadOnlySpan<byte> data)
     {
         try { _port.BaseStream.Write(data); }
         catch (TimeoutException e) { throw new IOException("A balança não aceitou o pedido.", e); }
+        catch (InvalidOperationException e) { throw Vanished(e); }
     }
 
     /// <summary>O que chegou dentro do prazo; 0 quando a balança ficou calada.</summary>
     public int Read(Span<byte> buffer, int timeoutMs)
     {
-        var wait = Environment.TickCount64 + Math.Max(0, timeoutMs);
-        while (_port.BytesToRead == 0)
+        try
         {
-            if (Environment.TickCount64 >= wait) return 0;
-            Thread.Sleep(10);
+            var wait = Environment.TickCount64 + Math.Max(0, timeoutMs);
+            while (_port.BytesToRead == 0)
+            {
+                if (Environment.TickCount64 >= wait) return 0;
+                Thread.Sleep(10);
+            }
+            return _port.BaseStream.Read(buffer[..Math.Min(buffer.Length, _port.BytesToRead)]);
         }
-        return _port.BaseStream.Read(buffer[..Math.Min(buffer.Length, _port.BytesToRead)]);
+        catch (InvalidOperationException e) { throw Vanished(e); }
     }
+
+    /// <summary>
+    /// Uma porta que some com o cabo fica fechada por baixo, e o SerialPort responde com
+    /// InvalidOperationException: vira IOException, a falha de porta que o monitor trata.
+    /// </summary>
+    private IOException Vanished(InvalidOperationException e) => new($"A porta {_port.PortName} sumiu.", e);
 
     public void Dispose() => _port.Dispose();
 }
