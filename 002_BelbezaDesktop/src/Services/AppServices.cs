@@ -370,6 +370,7 @@ public sealed class AppServices : ObservableObject, IDisposable
         foreach (var f in Directory.GetFiles(AppInfo.DataDir, LocalDb.FileName + "*")) File.Delete(f);
         Identity.Clear();
         OpenData();
+        _offline = null;
         OfflineSession = false;
         CompanyPayMethods = [];
         Operator = null;
