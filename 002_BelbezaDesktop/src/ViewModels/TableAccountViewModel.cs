@@ -407,8 +407,6 @@ public sealed partial class TableAccountViewModel : ObservableObject, IDisposabl
             MergeNumbers = "";
     }
 
-    public string UnmergeText(TableMergedFrom m) => TableRequests.UnmergeText(m, _owner.IsTabs);
-
     [RelayCommand]
     private async Task UnmergeAsync(TableMergedFrom? from)
     {
