@@ -37,7 +37,7 @@ public sealed partial class TableAccountViewModel : ObservableObject, IDisposabl
 
     [ObservableProperty] public partial TableAccount? Account { get; private set; }
 
-    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(CancelItemsCommand), nameof(ApplyDiscountCommand), nameof(MoveCommand))]
+    [ObservableProperty, NotifyCanExecuteChangedFor(nameof(CancelItemsCommand), nameof(ApplyDiscountCommand), nameof(MoveCommand), nameof(CancelAccountCommand))]
     public partial bool Busy { get; private set; }
 
     [ObservableProperty] public partial string? Error { get; private set; }
@@ -136,6 +136,9 @@ public sealed partial class TableAccountViewModel : ObservableObject, IDisposabl
         // Tudo o que se lê da conta muda junto.
         OnPropertyChanged(string.Empty);
         SelectionChanged();
+        // Transferir e encerrar dependem da conta e das linhas novas.
+        MoveCommand.NotifyCanExecuteChanged();
+        CancelAccountCommand.NotifyCanExecuteChanged();
     }
 
     // --- seleção ----------------------------------------------------------------------------
