@@ -57,7 +57,7 @@ public sealed partial class TableAccountViewModel : ObservableObject, IDisposabl
         : string.Join(" · ", new[]
         {
             a.WaiterName,
-            a.Individual == true ? "individual" : a.People + " pessoas",
+            TableTile.PeopleText(a.Individual, a.People),
             Tables.Duration(Tables.MinutesSince(a.OpenedAt, _s.ServerNow)),
         }.Where(p => p is { Length: > 0 }));
 

@@ -22,9 +22,12 @@ public sealed record TableTile(TableSummary S, DateTimeOffset Now, int IdleMinut
     /// <summary>
     /// A null Individual counts as not individual.
     /// </summary>
-    public string People => S.Individual == true
+    public string People => PeopleText(S.Individual, S.People);
+
+    /// <summary>"individual", "1 pessoa" ou "N pessoas": o cartão e a conta aberta dizem igual.</summary>
+    public static string PeopleText(bool? individual, int people) => individual == true
         ? "individual"
-        : (S.People == 1 ? "1 pessoa" : $"{S.People} pessoas");
+        : (people == 1 ? "1 pessoa" : $"{people} pessoas");
 
     public string Label => Words.One + " " + Number;
 
