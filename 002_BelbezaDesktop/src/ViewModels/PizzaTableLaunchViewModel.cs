@@ -170,9 +170,9 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 		OnPropertyChanged(nameof(HasAccounts));
 	}
 
-	/// <summary>Abre a mesa digitada (mostrando a confirmação antes, se ainda for o caso) ou lança nela.</summary>
 	private bool CanLaunchNumber() => !Busy && Parsed is not null;
 
+	/// <summary>Abre a mesa digitada (mostrando a confirmação antes, se ainda for o caso) ou lança nela.</summary>
 	[RelayCommand(CanExecute = nameof(CanLaunchNumber))]
 	private async Task LaunchNumberAsync()
 	{
@@ -199,9 +199,9 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 	[RelayCommand]
 	private Task EnterNumberAsync() => Confirming ? OpenAndLaunchAsync() : LaunchNumberAsync();
 
-	/// <summary>Aceitou abrir a mesa do número digitado: abre (garçom da conta: você) e lança o trecho nela.</summary>
 	private bool CanOpenAndLaunch() => !Busy;
 
+	/// <summary>Aceitou abrir a mesa do número digitado: abre (garçom da conta: você) e lança o trecho nela.</summary>
 	[RelayCommand(CanExecute = nameof(CanOpenAndLaunch))]
 	private async Task OpenAndLaunchAsync()
 	{
