@@ -10,7 +10,7 @@ namespace Belbeza.Desktop.ViewModels;
 /// <summary>Pagamento já confirmado, exibido na janela de Pagamento.</summary>
 public sealed partial class ConfirmedPayRow : ObservableObject
 {
-    private PaymentViewModel _host = null!; // setado por quem cria
+    private readonly PaymentViewModel _host;
     public ConfirmedPayRow(PaymentViewModel host, int index, Belbeza.Core.Sales.PayLine line)
     {
         _host = host;
