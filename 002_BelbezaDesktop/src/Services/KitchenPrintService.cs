@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.IO;
-using System.Net;
 using Belbeza.Core.Api;
 using Belbeza.Core.Hub;
 using Belbeza.Core.Kitchen;
@@ -146,10 +145,7 @@ public sealed class KitchenPrintService : IDisposable
         if (NetPrinters is not { } registry || Interlocked.Exchange(ref _discovering, 1) == 1) return null;
         try
         {
-            var targets = NetPrinterAddress.ScanHosts(NetPrinterAddress.LocalInterfaces(), 24)
-                .Select(ip => new IPEndPoint(ip, NetPrinterAddress.DefaultPort)).ToList();
-            var found = await NetPrinterScanner.ScanAsync(targets, TcpNetPrinterTransport.Instance, ArpTable.Windows,
-                new NetScanOptions(), NetworkPrinters.SnmpDescriptionAsync, progress, ct).ConfigureAwait(false);
+            var found = await NetworkPrinters.FindAsync(progress, ct).ConfigureAwait(false);
             registry.Discover(found);
             return new Discovery(found);
         }

@@ -31,12 +31,15 @@ public static class NetworkPrinters
 
     /// <summary>Varre as redes deste computador pela porta 9100 e identifica quem abriu.</summary>
     public static async Task<List<Result>> ScanAsync(IProgress<double>? progress, CancellationToken ct)
+        => [.. (await FindAsync(progress, ct).ConfigureAwait(false)).Select(ToResult)];
+
+    /// <summary>A varredura como o núcleo a entrega (a central guarda estes achados na lista das de rede).</summary>
+    internal static Task<List<NetPrinterFound>> FindAsync(IProgress<double>? progress, CancellationToken ct)
     {
         var targets = NetPrinterAddress.ScanHosts(NetPrinterAddress.LocalInterfaces(), 24)
             .Select(ip => new IPEndPoint(ip, NetPrinterAddress.DefaultPort)).ToList();
-        var found = await NetPrinterScanner.ScanAsync(targets, TcpNetPrinterTransport.Instance, ArpTable.Windows,
-            new NetScanOptions(), SnmpDescriptionAsync, progress, ct).ConfigureAwait(false);
-        return [.. found.Select(ToResult)];
+        return NetPrinterScanner.ScanAsync(targets, TcpNetPrinterTransport.Instance, ArpTable.Windows,
+            new NetScanOptions(), SnmpDescriptionAsync, progress, ct);
     }
 
     /// <summary>Uma impressora pelo IP digitado: o mesmo que a varredura diria dela.</summary>
