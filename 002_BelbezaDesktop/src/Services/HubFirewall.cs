@@ -10,9 +10,7 @@ namespace Belbeza.Desktop.Services;
 public static class HubFirewall
 {
     /// <summary>Perfis do Windows (NET_FW_PROFILE2): domínio, privada, pública.</summary>
-    public const int Domain = 1, Private = 2, Public = 4;
-    /// <summary>As regras valem nas redes de domínio e privadas; numa rede pública, não.</summary>
-    public const int RuleProfiles = Domain | Private;
+    const int Domain = 1, Private = 2, Public = 4;
     const int Tcp = 6, Udp = 17, Inbound = 1, Allow = 1;
 
     public static string TcpRule(int port) => "BELBEZA central da loja (TCP " + port + ")";
