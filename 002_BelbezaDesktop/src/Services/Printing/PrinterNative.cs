@@ -154,8 +154,10 @@ internal static partial class PrinterNative
             {
                 if (!StartPagePrinter(printer)) throw new Win32Exception();
                 var ok = WritePrinter(printer, data, data.Length, out var written);
+                // O erro do WritePrinter é lido antes que o EndPagePrinter o troque pelo dele.
+                var error = Marshal.GetLastPInvokeError();
                 EndPagePrinter(printer);
-                if (!ok || written != data.Length) throw new Win32Exception();
+                if (!ok || written != data.Length) throw new Win32Exception(error);
             }
             finally { EndDocPrinter(printer); }
         }
