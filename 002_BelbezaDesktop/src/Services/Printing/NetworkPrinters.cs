@@ -75,7 +75,8 @@ public static class NetworkPrinters
             var text = new StringBuilder();
             foreach (byte n in new byte[] { 0x42, 0x43 })
                 text.Append(' ').Append(await AskAsync(stream, n, ct).ConfigureAwait(false));
-            return text.ToString().Trim().Length == 0 ? null : PrinterModels.Match(null, null, text.ToString().Trim());
+            var said = text.ToString().Trim();
+            return said.Length == 0 ? null : PrinterModels.Match(null, null, said);
         }
         catch (Exception e) when (e is SocketException or IOException || (e is OperationCanceledException && !ct.IsCancellationRequested))
         {
