@@ -58,7 +58,7 @@ public sealed class KitchenPrintService : IDisposable
     /// </summary>
     public bool PrintingLive => _s.Hub.Runtime?.Engine is { KitchenLoaded: true } engine
         ? engine.KitchenPrintingLiveNow()
-        : StorePrintingLive || (PrintEnabled && Links.Any(l => l.SectorIds.Count > 0));
+        : StorePrintingLive || PrintsSectors;
 
     /// <summary>As impressoras deste computador como a loja as conhece, com os setores de cada uma.</summary>
     public IReadOnlyList<KitchenDevicePrinterLink> Links { get; private set; } = [];
@@ -195,8 +195,11 @@ public sealed class KitchenPrintService : IDisposable
         // The store PC prints the store's queue whoever is signed in, or nobody: the hub loads the kitchen by the company's modules.
         if (_s.Hub.Runtime is { } runtime) return runtime.KitchenJobs();
         if (_s.Me?.HasModule("kitchen") != true) return null;
-        return PrintEnabled && Links.Any(l => l.SectorIds.Count > 0) ? Device() : null;
+        return PrintsSectors ? Device() : null;
     }
+
+    /// <summary>A impressão está ligada e alguma impressora deste computador tem setor.</summary>
+    private bool PrintsSectors => PrintEnabled && Links.Any(l => l.SectorIds.Count > 0);
 
     private KitchenDeviceClient Device() => _device ??= new KitchenDeviceClient(_s.Api);
 
