@@ -35,4 +35,15 @@ public sealed record KitchenTicketPayload(
     int PrepMinutes,
     KitchenTicketSector Sector,
     KitchenTicketPrinter Printer,
-    IReadOnlyList<KitchenTicketItem> Items);
+    IReadOnlyList<KitchenTicketItem> Items)
+{
+    /// <summary>
+    /// The kitchen test ticket for a printer: one line saying it is ready for the sector
+    /// (<paramref name="sectorName"/>, or "Cozinha"); due fifteen minutes after <paramref name="at"/>.
+    /// </summary>
+    public static KitchenTicketPayload Test(string? sectorName, string printerName, int paperMm, string note, DateTimeOffset at) =>
+        new("order", "teste", 0, "pos", "TESTE", null, null, at, at.AddMinutes(15), 15,
+            new KitchenTicketSector("teste", sectorName ?? "Cozinha", "kitchen"),
+            new KitchenTicketPrinter("teste", printerName, paperMm),
+            [new KitchenTicketItem("teste", 1, "Teste de impressão da Cozinha", note, null, null)]);
+}

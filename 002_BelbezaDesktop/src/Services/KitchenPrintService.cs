@@ -168,10 +168,8 @@ public sealed class KitchenPrintService : IDisposable
         var local = (await ScanAsync().ConfigureAwait(false)).FirstOrDefault(p => p.LocalKey == localKey);
         if (local is null) return "Impressora não encontrada neste computador.";
         var at = DateTimeOffset.Now;
-        var payload = new KitchenTicketPayload("order", "teste", 0, "pos", "TESTE", null, null, at, at.AddMinutes(15), 15,
-            new KitchenTicketSector("teste", sectorName ?? "Cozinha", "kitchen"),
-            new KitchenTicketPrinter("teste", local.Name, PrinterModel.Default80.PaperMm),
-            [new KitchenTicketItem("teste", 1, "Teste de impressão da Cozinha", "Impressora " + local.Printer.Target.LinkLabel + " pronta para o setor.", null, null)]);
+        var payload = KitchenTicketPayload.Test(sectorName, local.Name, PrinterModel.Default80.PaperMm,
+            "Impressora " + local.Printer.Target.LinkLabel + " pronta para o setor.", at);
         return await PrinterService.SendAsync(local.Printer.Target,
             KitchenTicket.Build(payload, local.Printer.Model ?? PrinterModels.ElginI9, 1, at), "Cozinha").ConfigureAwait(false);
     }

@@ -409,12 +409,7 @@ public sealed class NetPrinterSink(NetPrinterRegistry registry, Func<DateTimeOff
 	{
 		if (registry.Find(localKey) is not { } entry) return Task.FromResult<string?>("Impressora não encontrada.");
 		var at = now?.Invoke() ?? DateTimeOffset.UtcNow;
-		// Due time is fixed at fifteen minutes after the print time, matching the 15 passed next
-		// to it.
-		var payload = new KitchenTicketPayload("order", "teste", 0, "pos", "TESTE", null, null, at, at.AddMinutes(15), 15,
-			new KitchenTicketSector("teste", sectorName ?? "Cozinha", "kitchen"),
-			new KitchenTicketPrinter("teste", entry.Name, entry.PaperMm),
-			[new KitchenTicketItem("teste", 1, "Teste de impressão da Cozinha", "Impressora de rede " + entry.Address + " pronta para o setor.", null, null)]);
+		var payload = KitchenTicketPayload.Test(sectorName, entry.Name, entry.PaperMm, "Impressora de rede " + entry.Address + " pronta para o setor.", at);
 		return registry.SendAsync(localKey, KitchenTicket.Build(payload, entry.Model, 1, at), ct);
 	}
 }
