@@ -222,8 +222,9 @@ public sealed class PrinterService : ObservableObject
                 }
             }
             catch (Exception e) when (e is IOException or Win32Exception or UnauthorizedAccessException or SocketException
-                                           or InvalidOperationException or TimeoutException)
+                                           or InvalidOperationException or TimeoutException or OperationCanceledException)
             {
+                // A network printer that does not answer in time cancels the status token: it did not say.
                 return null;
             }
         });
