@@ -334,11 +334,11 @@ public sealed class AppServices : ObservableObject, IDisposable
     {
         CloseOverlay();
         CloseAllDialogs();
+        // The cloud logout also clears the saved operator, whether or not the server answers.
         await Api.OperatorLogoutAsync();
         if (_offline is { } offline) await offline.Auth.LogoutAsync(offline.Session);
         _offline = null;
         await _hubClient.LogoutAsync();
-        Identity.ClearOperator();
         OfflineSession = false;
         Operator = null;
         Me = null;
