@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.IO;
-using System.Net;
 using Belbeza.Core.Api;
 using Belbeza.Core.Hub;
 using Belbeza.Core.Kitchen;
@@ -59,7 +58,7 @@ public sealed class KitchenPrintService : IDisposable
     /// </summary>
     public bool PrintingLive => _s.Hub.Runtime?.Engine is { KitchenLoaded: true } engine
         ? engine.KitchenPrintingLiveNow()
-        : StorePrintingLive || (PrintEnabled && Links.Any(l => l.SectorIds.Count > 0));
+        : StorePrintingLive || PrintsSectors;
 
     /// <summary>As impressoras deste computador como a loja as conhece, com os setores de cada uma.</summary>
     public IReadOnlyList<KitchenDevicePrinterLink> Links { get; private set; } = [];
@@ -146,10 +145,7 @@ public sealed class KitchenPrintService : IDisposable
         if (NetPrinters is not { } registry || Interlocked.Exchange(ref _discovering, 1) == 1) return null;
         try
         {
-            var targets = NetPrinterAddress.ScanHosts(NetPrinterAddress.LocalInterfaces(), 24)
-                .Select(ip => new IPEndPoint(ip, NetPrinterAddress.DefaultPort)).ToList();
-            var found = await NetPrinterScanner.ScanAsync(targets, TcpNetPrinterTransport.Instance, ArpTable.Windows,
-                new NetScanOptions(), NetworkPrinters.SnmpDescriptionAsync, progress, ct).ConfigureAwait(false);
+            var found = await NetworkPrinters.FindAsync(progress, ct).ConfigureAwait(false);
             registry.Discover(found);
             return new Discovery(found);
         }
@@ -172,10 +168,8 @@ public sealed class KitchenPrintService : IDisposable
         var local = (await ScanAsync().ConfigureAwait(false)).FirstOrDefault(p => p.LocalKey == localKey);
         if (local is null) return "Impressora não encontrada neste computador.";
         var at = DateTimeOffset.Now;
-        var payload = new KitchenTicketPayload("order", "teste", 0, "pos", "TESTE", null, null, at, at.AddMinutes(15), 15,
-            new KitchenTicketSector("teste", sectorName ?? "Cozinha", "kitchen"),
-            new KitchenTicketPrinter("teste", local.Name, PrinterModel.Default80.PaperMm),
-            [new KitchenTicketItem("teste", 1, "Teste de impressão da Cozinha", "Impressora " + local.Printer.Target.LinkLabel + " pronta para o setor.", null, null)]);
+        var payload = KitchenTicketPayload.Test(sectorName, local.Name, PrinterModel.Default80.PaperMm,
+            "Impressora " + local.Printer.Target.LinkLabel + " pronta para o setor.", at);
         return await PrinterService.SendAsync(local.Printer.Target,
             KitchenTicket.Build(payload, local.Printer.Model ?? PrinterModels.ElginI9, 1, at), "Cozinha").ConfigureAwait(false);
     }
@@ -199,8 +193,11 @@ public sealed class KitchenPrintService : IDisposable
         // The store PC prints the store's queue whoever is signed in, or nobody: the hub loads the kitchen by the company's modules.
         if (_s.Hub.Runtime is { } runtime) return runtime.KitchenJobs();
         if (_s.Me?.HasModule("kitchen") != true) return null;
-        return PrintEnabled && Links.Any(l => l.SectorIds.Count > 0) ? Device() : null;
+        return PrintsSectors ? Device() : null;
     }
+
+    /// <summary>A impressão está ligada e alguma impressora deste computador tem setor.</summary>
+    private bool PrintsSectors => PrintEnabled && Links.Any(l => l.SectorIds.Count > 0);
 
     private KitchenDeviceClient Device() => _device ??= new KitchenDeviceClient(_s.Api);
 

@@ -31,12 +31,15 @@ public static class NetworkPrinters
 
     /// <summary>Varre as redes deste computador pela porta 9100 e identifica quem abriu.</summary>
     public static async Task<List<Result>> ScanAsync(IProgress<double>? progress, CancellationToken ct)
+        => [.. (await FindAsync(progress, ct).ConfigureAwait(false)).Select(ToResult)];
+
+    /// <summary>A varredura como o núcleo a entrega (a central guarda estes achados na lista das de rede).</summary>
+    internal static Task<List<NetPrinterFound>> FindAsync(IProgress<double>? progress, CancellationToken ct)
     {
         var targets = NetPrinterAddress.ScanHosts(NetPrinterAddress.LocalInterfaces(), 24)
             .Select(ip => new IPEndPoint(ip, NetPrinterAddress.DefaultPort)).ToList();
-        var found = await NetPrinterScanner.ScanAsync(targets, TcpNetPrinterTransport.Instance, ArpTable.Windows,
-            new NetScanOptions(), SnmpDescriptionAsync, progress, ct).ConfigureAwait(false);
-        return [.. found.Select(ToResult)];
+        return NetPrinterScanner.ScanAsync(targets, TcpNetPrinterTransport.Instance, ArpTable.Windows,
+            new NetScanOptions(), SnmpDescriptionAsync, progress, ct);
     }
 
     /// <summary>Uma impressora pelo IP digitado: o mesmo que a varredura diria dela.</summary>
@@ -72,7 +75,8 @@ public static class NetworkPrinters
             var text = new StringBuilder();
             foreach (byte n in new byte[] { 0x42, 0x43 })
                 text.Append(' ').Append(await AskAsync(stream, n, ct).ConfigureAwait(false));
-            return text.ToString().Trim().Length == 0 ? null : PrinterModels.Match(null, null, text.ToString().Trim());
+            var said = text.ToString().Trim();
+            return said.Length == 0 ? null : PrinterModels.Match(null, null, said);
         }
         catch (Exception e) when (e is SocketException or IOException || (e is OperationCanceledException && !ct.IsCancellationRequested))
         {
