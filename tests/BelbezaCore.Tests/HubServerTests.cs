@@ -3,10 +3,15 @@ using System.Net.Http.Headers;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
+using Belbeza.Core.Api;
+using Belbeza.Core.Data;
 using Belbeza.Core.Hub;
 using Belbeza.Core.Hub.Client;
+using Belbeza.Core.Sales;
 using Belbeza.Core.Security;
+using Belbeza.Core.Services;
 using Belbeza.Stubs;
 
 namespace BelbezaCore.Tests;
@@ -154,14 +159,32 @@ public sealed class HubHarness : IAsyncDisposable
         return (res.StatusCode, text.Length == 0 ? null : JsonNode.Parse(text));
     }
 
+    /// <summary>The body HubClient sends to sign in.</summary>
+    public static JsonNode Login(string password) => JsonSerializer.SerializeToNode(new HubLoginInput(Email, password), HubJson.Default.HubLoginInput)!;
+
     public async Task LoginAsync()
     {
-        var (status, body) = await SendAsync("POST", "/hub/login", new JsonObject { ["email"] = Email, ["password"] = Password });
+        var (status, body) = await SendAsync("POST", "/hub/login", Login(Password));
         Assert.Equal(HttpStatusCode.OK, status);
         Token = body!["token"]!.GetValue<string>();
     }
 
     public static string NewId() => Uuid7.New();
+
+    /// <summary>The Core's client of a PC on the store's network: its calls for the hub's modules reach this hub.</summary>
+    public BelbezaApi Api() => new(new DeviceIdentity(new SecretStore(_dir))) { LocalRoutes = new HubRoutes(this) };
+
+    /// <summary>What <c>BelbezaApi</c> sends for the local routes, sent to the hub as a device on the store's network does:
+    /// the routes <see cref="HubRemoteRoutes"/> gives the hub (which itself needs HubClient's Windows-only store).</summary>
+    sealed class HubRoutes(HubHarness hub) : IApiLocalRoutes
+    {
+        public async Task<LocalApiResponse> TryHandleAsync(string method, string path, string body, CancellationToken ct = default)
+        {
+            if (HubRemoteRoutes.ModuleOf(method, path) is null) return null!;
+            var (status, json) = await hub.SendAsync(method, path, body is null ? null : JsonNode.Parse(body));
+            return new LocalApiResponse((int)status, json?.ToJsonString() ?? "");
+        }
+    }
 
     public async ValueTask DisposeAsync()
     {
@@ -176,23 +199,28 @@ public sealed class HubHarness : IAsyncDisposable
     }
 }
 
+/// <summary>The hub as the other PCs call it: through the Core's services and the records they send.</summary>
 public sealed class HubServerTests
 {
-    private static JsonObject Open(int number) => new() { ["requestId"] = HubHarness.NewId(), ["tableNumber"] = number };
+    private static TableLaunchInput Launch(int quantity) => new(HubHarness.NewId(), [new TableLaunchItem(HubHarness.ProductId, quantity)]);
 
-    private static JsonObject Launch(int quantity) => new()
-    {
-        ["requestId"] = HubHarness.NewId(),
-        ["items"] = new JsonArray(new JsonObject { ["productId"] = HubHarness.ProductId, ["quantity"] = quantity }),
-    };
+    /// <summary>Opens the cash as the cash page does (<c>CashActionViewModel</c>).</summary>
+    private static Task<CashSession> OpenCashAsync(BelbezaApi api, long opening) =>
+        api.PostAsync("/cash/sessions", new CashOpenInput(HubHarness.NewId(), opening, null!), BelbezaJson.Default.CashOpenInput, BelbezaJson.Default.CashSession);
 
-    private static async Task<string> OpenCashAsync(HubHarness h, long opening)
-    {
-        var (status, body) = await h.SendAsync("POST", "/api/app/cash/sessions",
-            new JsonObject { ["requestId"] = HubHarness.NewId(), ["openingCents"] = opening, ["note"] = null, ["id"] = HubHarness.NewId() });
-        Assert.Equal(HttpStatusCode.Created, status);
-        return body!["id"]!.GetValue<string>();
-    }
+    private static Task<CashSession> MoveCashAsync(BelbezaApi api, string session, string kind, long amount) =>
+        api.PostAsync($"/cash/sessions/{session}/movements", new CashMovementInput(HubHarness.NewId(), kind, amount, null!),
+            BelbezaJson.Default.CashMovementInput, BelbezaJson.Default.CashSession);
+
+    private static Task<CashSession> CloseCashAsync(BelbezaApi api, string session, long counted) =>
+        api.PostAsync($"/cash/sessions/{session}/close", CashClose.Build(new Dictionary<string, long?> { ["cash"] = counted }, null)!,
+            BelbezaJson.Default.CashCloseInput, BelbezaJson.Default.CashSession);
+
+    private static async Task<CashSession?> CurrentCashAsync(BelbezaApi api) =>
+        (await api.GetAsync("/cash", BelbezaJson.Default.CashOverview)).Current;
+
+    private static SaleInput WalkIn(long cents, string method) => new(HubHarness.NewId(), null,
+        [new SaleItemInput(HubHarness.ProductId, cents / 1000, 1000, 0)], [new SalePaymentInput(method, cents)]);
 
     [Fact]
     public async Task Operator_logs_in_and_the_hub_knows_him_by_his_token()
@@ -206,7 +234,7 @@ public sealed class HubServerTests
 
         h.Token = null;
         Assert.Equal(HttpStatusCode.Unauthorized, (await h.SendAsync("GET", "/hub/me")).Status);
-        var (wrong, error) = await h.SendAsync("POST", "/hub/login", new JsonObject { ["email"] = HubHarness.Email, ["password"] = "errada" });
+        var (wrong, error) = await h.SendAsync("POST", "/hub/login", HubHarness.Login("errada"));
         Assert.Equal(HttpStatusCode.Unauthorized, wrong);
         Assert.Equal("invalid_login", error!["error"]!.GetValue<string>());
     }
@@ -216,35 +244,27 @@ public sealed class HubServerTests
     {
         await using var h = await HubHarness.StartAsync();
         await h.LoginAsync();
-        await OpenCashAsync(h, 0);
-        var seven = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(7))).Body!["id"]!.GetValue<string>();
-        Assert.Equal(HttpStatusCode.Created, (await h.SendAsync("POST", $"/api/app/tables/accounts/{seven}/items", Launch(2))).Status);
-        var eight = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(8))).Body!["id"]!.GetValue<string>();
-        await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/items", Launch(1));
+        using var api = h.Api();
+        var tables = new TableService(api);
+        await OpenCashAsync(api, 0);
+        var seven = (await tables.OpenAsync(7, 1)).Id;
+        await tables.LaunchAsync(seven, Launch(2));
+        var eight = (await tables.OpenAsync(8, 1)).Id;
+        await tables.LaunchAsync(eight, Launch(1));
 
-        var (merged, table) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/merge", new JsonObject { ["fromAccountId"] = seven });
-        Assert.Equal(HttpStatusCode.OK, merged);
-        Assert.Equal(3000, table!["dueCents"]!.GetValue<long>());
-        Assert.Equal("merged", (await h.SendAsync("GET", $"/api/app/tables/accounts/{seven}")).Body!["status"]!.GetValue<string>());
-        var items = table["launches"]!.AsArray().Select(l => (JsonNode)l!["id"]!.GetValue<string>()).ToArray();
-        var (discounted, after) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/items/discount",
-            new JsonObject { ["itemIds"] = new JsonArray(items), ["mode"] = "percent", ["value"] = 1000 });
-        Assert.Equal(HttpStatusCode.OK, discounted);
-        Assert.Equal(2700, after!["dueCents"]!.GetValue<long>());
+        var table = await tables.MergeAsync(eight, seven);
+        Assert.Equal(3000, table.DueCents);
+        Assert.Equal("merged", (await tables.GetAsync(seven)).Status);
+        var items = table.Groups.SelectMany(g => g.ItemIds!).ToList();
+        Assert.Equal(2700, (await tables.DiscountItemsAsync(eight, new TableItemDiscountInput(items, "percent", 1000))).DueCents);
 
-        var (paid, pay) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/pay", new JsonObject
-        {
-            ["requestId"] = HubHarness.NewId(), ["mode"] = "all", ["depositId"] = null, ["orderId"] = null, ["saleId"] = null,
-            ["payments"] = new JsonArray(new JsonObject { ["method"] = "cash", ["amountCents"] = 2700, ["receivedCents"] = 5000 }),
-        });
-        Assert.Equal(HttpStatusCode.Created, paid);
-        Assert.Equal("paid", pay!["account"]!["status"]!.GetValue<string>());
-        Assert.Equal(2300, pay["sale"]!["payments"]![0]!["changeCents"]!.GetValue<long>());
+        var pay = await tables.PayAsync(eight, new TablePayInput(HubHarness.NewId(), "all", [new SalePaymentInput("cash", 2700, 5000)]));
+        Assert.Equal("paid", pay.Account.Status);
+        Assert.Equal(2300, pay.Sale.Payments[0].ChangeCents);
 
         // Paid in full, the table is closed: it takes nothing more.
-        var (late, refused) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/items", Launch(1));
-        Assert.Equal(HttpStatusCode.Conflict, late);
-        Assert.Equal("table_locked", refused!["error"]!.GetValue<string>());
+        var refused = await Assert.ThrowsAsync<ApiException>(() => tables.LaunchAsync(eight, Launch(1)));
+        Assert.Equal("table_locked", refused.Code);
         // Each write went to the cloud as it happened (the payment waits for it).
         Assert.Contains(h.Cloud.Ops, o => o.Path == $"/api/app/tables/accounts/{eight}/pay");
     }
@@ -254,19 +274,15 @@ public sealed class HubServerTests
     {
         await using var h = await HubHarness.StartAsync();
         await h.LoginAsync();
-        var seven = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(7))).Body!["id"]!.GetValue<string>();
-        var item = (await h.SendAsync("POST", $"/api/app/tables/accounts/{seven}/items", Launch(2))).Body!["launches"]![0]!["id"]!.GetValue<string>();
-        var (moved, _) = await h.SendAsync("POST", $"/api/app/tables/accounts/{seven}/move-items", new JsonObject
-        {
-            ["newAccount"] = new JsonObject { ["tableNumber"] = 9 },
-            ["items"] = new JsonArray(new JsonObject { ["itemId"] = item, ["quantity"] = 1 }),
-        });
-        Assert.Equal(HttpStatusCode.OK, moved);
+        using var api = h.Api();
+        var tables = new TableService(api);
+        var seven = (await tables.OpenAsync(7, 1)).Id;
+        var item = (await tables.LaunchAsync(seven, Launch(2))).Groups[0].ItemIds![0];
+        await tables.MoveItemsToNewAsync(seven, new TableNewAccountInput(TableNumber: 9), [new TableMoveItem(item, 1)]);
 
-        var eight = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(8))).Body!["id"]!.GetValue<string>();
-        await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/merge", new JsonObject { ["fromAccountId"] = seven });
-        var (unmerged, _) = await h.SendAsync("POST", $"/api/app/tables/accounts/{eight}/unmerge", new JsonObject { ["fromAccountId"] = seven });
-        Assert.Equal(HttpStatusCode.OK, unmerged);
+        var eight = (await tables.OpenAsync(8, 1)).Id;
+        await tables.MergeAsync(eight, seven);
+        await tables.UnmergeAsync(eight, seven);
     }
 
     [Fact]
@@ -274,33 +290,37 @@ public sealed class HubServerTests
     {
         await using var h = await HubHarness.StartAsync();
         await h.LoginAsync();
-        var (opened, tab) = await h.SendAsync("POST", "/api/app/tabs/accounts", Open(15));
-        Assert.Equal(HttpStatusCode.Created, opened);
-        var id = tab!["id"]!.GetValue<string>();
-        Assert.Equal(1000, (await h.SendAsync("POST", $"/api/app/tabs/accounts/{id}/items", Launch(1))).Body!["dueCents"]!.GetValue<long>());
-        var live = (await h.SendAsync("GET", "/api/app/tabs/live")).Body!;
-        var listed = Assert.Single(live["accounts"]!.AsArray());
-        Assert.Equal(15, listed!["tableNumber"]!.GetValue<int>());
+        using var api = h.Api();
+        var tabs = new TableService(api, "tabs");
+        var id = (await tabs.OpenTabAsync(false, 1, tabNumber: 15)).Id;
+        Assert.Equal(1000, (await tabs.LaunchAsync(id, Launch(1))).DueCents);
+        Assert.Equal(15, Assert.Single((await tabs.LiveAsync()).Accounts).TableNumber);
     }
 
+    /// <summary>The cash, a table's cancel and payment and a walk-in sale, with the bodies the desktop sends
+    /// (no ids the hub mints itself, a walk-in sale's <c>"customerId": null</c>), and the cash counted at the end.</summary>
     [Fact]
-    public async Task Cash_session_opens_takes_a_movement_and_closes_counted()
+    public async Task Cash_table_cancel_and_payment_and_a_walk_in_sale_are_taken_and_the_cash_closes_counted()
     {
         await using var h = await HubHarness.StartAsync();
         await h.LoginAsync();
-        var id = await OpenCashAsync(h, 10000);
-        var (moved, _) = await h.SendAsync("POST", $"/api/app/cash/sessions/{id}/movements", new JsonObject
-        {
-            ["requestId"] = HubHarness.NewId(), ["kind"] = "withdrawal", ["amountCents"] = 2500, ["note"] = "troco", ["id"] = HubHarness.NewId(),
-        });
-        Assert.Equal(HttpStatusCode.Created, moved);
+        using var api = h.Api();
+        var tables = new TableService(api);
+        using var db = LocalDb.Open(Path.Combine(Directory.CreateTempSubdirectory("pdv").FullName, "pdv.db"), RandomNumberGenerator.GetBytes(32));
+        using var sales = new SalesService(api, db, () => HubHarness.UserId);
+        var cash = await OpenCashAsync(api, 10000);
+        await MoveCashAsync(api, cash.Id, "supply", 500);
 
-        var (closed, session) = await h.SendAsync("POST", $"/api/app/cash/sessions/{id}/close", new JsonObject { ["countedCents"] = 7000, ["note"] = null });
-        Assert.Equal(HttpStatusCode.OK, closed);
-        Assert.Equal("closed", session!["status"]!.GetValue<string>());
-        Assert.Equal(7500, session["expectedCents"]!.GetValue<long>());
-        Assert.Equal(-500, session["differenceCents"]!.GetValue<long>());
-        Assert.Null((await h.SendAsync("GET", "/api/app/cash")).Body!["current"]);
+        var table = (await tables.OpenAsync(7, 1)).Id;
+        var item = (await tables.LaunchAsync(table, Launch(2))).Groups[0].ItemIds![0];
+        Assert.Equal(1000, (await tables.CancelItemAsync(table, item, 1, "pedido errado")).DueCents);
+        Assert.Equal("paid", (await tables.PayAsync(table, new TablePayInput(HubHarness.NewId(), "all", [new SalePaymentInput("cash", 1000, 1000)]))).Account.Status);
+        var sold = Assert.IsType<SaleOutcome.Done>(await sales.CreateAsync(WalkIn(2000, "pix"), "Suco", 2000));
+        Assert.Equal(2000, sold.Sale.TotalCents);
+
+        var closed = await CloseCashAsync(api, cash.Id, 11000);
+        Assert.Equal(("closed", 11500L, -500L), (closed.Status, closed.ExpectedCents, closed.DifferenceCents));
+        Assert.Null(await CurrentCashAsync(api));
     }
 
     [Fact]
@@ -317,16 +337,12 @@ public sealed class HubServerTests
         h.Cloud.RosterJson = roster.ToJsonString();
         await h.Roster.RefreshAsync();
         await h.LoginAsync();
+        using var api = h.Api();
         h.Cloud.Offline = true;
-        foreach (var amount in new[] { 1000, 500 })
-            Assert.Equal(HttpStatusCode.Created, (await h.SendAsync("POST", $"/api/app/cash/sessions/{id}/movements", new JsonObject
-            {
-                ["requestId"] = HubHarness.NewId(), ["kind"] = "supply", ["amountCents"] = amount, ["note"] = null, ["id"] = HubHarness.NewId(),
-            })).Status);
+        foreach (var amount in new[] { 1000, 500 }) await MoveCashAsync(api, id, "supply", amount);
 
-        var (closed, _) = await h.SendAsync("POST", $"/api/app/cash/sessions/{id}/close", new JsonObject { ["countedCents"] = 1500, ["note"] = null });
-        Assert.Equal(HttpStatusCode.OK, closed);
-        Assert.Null((await h.SendAsync("GET", "/api/app/cash")).Body!["current"]);
+        Assert.Equal("closed", (await CloseCashAsync(api, id, 1500)).Status);
+        Assert.Null(await CurrentCashAsync(api));
     }
 
     [Fact]
@@ -334,18 +350,14 @@ public sealed class HubServerTests
     {
         await using var h = await HubHarness.StartAsync();
         await h.LoginAsync();
-        await OpenCashAsync(h, 0);
+        using var api = h.Api();
+        using var db = LocalDb.Open(Path.Combine(Directory.CreateTempSubdirectory("pdv").FullName, "pdv.db"), RandomNumberGenerator.GetBytes(32));
+        using var sales = new SalesService(api, db, () => HubHarness.UserId);
+        await OpenCashAsync(api, 0);
         await h.Sender.SendPendingAsync();
         h.Cloud.Offline = true;
-        var (sold, sale) = await h.SendAsync("POST", "/api/app/sales", new JsonObject
-        {
-            ["requestId"] = HubHarness.NewId(),
-            ["items"] = new JsonArray(new JsonObject { ["productId"] = HubHarness.ProductId, ["quantity"] = 2, ["unitPriceCents"] = 1000, ["discountCents"] = 0 }),
-            ["payment"] = new JsonObject { ["method"] = "pix", ["amountCents"] = 2000 },
-        });
-        Assert.Equal(HttpStatusCode.Created, sold);
-        Assert.True(sale!["offline"]!.GetValue<bool>());
-        Assert.Equal(2000, sale["totalCents"]!.GetValue<long>());
+        var sold = Assert.IsType<SaleOutcome.Done>(await sales.CreateAsync(WalkIn(2000, "pix"), "Suco", 2000));
+        Assert.Equal(2000, sold.Sale.TotalCents);
         Assert.Equal(1, h.Engine.PendingOps());
 
         h.Cloud.Offline = false;
@@ -359,15 +371,15 @@ public sealed class HubServerTests
     {
         await using var h = await HubHarness.StartAsync();
         await h.LoginAsync();
+        using var api = h.Api();
+        var tables = new TableService(api);
         h.Cloud.Offline = true;
-        var id = (await h.SendAsync("POST", "/api/app/tables/accounts", Open(5))).Body!["id"]!.GetValue<string>();
-        await h.SendAsync("POST", $"/api/app/tables/accounts/{id}/items", Launch(1));
+        var id = (await tables.OpenAsync(5, 1)).Id;
+        await tables.LaunchAsync(id, Launch(1));
 
         h.Cloud.Offline = false;
         Assert.True(await h.Mirror.RefreshAsync("tables"));
-        var (status, account) = await h.SendAsync("GET", $"/api/app/tables/accounts/{id}");
-        Assert.Equal(HttpStatusCode.OK, status);
-        Assert.Equal(1000, account!["dueCents"]!.GetValue<long>());
+        Assert.Equal(1000, (await tables.GetAsync(id)).DueCents);
     }
 
     [Theory]

@@ -13,12 +13,9 @@ namespace BelbezaCore.Tests;
 /// <summary>The kitchen of the store hub: the hub as <see cref="HubHarness"/> serves it on 127.0.0.1,
 /// the back-office <see cref="KitchenService"/> calling it, and the print loop of the store PC (the
 /// hub's own job queue, <see cref="NetPrinterSink"/>) printing on a stand-in network printer.</summary>
-public sealed class KitchenHubTests : IDisposable
+public sealed class KitchenHubTests
 {
     const string Sector = "0190a1b2-0000-7000-8000-0000000000b1";
-    readonly string _dir = Directory.CreateTempSubdirectory("kitchen").FullName;
-
-    public void Dispose() => Directory.Delete(_dir, true);
 
     [Fact]
     public async Task A_table_launch_prints_on_the_sector_printer_shows_on_the_board_until_done_and_reprints()
@@ -36,7 +33,7 @@ public sealed class KitchenHubTests : IDisposable
         using var printer = new FakePrinter();
         using var registry = new NetPrinterRegistry(new MemoryNetPrinterStore(), rescanHosts: () => []);
         var entry = registry.Upsert("Cozinha", null, printer.Endpoint);
-        using var api = new BelbezaApi(new DeviceIdentity(new SecretStore(_dir))) { LocalRoutes = new HubRoutes(h) };
+        using var api = h.Api();
         var kitchen = new KitchenService(api);
         var printers = await kitchen.AddNetworkPrinterAsync(
             new KitchenNetworkPrinterInput(entry.LocalKey, entry.Name, entry.Address, entry.Model.DisplayName, entry.PaperMm));
@@ -51,18 +48,20 @@ public sealed class KitchenHubTests : IDisposable
         using var stop = new CancellationTokenSource(TimeSpan.FromSeconds(30));
         var run = loop.RunAsync(stop.Token);
 
-        var table = (await h.SendAsync("POST", "/api/app/tables/accounts", new JsonObject { ["requestId"] = HubHarness.NewId(), ["tableNumber"] = 12 })).Body!["id"]!.GetValue<string>();
-        await h.SendAsync("POST", $"/api/app/tables/accounts/{table}/items", new JsonObject
-        {
-            ["requestId"] = HubHarness.NewId(),
-            ["items"] = new JsonArray(new JsonObject { ["productId"] = HubHarness.ProductId, ["quantity"] = 2 }),
-        });
+        var tables = new TableService(api);
+        var table = (await tables.OpenAsync(12, 1)).Id;
+        var launched = await tables.LaunchAsync(table, new TableLaunchInput(HubHarness.NewId(),
+            [new TableLaunchItem(HubHarness.ProductId, 2), new TableLaunchItem(HubHarness.ProductId, 1, "sem gelo")]));
         var ticket = await printer.ReadAsync(stop.Token);
 
         var order = Assert.Single((await kitchen.BoardAsync(null, null)).Orders);
         Assert.True(order.Active);
-        foreach (var text in new[] { "CHAPA", "#" + order.Number, "MESA 12", "2x  SUCO" }) Assert.Contains(text, ticket);
+        foreach (var text in new[] { "CHAPA", "#" + order.Number, "MESA 12", "2x  SUCO", "1x  SUCO" }) Assert.Contains(text, ticket);
 
+        // One of its items canceled whole, the order still leaves the board when it is done.
+        var noIce = launched.Groups.Single(g => g.Quantity == 1).ItemIds!.Single();
+        await tables.CancelItemAsync(table, noIce, 1, "desistiu");
+        Assert.Contains("CANCEL", await printer.ReadAsync(stop.Token));
         await kitchen.DoneAsync(order.Id, null);
         Assert.DoesNotContain((await kitchen.BoardAsync(null, null)).Orders, o => o.Active);
         // The mark reaches the cloud with the event id the hub recorded for it.
@@ -76,17 +75,5 @@ public sealed class KitchenHubTests : IDisposable
         Assert.Contains("2x  SUCO", again);
         stop.Cancel();
         await run;
-    }
-
-    /// <summary>What <c>BelbezaApi</c> sends for the local routes, sent to the hub as a device on the store's network does:
-    /// the routes <see cref="HubRemoteRoutes"/> gives the hub (which itself needs HubClient's Windows-only store).</summary>
-    sealed class HubRoutes(HubHarness hub) : IApiLocalRoutes
-    {
-        public async Task<LocalApiResponse> TryHandleAsync(string method, string path, string body, CancellationToken ct = default)
-        {
-            if (HubRemoteRoutes.ModuleOf(method, path) is null) return null!;
-            var (status, json) = await hub.SendAsync(method, path, body is null ? null : JsonNode.Parse(body));
-            return new LocalApiResponse((int)status, json?.ToJsonString() ?? "");
-        }
     }
 }

@@ -457,6 +457,9 @@ public sealed partial class HubRuntime : IAsyncDisposable
             var response = await engine.HandleAsync(
                 new HubTablesRequest(new HubActor(member, runtime._deviceId), method, path, payload, InProcess: true),
                 ct).ConfigureAwait(false);
+            // As on the other PCs, an offline-only action outside the accounts goes to the cloud.
+            if (response.Status == 503 && Client.HubClient.ErrorOf(response.Json)?.Error == "not_supported_offline"
+                && Client.HubRemoteRoutes.CloudFallbackAllowed(path)) return null;
             return new LocalApiResponse(response.Status, response.Json);
         }
     }

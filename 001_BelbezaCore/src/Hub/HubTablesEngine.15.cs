@@ -25,9 +25,9 @@ public sealed partial class HubTablesEngine : IDisposable
                 || mode.GetString() is not ("all" or "items" or DiscountAmount))
                 throw Input.Invalid("mode");
             var modeValue = mode.GetString();
-            var depositId = inp.Uuid("depositId", nullable: true);
-            var orderId = inp.Uuid("orderId", nullable: true);
-            var saleId = inp.Uuid("saleId", nullable: true);
+            var depositId = inp.Uuid("depositId", optional: true, nullable: true);
+            var orderId = inp.Uuid("orderId", optional: true, nullable: true);
+            var saleId = inp.Uuid("saleId", optional: true, nullable: true);
             // Items stay null when the property is absent, which is distinct from an empty list;
             // "items" mode rejects both.
             List<(string, decimal)> items = null;

@@ -157,7 +157,7 @@ public sealed partial class HubTablesEngine : IDisposable
         {
             var inp = Input.Parse(body);
             var id = inp.Uuid("requestId")!;
-            var cid = inp.Uuid("customerId", optional: true)!;
+            var cid = inp.Uuid("customerId", optional: true, nullable: true)!;
             // A sale needs between 1 and MaxItems lines.
             if (inp.Element("items") is not JsonElement x || x.ValueKind != JsonValueKind.Array || x.GetArrayLength() is < 1 or > MaxItems)
                 throw Input.Invalid("items", "invalid_body");

@@ -162,8 +162,8 @@ public sealed partial class HubTablesEngine : IDisposable
             var input = Input.Parse(Body(r, 1024));
             var quantity = input.Quantity("quantity");
             var reason = input.Reason("reason");
-            var eventId = input.Uuid("eventId");
-            var ticketId = input.Uuid("ticketId");
+            var eventId = input.Uuid("eventId", optional: true);
+            var ticketId = input.Uuid("ticketId", optional: true);
             input.Strict();
             return await WriteAsync(actor, m, r, 2,
                 ctx => CancelItem(ctx, id, itemId, quantity, reason, eventId, ticketId), ct).ConfigureAwait(false);

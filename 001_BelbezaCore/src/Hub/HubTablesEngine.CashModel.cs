@@ -145,7 +145,7 @@ public sealed partial class HubTablesEngine
             // Opening may be 0, while a movement amount must be at least 1 cent.
             var opening = CashCents(input, "openingCents", 0);
             var note = CashNote(input);
-            var id = input.Uuid("id");
+            var id = input.Uuid("id", optional: true);
             input.Strict();
             return await CashCommitAsync(actor, r, ctx => OpenCashSession(ctx, requestId, opening,
                 note, id), ct).ConfigureAwait(false);
@@ -162,7 +162,7 @@ public sealed partial class HubTablesEngine
             var @out = kind.GetString() == "withdrawal";
             var amount = CashCents(input, "amountCents", 1);
             var note = CashNote(input);
-            var id = input.Uuid("id");
+            var id = input.Uuid("id", optional: true);
             input.Strict();
             return await CashCommitAsync(actor, r, ctx => CashMovement(ctx, session, requestId,
                 @out ? "withdrawal" : "supply", amount, note, id), ct).ConfigureAwait(false);

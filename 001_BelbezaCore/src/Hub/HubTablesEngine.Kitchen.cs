@@ -88,7 +88,7 @@ public sealed partial class HubTablesEngine
         var order = _kitchen.Orders[orderId] ?? throw new HubTablesException(404, "not_found");
         var items = _kitchen.ItemsOf(orderId).Where(pick).ToList();
         if (items.Count == 0) throw new HubTablesException(404, "not_found");
-        foreach (var i in items.Where(i => (i.ReadyAt is null) == ready && !i.FullyCanceled))
+        foreach (var i in items.Where(i => (i.ReadyAt is null) == ready))
         {
             i.ReadyAt = ready ? ctx.Now : null;
             i.ReadyBy = ready ? ctx.Me : null;

@@ -57,7 +57,7 @@ public sealed class HubRemoteRoutes : IApiLocalRoutes
 
     /// <summary>Contas e tickets da comandeira nunca caem na nuvem quando o hub recusa a operação
     /// offline (§21.4/§22.5); as demais rotas podem.</summary>
-    private static bool CloudFallbackAllowed(string target) => !target.Contains("/accounts", StringComparison.Ordinal) && !target.Contains("/comandeira/tickets", StringComparison.Ordinal);
+    internal static bool CloudFallbackAllowed(string target) => !target.Contains("/accounts", StringComparison.Ordinal) && !target.Contains("/comandeira/tickets", StringComparison.Ordinal);
 
     public async Task<LocalApiResponse?> TryHandleAsync(string method, string path, string? body, CancellationToken ct = default)
     {
