@@ -253,7 +253,6 @@ namespace Belbeza.Core.Scales {
         P03,
         Label,
         Position,
-        Generic,
     }
     public enum ScaleLabelKind
     {

@@ -58,6 +58,12 @@ public class SalesTableKeypadTests
         Assert.Equal(TableKeypadKind.OpenNext, flow.Pending!.Kind);
 
         flow.Reset();
+        // a number with no open account opens a new one: the login comes first there too
+        flow.Pad.Type(9);
+        Assert.Equal(TableKeypadStep.AskLogin, flow.Confirm(Accounts, false, waiterRequired: true));
+        Assert.Equal(TableKeypadKind.Capture, flow.Pending!.Kind);
+
+        flow.Reset();
         flow.Pad.Type(8);
         Assert.Equal(TableKeypadStep.NotOpen, flow.Confirm(Accounts, false, true));
         Assert.Null(flow.Pending);

@@ -9,5 +9,6 @@ public sealed record TableKeypadDecision(
 {
     /// <summary>Se o gesto lança comanda na mesa.</summary>
     public bool Launches =>
-        Kind is TableKeypadKind.Launch or TableKeypadKind.Open or TableKeypadKind.OpenNext;
+        Kind is TableKeypadKind.Launch or TableKeypadKind.Open or TableKeypadKind.OpenNext
+            or TableKeypadKind.New or TableKeypadKind.Capture;
 }

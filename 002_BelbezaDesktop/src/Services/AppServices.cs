@@ -128,7 +128,7 @@ public sealed class AppServices : ObservableObject, IDisposable
     void OpenData()
     {
         Db = LocalDb.Open(Path.Combine(AppInfo.DataDir, LocalDb.FileName), Identity.DatabaseKey());
-        Sales = new SalesService(Api, Db, () => Operator);
+        Sales = new SalesService(Api, Db, () => Me?.User.Id);
         Products = new ProductService(Api, Db);
         _ = new ProductThumbs(Products); // the product images' photo source (ProductThumbs.Current)
         Promotions = new PromotionService(Api, Db);

@@ -53,7 +53,7 @@ public static class HubFirewall
     {
         // Item falha quando não há regra com esse nome.
         try { return policy.Rules.Item(name); }
-        catch (COMException) { return null; }
+        catch (Exception e) when (e is COMException or System.IO.FileNotFoundException) { return null; }
     }
 
     static bool Fits(dynamic rule, string exe, int protocol, int port) =>

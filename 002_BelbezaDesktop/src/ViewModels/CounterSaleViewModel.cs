@@ -91,7 +91,7 @@ public sealed partial class CounterSaleViewModel : ObservableObject, IDialogAnch
     void OpenCash()
     {
         s.CloseAllDialogs();
-        shell?.Open(Route.Pdv);
+        shell?.Open(Route.Cash);
     }
 
     public void Returned()

@@ -27,7 +27,7 @@ public sealed partial class PaymentViewModel : ObservableObject, IDisposable
   // Preview do cupom aberto na tela: segura o auto-close até ser fechado.
   private bool _previewOpen;
   // -- Auto-close da fase de Done -----------------------------------------------
-  // Depois de confirmar, a tela mostra "Venda concluída" e fecha sozinha em alguns
+  // Depois de confirmar, a tela mostra a venda concluída (ou guardada) e fecha sozinha em alguns
   // segundos: troco ou fiado → 6s, qualquer outro caso → 3s.
   private DispatcherTimer? _autoTimer;
   private TimeSpan _autoDuration;

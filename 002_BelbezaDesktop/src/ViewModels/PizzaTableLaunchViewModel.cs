@@ -210,7 +210,7 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 		Error = null;
 		try
 		{
-			var opened = await _s.Tables.OpenAsync(n, 1);
+			var opened = _tabs ? await Service.OpenTabAsync(true, 1, tabNumber: n) : await Service.OpenAsync(n, 1);
 			ConfirmNumber = null;
 			// Busy must be cleared before LaunchAsync, because LaunchAsync returns without doing
 			// anything while Busy is true.

@@ -105,7 +105,7 @@ public sealed partial class PrintersViewModel : ObservableObject, IActivatable
     }
 
     /// <summary>Busca impressoras de rede para a cozinha (só no hub).</summary>
-    [RelayCommand]
+    [RelayCommand(AllowConcurrentExecutions = true)]
     private async Task ScanKitchenNetworkAsync()
     {
         // When no registry exists the command does nothing, even for a manager.
@@ -780,7 +780,7 @@ public sealed partial class PrintersViewModel : ObservableObject, IActivatable
         _ = RefreshStatusAsync();
     }
 
-    [RelayCommand]
+    [RelayCommand(AllowConcurrentExecutions = true)]
     private async Task ScanNetworkAsync()
     {
         if (!CanManage)

@@ -121,7 +121,7 @@ public sealed partial class ScalesViewModel
     public bool Homologated => Model?.Homologated ?? false;
     public string ProtocolName => Model?.Protocol.Name;
     public string ProtocolNote => Model?.Protocol.Note;
-    public bool IsGeneric => Model?.Protocol.Frame == ScaleFrame.Generic;
+    public bool IsGeneric => Model?.Protocol.Frame == ScaleFrame.Position;
     public bool IsSoftwareStability => Model?.Protocol.Stability == ScaleStabilitySource.Software;
 
     public string DataBitsText

@@ -256,7 +256,7 @@ public sealed partial class ScalesViewModel : ObservableObject, IActivatable
         Port = current ?? Ports.FirstOrDefault()?.Port;
     }
 
-    [RelayCommand]
+    [RelayCommand(AllowConcurrentExecutions = true)]
     private async Task DetectAsync()
     {
         // A second press while searching cancels the search instead of starting another.
