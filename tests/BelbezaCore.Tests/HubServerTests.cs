@@ -171,6 +171,9 @@ public sealed class HubHarness : IAsyncDisposable
 
     public static string NewId() => Uuid7.New();
 
+    /// <summary>A PC's own local store, in the hub's temporary folder.</summary>
+    public LocalDb OpenLocalDb() => LocalDb.Open(Path.Combine(_dir, "pdv.db"), RandomNumberGenerator.GetBytes(32));
+
     /// <summary>The Core's client of a PC on the store's network: its calls for the hub's modules reach this hub.</summary>
     public BelbezaApi Api() => new(new DeviceIdentity(new SecretStore(_dir))) { LocalRoutes = new HubRoutes(this) };
 
@@ -219,8 +222,9 @@ public sealed class HubServerTests
     private static async Task<CashSession?> CurrentCashAsync(BelbezaApi api) =>
         (await api.GetAsync("/cash", BelbezaJson.Default.CashOverview)).Current;
 
-    private static SaleInput WalkIn(long cents, string method) => new(HubHarness.NewId(), null,
-        [new SaleItemInput(HubHarness.ProductId, cents / 1000, 1000, 0)], [new SalePaymentInput(method, cents)]);
+    /// <summary>A walk-in counter sale of two juices paid by pix.</summary>
+    private static SaleInput WalkIn() => new(HubHarness.NewId(), null,
+        [new SaleItemInput(HubHarness.ProductId, 2, 1000, 0)], [new SalePaymentInput("pix", 2000)]);
 
     [Fact]
     public async Task Operator_logs_in_and_the_hub_knows_him_by_his_token()
@@ -306,7 +310,7 @@ public sealed class HubServerTests
         await h.LoginAsync();
         using var api = h.Api();
         var tables = new TableService(api);
-        using var db = LocalDb.Open(Path.Combine(Directory.CreateTempSubdirectory("pdv").FullName, "pdv.db"), RandomNumberGenerator.GetBytes(32));
+        using var db = h.OpenLocalDb();
         using var sales = new SalesService(api, db, () => HubHarness.UserId);
         var cash = await OpenCashAsync(api, 10000);
         await MoveCashAsync(api, cash.Id, "supply", 500);
@@ -315,7 +319,7 @@ public sealed class HubServerTests
         var item = (await tables.LaunchAsync(table, Launch(2))).Groups[0].ItemIds![0];
         Assert.Equal(1000, (await tables.CancelItemAsync(table, item, 1, "pedido errado")).DueCents);
         Assert.Equal("paid", (await tables.PayAsync(table, new TablePayInput(HubHarness.NewId(), "all", [new SalePaymentInput("cash", 1000, 1000)]))).Account.Status);
-        var sold = Assert.IsType<SaleOutcome.Done>(await sales.CreateAsync(WalkIn(2000, "pix"), "Suco", 2000));
+        var sold = Assert.IsType<SaleOutcome.Done>(await sales.CreateAsync(WalkIn(), "Suco", 2000));
         Assert.Equal(2000, sold.Sale.TotalCents);
 
         var closed = await CloseCashAsync(api, cash.Id, 11000);
@@ -351,12 +355,12 @@ public sealed class HubServerTests
         await using var h = await HubHarness.StartAsync();
         await h.LoginAsync();
         using var api = h.Api();
-        using var db = LocalDb.Open(Path.Combine(Directory.CreateTempSubdirectory("pdv").FullName, "pdv.db"), RandomNumberGenerator.GetBytes(32));
+        using var db = h.OpenLocalDb();
         using var sales = new SalesService(api, db, () => HubHarness.UserId);
         await OpenCashAsync(api, 0);
         await h.Sender.SendPendingAsync();
         h.Cloud.Offline = true;
-        var sold = Assert.IsType<SaleOutcome.Done>(await sales.CreateAsync(WalkIn(2000, "pix"), "Suco", 2000));
+        var sold = Assert.IsType<SaleOutcome.Done>(await sales.CreateAsync(WalkIn(), "Suco", 2000));
         Assert.Equal(2000, sold.Sale.TotalCents);
         Assert.Equal(1, h.Engine.PendingOps());
 

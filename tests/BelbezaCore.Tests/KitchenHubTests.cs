@@ -2,10 +2,8 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Belbeza.Core.Api;
 using Belbeza.Core.Hub;
-using Belbeza.Core.Hub.Client;
 using Belbeza.Core.Kitchen;
 using Belbeza.Core.Kitchen.Network;
-using Belbeza.Core.Security;
 using Belbeza.Core.Services;
 
 namespace BelbezaCore.Tests;
