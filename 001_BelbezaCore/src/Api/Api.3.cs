@@ -455,8 +455,8 @@ public sealed class Party
     /// (<c>e:CREDIT</c> vale, <c>s:MARKET</c> compra ao fornecedor de mercado).
     /// Sem a chave (lancto de 1 valor, backend antigo) devolve 0. O PDV
     /// mobile agrupa vale por <c>e:</c> e compra por <c>s:</c>.</summary>
-    public decimal EmployeeBalance => OpenBalanceFor("e:");
-    public decimal SupplierBalance => OpenBalanceFor("s:");
+    public decimal EmployeeBalance => OpenBalanceFor("e:CREDIT");
+    public decimal SupplierBalance => OpenBalanceFor("s:MARKET");
 
     /// <summary>Saldo em aberto da chave classificada; 0 para a chave crua.</summary>
     public decimal OpenBalanceFor(string kind) =>
