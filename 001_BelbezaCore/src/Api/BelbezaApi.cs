@@ -312,6 +312,7 @@ public sealed partial class BelbezaApi : IDisposable
     {
         try
         {
+            var originalPath = request.RequestUri?.OriginalString;
             using var res = await _http.SendAsync(request, ct).ConfigureAwait(false);
             // Raises access events on every response, errors included, before the status is
             // checked.
@@ -323,7 +324,7 @@ public sealed partial class BelbezaApi : IDisposable
                     AccessSeen?.Invoke(this, value);
                     // Compared against the original relative path, so only /api/device/ routes
                     // raise DeviceAccessSeen.
-                    if (request.RequestUri?.OriginalString.StartsWith("/api/device/", StringComparison.Ordinal) == true)
+                    if (originalPath?.StartsWith("/api/device/", StringComparison.Ordinal) == true)
                         DeviceAccessSeen?.Invoke(this, value);
                 }
             }
