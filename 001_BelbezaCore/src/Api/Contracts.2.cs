@@ -249,8 +249,8 @@ public record FinanceEntryPage(List<FinanceEntry> Items, long Total, int Page, i
             (double?)i.Entry, (double?)i.Output, (double?)i.Edisc, (string)(i.FormatedEntryDisabled ?? ""),
             (double?)i.Valuedebcred, (double?)i.Payduebalance, (double?)i.Balanceentry, (string)(i.Confirmeddate ?? ""),
             Json(i.Items), Json(i.Adt),
-            i.Sale, (double?)i.Cfunds, (double?)i.Cpercentmachineame, (double?)i.Cpercentmachine, (double?)i.Cpercentstore,
-            i.Statusnfe, (string)(i.Boleto ?? ""), (string)(i.Nfce ?? ""), (string)(i.AccessKey ?? "")
+            (int)(long)i.Sale, (double?)i.Cfunds, (double?)i.Cpercentmachineame, (double?)i.Cpercentmachine, (double?)i.Cpercentstore,
+            (int?)(long?)i.Statusnfe, (string)(i.Boleto ?? ""), (string)(i.Nfce ?? ""), (string)(i.AccessKey ?? "")
         )).ToList(),
         total, page, pageSize);
     /// <summary>
