@@ -680,7 +680,7 @@ public sealed record TableWaiter(
     long Number,
     string Code,
     string Name,
-    string Password,
+    [property: JsonIgnore] string Password,
     double Commission,
     string Cozinha,
     long RightsMask,
