@@ -398,10 +398,10 @@ public sealed class StockPage
     public int Limit { get; set; }
     public int Offset { get; set; }
     /// <summary>
-    /// Typed as bool here, unlike the string ServerTime on the other pages. The value must
-    /// deserialize as bool.
+    /// Typed as string here, like the string ServerTime on the other pages. The value must
+    /// deserialize as string.
     /// </summary>
-    public bool ServerTime { get; set; }
+    public string? ServerTime { get; set; }
     public int Total { get; set; }
 }
 
