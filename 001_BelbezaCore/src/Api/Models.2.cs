@@ -1074,7 +1074,7 @@ public record PizzaComboQuote(
 // case-insensitive reads. WhenWritingNull means every null property is left out of the JSON, so a
 // nullable field set to null is never sent at all. Non-nullable value types are still written even
 // at their default, so a bool false or a long 0 always reaches the wire.
-[JsonSourceGenerationOptions(JsonSerializerDefaults.Web, DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull)]
+[JsonSourceGenerationOptions(JsonSerializerDefaults.Web, DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull, IncludeFields = true)]
 [JsonSerializable(typeof(PairRequest))]
 [JsonSerializable(typeof(PairResult))]
 [JsonSerializable(typeof(OperatorLoginInput))]
