@@ -216,7 +216,7 @@ public sealed partial class HubTablesEngine
             {
                 Id = depId, AccountId = id, Method = p.Method, AmountCents = amt,
                 ReceivedCents = p.Method == CashModule ? p.ReceivedCents : null,
-                ChangeCents = p.Method == CashModule ? p.ReceivedCents!.Value - amt : 0,
+                ChangeCents = p.Method == CashModule ? (p.ReceivedCents ?? amt) - amt : 0,
                 PaymentMethodId = p.PaymentMethodId, MethodName = methodName,
                 CashSessionId = sessionId,
                 RequestId = pay.RequestId, CreatedAt = ctx.Now, CreatedBy = ctx.Me,

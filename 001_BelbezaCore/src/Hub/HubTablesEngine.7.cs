@@ -45,7 +45,7 @@ public sealed partial class HubTablesEngine : IDisposable
             var (p, recv) = payments[i];
             // Cash stores what was handed over and the change, e.g. received 5000 against 4200
             // gives change 800; other methods record change 0 and no received amount.
-            pays.Add(new PaymentRow { OrderId = orderId, Line = pays.Count + 1, Method = p.Method, AmountCents = recv, ReceivedCents = p.Method == CashModule ? p.ReceivedCents : null, ChangeCents = p.Method == CashModule ? p.ReceivedCents!.Value - recv : 0, PaymentMethodId = p.PaymentMethodId, MethodName = names[i] });
+            pays.Add(new PaymentRow { OrderId = orderId, Line = pays.Count + 1, Method = p.Method, AmountCents = recv, ReceivedCents = p.Method == CashModule ? p.ReceivedCents : null, ChangeCents = p.Method == CashModule ? (p.ReceivedCents ?? recv) - recv : 0, PaymentMethodId = p.PaymentMethodId, MethodName = names[i] });
         }
         // The sale document is built after every payment row exists, so it lists deposits and new
         // payments in line order.

@@ -235,7 +235,7 @@ public sealed partial class HubTablesEngine : IDisposable
             Method = l.Payment.Method,
             AmountCents = l.Amount,
             ReceivedCents = l.Payment.Method == "cash" ? l.Payment.ReceivedCents : null,
-            ChangeCents = l.Payment.Method == "cash" ? l.Payment.ReceivedCents!.Value - l.Amount : 0,
+            ChangeCents = l.Payment.Method == "cash" ? (l.Payment.ReceivedCents ?? l.Amount) - l.Amount : 0,
             PaymentMethodId = l.Payment.PaymentMethodId,
             MethodName = MethodName(methods, l.Payment.PaymentMethodId, l.Payment.Method, false),
         }).ToList();
