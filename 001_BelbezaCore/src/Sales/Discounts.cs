@@ -139,6 +139,6 @@ public static partial class Discounts
             : lines.Select((l, i) => share[i] == 0 ? l : l with { DiscountCents = l.DiscountCents + share[i] }).ToList();
     }
 
-    [GeneratedRegex(@"^(\d{1,3})(?:,(\d{0,2}))?$")]
+    [GeneratedRegex(@"^([0-9]{1,3})(?:,([0-9]{0,2}))?$")]
     private static partial Regex PercentRegex();
 }

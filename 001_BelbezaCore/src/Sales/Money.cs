@@ -74,7 +74,7 @@ public static partial class Money
     }
 
     /// "2", "0,5", "1,2" → milésimos; nulo se menor que 0,001 ou acima do teto.
-    [GeneratedRegex(@"^\d{1,5}(\.\d{1,3})?$")]
+    [GeneratedRegex(@"^[0-9]{1,5}(\.[0-9]{1,3})?$")]
     private static partial Regex QuantityRegex();
 
     public static long? ParseQuantity(string? text)

@@ -15,7 +15,7 @@ public readonly partial record struct PosEntry(
     [GeneratedRegex(@"^(?<n>\d[\d.,]*)\s*(?<op>[*xX/])\s*(?<code>.*)$")]
     private static partial Regex PrefixRegex();
 
-    [GeneratedRegex(@"^\d{1,7}(,\d{1,2})?$")]
+    [GeneratedRegex(@"^[0-9]{1,7}(,[0-9]{1,2})?$")]
     private static partial Regex ReaisRegex();
 
     public static PosEntry Parse(string text)

@@ -246,7 +246,7 @@ public static partial class SaleList
     /// <summary>
     /// The pattern is anchored, so text around the date fails. Single digits like 5/3 are accepted.
     /// </summary>
-    [GeneratedRegex(@"^(\d{1,2})/(\d{1,2})(?:/(\d{2}|\d{4}))?$")]
+    [GeneratedRegex(@"^([0-9]{1,2})/([0-9]{1,2})(?:/([0-9]{2}|[0-9]{4}))?$")]
     private static partial Regex DateQuery();
 
     /// <summary>

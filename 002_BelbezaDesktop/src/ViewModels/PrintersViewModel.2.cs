@@ -262,6 +262,6 @@ public static partial class PromoText
         };
     }
 
-    [System.Text.RegularExpressions.GeneratedRegex(@"^\d{1,3}(,\d{1,2})?$")]
+    [System.Text.RegularExpressions.GeneratedRegex(@"^[0-9]{1,3}(,[0-9]{1,2})?$")]
     private static partial System.Text.RegularExpressions.Regex PercentRegex();
 }
