@@ -151,6 +151,17 @@ public class SalesPizzaTests
     }
 
     [Fact]
+    public void Taking_a_flavor_off_drops_the_whole_pizza_removal_only_it_carried()
+    {
+        var pizza = new PizzaBuilder(Catalog());
+        pizza.SelectSize("g");
+        Assert.True(pizza.PickFlavor("cal") && pizza.PickFlavor("mus"));
+        Assert.True(pizza.ToggleRemoval("cebola", null));
+        Assert.True(pizza.PickFlavor("cal"));
+        Assert.Empty(pizza.Removals);
+    }
+
+    [Fact]
     public void Combo_draft_builds_one_pizza_a_slot_at_the_slot_size()
     {
         var catalog = Catalog();

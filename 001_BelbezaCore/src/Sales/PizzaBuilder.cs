@@ -351,6 +351,7 @@ namespace Belbeza.Core.Sales
 
             SplitIndex = 0;
             if (ActiveSlot >= _flavors.Count) ActiveSlot = _flavors.Count - 1;
+            PruneRemovals(); // a whole-pizza removal may no longer be allowed by the remaining flavours
         }
 
         public void SetSplit(int index) => SplitIndex = Math.Clamp(index, 0, PizzaSplit.For(FlavorCount).Count - 1);
