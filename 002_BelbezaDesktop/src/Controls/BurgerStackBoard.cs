@@ -200,7 +200,7 @@ public sealed class BurgerStackBoard : Viewbox
         // The sauce uses a rise of 10 rather than 24. That stays under the 12 threshold in FallIn,
         // so it takes the shorter cubic drop without the overshoot.
         if (sauce is not null) Place("sauce", Id(sauce), 0, 10, _ => Full(sauce, p));
-        if (garnish is not null) Place("garnish", "on", variant.GarnishY, 24,
+        if (garnish is not null) Place("garnish", $"{Id(garnish)}|{p.Width}|{p.GarnishHeight}", variant.GarnishY, 24,
             _ => new Image { Source = garnish, Width = p.Width, Height = p.GarnishHeight, Stretch = Stretch.Fill });
         // The count is part of the key, so the top bun falls in again whenever the number of
         // patties changes, even with the same bread.
