@@ -193,7 +193,7 @@ public sealed class ArtKit
             {
                 var bitmap = new System.Windows.Media.Imaging.BitmapImage();
                 bitmap.BeginInit();
-                bitmap.UriSource = new System.Uri("pack://application:,,,/BELBEZA;component/Assets/" + path, System.UriKind.Absolute);
+                bitmap.UriSource = new System.Uri("pack://application:,,,/BELBEZA;component/Assets/" + Folder + "/" + path, System.UriKind.Absolute);
                 // OnLoad reads the whole image now, and Freeze makes it shareable across threads;
                 // without both, the cached bitmap could only be used on the thread that made it.
                 bitmap.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
