@@ -130,7 +130,7 @@ public sealed partial class ScaleService : ObservableObject, IDisposable
                             Thread.Sleep(150);
                             response = ScaleReader.Probe(link, 900);
                         }
-                        catch (IOException e)
+                        catch (Exception e) when (e is IOException or UnauthorizedAccessException)
                         {
                             progress?.Report(e.Message);
                             // An I/O failure means the port itself cannot be used, so the
@@ -354,7 +354,8 @@ public sealed partial class ScaleService : ObservableObject, IDisposable
                     ct.WaitHandle.WaitOne(s.PollMs);
                 }
             }
-            catch (Exception e) when (e is IOException or UnauthorizedAccessException or System.ComponentModel.Win32Exception)
+            catch (Exception e) when (e is IOException or UnauthorizedAccessException or InvalidOperationException
+                                          or System.ComponentModel.Win32Exception)
             {
                 // Porta some/trava no meio: zera a estabilização e tenta de novo.
                 stabilizer.Reset();
