@@ -143,11 +143,13 @@ public sealed partial class FinanceViewModel : ObservableObject, IActivatable
     {
         // There is no next page once the cursor is null.
         if (next is null) return;
+        CancellationTokenSource mine = cts;
         try
         {
-            // No cancellation token, so a filter change during this request can still add its rows
-            // to the newly loaded list.
+            // No cancellation token; a load that starts during this request replaces cts, and then
+            // these rows belong to the old query and are dropped.
             FinanceEntryPage page = await Services.Api.GetAsync(ListPath(next), BelbezaJson.Default.FinanceEntryPage);
+            if (mine != cts) return;
             foreach (FinanceEntryRow r in page.Rows) Rows.Add(new EntryListRow(r));
             next = page.Next;
             HasMore = next is not null;
