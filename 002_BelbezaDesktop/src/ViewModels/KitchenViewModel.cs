@@ -34,6 +34,7 @@ public sealed partial class KitchenViewModel : ObservableObject, IActivatable, I
     private readonly Dictionary<string, KitchenCard> _byId = new(StringComparer.Ordinal);
     private long? _version;
     private bool _loading;
+    private int _sectorGen;
     private bool _loadedOnce;
     private bool _sectorsLoaded;
     private TimeSpan _skew;
@@ -200,6 +201,7 @@ public sealed partial class KitchenViewModel : ObservableObject, IActivatable, I
         // A different sector filter makes the old version and cards invalid. Clearing everything
         // and resetting _loadedOnce rebuilds the board without flashing it.
         _version = null;
+        _sectorGen++;
         _byId.Clear();
         _loadedOnce = false;
         Cards.Clear();
@@ -228,9 +230,11 @@ public sealed partial class KitchenViewModel : ObservableObject, IActivatable, I
         // stale one.
         if (_loading) return;
         _loading = true;
+        var gen = _sectorGen;
         try
         {
             var board = await _s.Kitchen.BoardAsync(ScreenSectors, _version).ConfigureAwait(true);
+            if (gen != _sectorGen) return;
             // Recomputed on every response, so a kitchen PC clock that drifts or jumps is
             // corrected within one poll. Example: server at 12:00:10 and PC at 12:00:00 gives a
             // skew of +10 s, and Now moves ahead by that amount.
@@ -259,6 +263,7 @@ public sealed partial class KitchenViewModel : ObservableObject, IActivatable, I
             // Empty only becomes true after this.
             Loaded = true;
             OnPropertyChanged(nameof(Empty));
+            if (gen != _sectorGen) _ = RefreshAsync();
         }
     }
 
