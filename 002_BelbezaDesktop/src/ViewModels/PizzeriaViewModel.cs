@@ -241,9 +241,10 @@ public sealed partial class PizzeriaViewModel : ObservableObject, IActivatable, 
                 combo, Money.Brl(combo.PriceCents), ComboContents(catalog, combo, _line),
                 new RelayCommand(() => StartCombo(combo))));
         }
-        // A combo in progress is dropped when the refreshed catalog no longer has it, or has it
-        // inactive, so it cannot be added at a price that no longer exists.
-        if (Draft != null && catalog.Combos.FirstOrDefault(c => c.Id == Draft.Combo.Id) is not { Active: true })
+        // A combo in progress is dropped when the refreshed catalog no longer has it, has it
+        // inactive or has it at another price, so it cannot be added at a price that no longer exists.
+        if (Draft != null && (catalog.Combos.FirstOrDefault(c => c.Id == Draft.Combo.Id) is not { Active: true } fresh
+            || fresh.PriceCents != Draft.Combo.PriceCents))
         {
             CancelCombo();
         }
