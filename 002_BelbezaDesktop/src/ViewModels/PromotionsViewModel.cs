@@ -166,10 +166,13 @@ public sealed partial class PromotionsViewModel : ObservableObject, IActivatable
         // The next-page cursor is null after the last page, and a load in progress blocks another
         // one from starting.
         if (_next is null || Loading) return;
+        // A refresh started meanwhile cancels this token, so a stale page is dropped.
+        var token = _cts?.Token ?? CancellationToken.None;
         Loading = true;
         try
         {
-            var page = await _s.Promotions.ListAsync(Query.Trim() is { Length: > 0 } q ? q : null, Status, _next).ConfigureAwait(true);
+            var page = await _s.Promotions.ListAsync(Query.Trim() is { Length: > 0 } q ? q : null, Status, _next, token).ConfigureAwait(true);
+            if (token.IsCancellationRequested) return;
             var now = _s.ServerNow;
             // Pages are appended to the rows already listed, using the cursor from the previous
             // response.
@@ -177,8 +180,9 @@ public sealed partial class PromotionsViewModel : ObservableObject, IActivatable
             _next = page.Next;
             HasMore = _next is not null;
         }
-        catch (ApiException e) { Error = PromoText.Error(e); }
-        finally { Loading = false; }
+        catch (OperationCanceledException) { }
+        catch (ApiException e) { if (!token.IsCancellationRequested) Error = PromoText.Error(e); }
+        finally { if (!token.IsCancellationRequested) Loading = false; }
     }
 
     [RelayCommand]
