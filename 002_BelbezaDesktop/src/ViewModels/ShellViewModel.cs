@@ -143,7 +143,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
     {
         await _s.Hub.CheckFirewallAsync().ConfigureAwait(true);
         UpdateHubFirewall();
-        if (_s.Hub.Firewall?.State is HubFirewallState.NoNetwork or HubFirewallState.Ok)
+        if (_s.Hub.Firewall?.State is HubFirewallState.Ok)
             _s.ShowNotice("Tudo certo: os celulares conseguem achar este computador.");
     }
 
