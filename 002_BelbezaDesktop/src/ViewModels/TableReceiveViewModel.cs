@@ -368,7 +368,10 @@ public sealed partial class TableReceiveViewModel : ObservableObject, IDisposabl
             // Cada chip pessoalizado é uma forma distinta no cupom/relatório: cada parte carrega o seu id.
             var baseMethod = BaseOf(g.Key);
             return baseMethod == "cash"
-                ? new SalePaymentInput(baseMethod, total, Math.Max(SplitReceivedCents, total), null, IdOf(g.Key))
+                ? new SalePaymentInput(baseMethod, total,
+                    g.Key == SplitRows.First(r => r.Cents > 0 && BaseOf(r.Method) == "cash").Method
+                        ? total + Math.Max(0, SplitReceivedCents - SplitCashCents) : total,
+                    null, IdOf(g.Key))
                 : new SalePaymentInput(baseMethod, total, PaymentMethodId: IdOf(g.Key));
         })
         .ToList();
