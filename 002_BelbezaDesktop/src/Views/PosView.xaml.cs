@@ -134,9 +134,9 @@ public partial class PosView : UserControl
         while (d is not null)
         {
             if (d is T t) return t;
-            // Only the visual tree is walked, so a click on a non-Visual content element ends the
-            // search at once.
-            d = VisualTreeHelper.GetParent(d);
+            // The visual tree is walked; a non-Visual content element climbs through the logical
+            // tree to its visual host.
+            d = d is Visual or System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d);
         }
         return null;
     }
