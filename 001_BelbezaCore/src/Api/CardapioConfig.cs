@@ -38,7 +38,7 @@ namespace Belbeza.Core.Api
     // BordaEfetiva = borda (centavos) se a promoção incide mesmo deixando VLBordasPizzas=0 (flag HostBelbeza.IgnorarMaxBordas).
     // BordaImpostaFixa = sku (1..20) de borda IMPOSTA pela promoção (sobrepõe a grade; pizza Combo); null = sem travamento.
     public record PizzariaConsultarResp(string? MsgErro, int MaxPizzas, decimal Quantidade, string? DoughFormula, string? BordaFormula1, string? BordaFormula2, string? Dough, string? Borda1, string? Borda2, int BordaEfetiva = 0, int? BordaImpostaFixa = null);
-    // @leftover/@deficits: backlog operacional — falta de pizza da loja (§17 DeliveryBlueprint). @resets_falta: monta ?deficit=N.
+    // @leftover/@deficits: backlog operacional — falta de pizza da loja. @resets_falta: monta ?deficit=N.
     public record PizzariaConfirmarReq(int Referencia, int Tamanho, decimal Quantidade, PizzariaConsultarSlot[] Slots, decimal? ValorDaPizza = null, int? LeftoverSlot5 = null, Dictionary<string, int>? DeficitKeys = null, int? LendKind = null, int? LendMinExtraFree = null, int[]? ResetsFaltaKeys = null);
     // @balance_due/@balance_source = saldo de banco da kit no fechamento; no Oracle o saldo é do MESMO banco do mesa (acima)
     // — o app deve repassar no pagamento da mesa/comanda (pizzaTotal, mesa ou comanda).

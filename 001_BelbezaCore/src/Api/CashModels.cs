@@ -10,18 +10,18 @@ namespace Belbeza.Core.Api;
 /// (lists of any store member) — the journal is PUBLIC, integrity is
 /// everybody's business ("Está limpo?"). `AtClose` is the truthful
 /// closing composition — the one moment it's complete (a live open
-/// shift's check is preliminary until it closes). RF9 slice 4.</summary>
+/// shift's check is preliminary until it closes).</summary>
 public sealed record CashAudit(string SessionId, bool Ok, string CheckedAt,
     IReadOnlyList<CashAuditIssue> Issues, CashAuditAtClose? AtClose = null);
 
-/// <summary>The open shift + the roster's open shifts — RF9: a shift is
+/// <summary>The open shift + the roster's open shifts: a shift is
 /// the STORE's (one per operating person, "do Caixa"); isolation is across
 /// concurrent OPERATORS of the same store.</summary>
 public sealed record CashOverview(
     CashSession Current,
     IReadOnlyList<CashSessionRow> Others,
     // The store's `cash setting users_open_cash` requirement — the
-    // roster ("Abrir o caixa") shows only when it's on. RF9.
+    // roster ("Abrir o caixa") shows only when it's on.
     bool? UsersOpenCash = null, bool Offline = false)
 {
     /// <summary>
@@ -39,8 +39,8 @@ public sealed record CashOverview(
 public sealed record CashSessionPage(
     IReadOnlyList<CashSessionRow> Rows, string? Next, bool Offline = false);
 
-/// <summary>RF9 caixa domain: a shift is opened / closed for a PERSON.
-/// `note` is the inspetor's free-text observation (P15) — it is always
+/// <summary>Caixa domain: a shift is opened / closed for a PERSON.
+/// `note` is the inspetor's free-text observation — it is always
 /// serialized and travels to the backend.</summary>
 public sealed record CashOpenInput(string RequestId, long OpeningCents,
     [property: JsonIgnore(Condition = JsonIgnoreCondition.Never)] string Note);
@@ -49,8 +49,8 @@ public sealed record CashOpenInput(string RequestId, long OpeningCents,
 public sealed record CashMovementInput(string RequestId, string Kind, long AmountCents,
     [property: JsonIgnore(Condition = JsonIgnoreCondition.Never)] string Note);
 
-/// <summary>`Methods` = the close-by-method counts (the loja's own words —
-/// RF9 calibration) as cents. SkipCount = "não contei" (inspetor
+/// <summary>`Methods` = the close-by-method counts (the loja's own words)
+/// as cents. SkipCount = "não contei" (inspetor
 /// integrity).</summary>
 public sealed record CashCloseInput(long? CountedCents,
     [property: JsonIgnore(Condition = JsonIgnoreCondition.Never)] string Note,

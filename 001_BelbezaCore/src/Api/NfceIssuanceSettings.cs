@@ -3,7 +3,7 @@ using System.Text.Json.Serialization;
 
 namespace Belbeza.Core.Api;
 
-/// <summary>IDs oficiais da loja (contrato do server #104 / issue #97). Nullable: default do server = Goiânia/GO ou São Paulo/SP por UF.</summary>
+/// <summary>IDs oficiais da loja (contrato do server). Nullable: default do server = Goiânia/GO ou São Paulo/SP por UF.</summary>
 public record NfceIssuanceSettings(
     [property: JsonPropertyName("cPais")] int? CPais,
     [property: JsonPropertyName("cMunFG")] int? CMunFG,

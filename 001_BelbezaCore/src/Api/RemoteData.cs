@@ -8,7 +8,7 @@ using System.Text.Json.Serialization;
 
 namespace Belbeza.Core.Api
 {
-    /// <summary>O que o backend diz do token. `Access` indexa o mapa pelo módulo (a bateria do passo 5 lê daqui). Policies — catálogo plano {policy: 1} — portão dos comportamentos opcionais do produto (ex.: venda a crédito, GESTAO.md §4.6). AccessVersion — o backend recusa (403 stale_access) o POST drenado com versão de módulos menor que a aqui gravada (PDV-AUDITORIA §2.61). Device — o dispositivo do `/login` no header `X-Device-Id` (GESTAO.md §4.3); sem ele → null.</summary>
+    /// <summary>O que o backend diz do token. `Access` indexa o mapa pelo módulo. Policies — catálogo plano {policy: 1} — portão dos comportamentos opcionais do produto (ex.: venda a crédito). AccessVersion — o backend recusa (403 stale_access) o POST drenado com versão de módulos menor que a aqui gravada. Device — o dispositivo do `/login` no header `X-Device-Id`; sem ele → null.</summary>
     public sealed record MeInfo(
         MeUser User, MeCompany Company,
         IReadOnlyDictionary<string, ModuleAccess> Access,
@@ -17,27 +17,27 @@ namespace Belbeza.Core.Api
         [property: JsonNumberHandling(JsonNumberHandling.AllowReadingFromString)] long? AccessVersion = null,
         MeDevice? Device = null)
     {
-        /// <summary>Os módulos EFETIVOS deste caixa (GESTAO §4.3): a empresa (<c>Modules</c>) menos os que o admin excluiu para este aparelho. É o que as telas devem consultar; o aviso do `/me` ("período de teste…") segue a empresa. Null = nada restritivo.</summary>
+        /// <summary>Os módulos EFETIVOS deste caixa: a empresa (<c>Modules</c>) menos os que o admin excluiu para este aparelho. É o que as telas devem consultar; o aviso do `/me` ("período de teste…") segue a empresa. Null = nada restritivo.</summary>
         [JsonIgnore]
         public IReadOnlyList<string>? EffectiveModules => DeviceModules.Effective(Modules, Device?.Modules);
 
-        /// <summary>O módulo está ativo na empresa E não foi excluído deste caixa (GESTAO.md §4.3).</summary>
+        /// <summary>O módulo está ativo na empresa E não foi excluído deste caixa.</summary>
         public bool HasModule(string module) =>
             EffectiveModules is { } e && e.Contains(module);
 
-        /// <summary>O módulo está ativo na EMPRESA mas este caixa o excluiu — para o cabo explicar ("este caixa está com a 'Configurações' excluída") em vez de só sumir o botão (GESTAO §4.3).</summary>
+        /// <summary>O módulo está ativo na EMPRESA mas este caixa o excluiu — para o cabo explicar ("este caixa está com a 'Configurações' excluída") em vez de só sumir o botão.</summary>
         public bool ExcludedOnDevice(string module) => DeviceModules.ExcludedHere(Modules, Device?.Modules, module);
 
-        /// <summary>Repassa <see cref="Sales.WaiterField.Required"/> para o papel da empresa — ver lá (GESTAO.md §4.6).</summary>
+        /// <summary>Repassa <see cref="Sales.WaiterField.Required"/> para o papel da empresa — ver lá.</summary>
         [JsonIgnore]
         public bool WaiterLoginRequired => Sales.WaiterField.Required(Company?.Role);
 
-        /// <summary>Tela "Balança" na gaveta: módulo de hardware ativo (<c>POST /api/me/scale-codes</c> é a personalização local — com o módulo desligado o pipeline NÃO lê quantidade, GESTAO.md §4.9) e nível ≥ 1.</summary>
+        /// <summary>Tela "Balança" na gaveta: módulo de hardware ativo (<c>POST /api/me/scale-codes</c> é a personalização local — com o módulo desligado o pipeline NÃO lê quantidade) e nível ≥ 1.</summary>
         public bool CanSeeScale => HasModule("scales") && Level("scales") >= 1;
         /// <summary>Pode trocar o prefixo de quantidade da balança (nível ≥ 3).</summary>
         public bool CanConfigureScale => HasModule("scales") && Level("scales") >= 3;
 
-        /// <summary>Nível de acesso no módulo: 0 sem acesso, 1 leitura, 2 operação, 3 gestão (GESTAO.md §6). Módulo ausente do mapa = 0.</summary>
+        /// <summary>Nível de acesso no módulo: 0 sem acesso, 1 leitura, 2 operação, 3 gestão. Módulo ausente do mapa = 0.</summary>
         public int Level(string module) =>
             Access is not null && Access.TryGetValue(module, out var a) ? a.Level : 0;
 
@@ -61,7 +61,7 @@ namespace Belbeza.Core.Api
         public bool CanPickCustomer =>
             Level("customers") >= 1 || CanSell || Level("tables") >= 2 || Level("tabs") >= 2;
 
-        /// <summary>Uma política do catálogo plano do backend vale 1. Ausente = 0 = proibido (GESTAO.md §6 — o cabo nunca calcula traço).</summary>
+        /// <summary>Uma política do catálogo plano do backend vale 1. Ausente = 0 = proibido (o cabo nunca calcula traço).</summary>
         public bool Allows(string policy) => Policies is not null && Policies.TryGetValue(policy, out var v) && v == 1;
 
         /// <summary>Nome para exibir na gaveta.</summary>
@@ -70,7 +70,7 @@ namespace Belbeza.Core.Api
         /// <summary>owner/admin/manager podem abrir telas de gestão do módulo.</summary>
         public bool IsManager => Company?.Role is "owner" or "admin" or "manager";
 
-        /// <summary>Só owner/admin veem o servidor — a base de conhecimento não é lugar de cozinheiro (GESTAO.md §4.3).</summary>
+        /// <summary>Só owner/admin veem o servidor — a base de conhecimento não é lugar de cozinheiro.</summary>
         public bool IsAdmin => Company?.Role is "owner" or "admin";
     }
 
@@ -88,10 +88,10 @@ namespace Belbeza.Core.Api
         string? CategoryId = null,
         bool SoldByWeight = false,
         int TareGrams = 0,
-        // Aceita agrupamento na venda. false = avulso: nunca funde no recibo, mesmo no PDV de comandeira (GESTAO.md §4.8). O default true cobre linha antiga do caixa.
+        // Aceita agrupamento na venda. false = avulso: nunca funde no recibo, mesmo no PDV de comandeira. O default true cobre linha antiga do caixa.
         bool Groupable = true);
 
-    /// <summary>Como a empresa se comporta na pesagem — `seller_company_settings.scale_mask` (header `X-Company-Id`, só owner/admin, à prova de cérebro dividido). Só a MÁSCARA viaja pro cabo; a empresa decide na própria etiqueta (GESTAO §4.9).</summary>
+    /// <summary>Como a empresa se comporta na pesagem — `seller_company_settings.scale_mask` (header `X-Company-Id`, só owner/admin, à prova de cérebro dividido). Só a MÁSCARA viaja pro cabo; a empresa decide na própria etiqueta.</summary>
     public sealed record ScaleCompanySettings(string? LabelMask);
 
     /// <summary>Comportamento da venda no caixa — chave da empresa no genérico `seller_company_settings` com header `X-Company-Id`; salvar exige owner/admin (hierarquia canônica no backend, à prova de cérebro dividido). Só UM campo por enquanto — uma chave nova do caixa é mais um campo aqui.</summary>

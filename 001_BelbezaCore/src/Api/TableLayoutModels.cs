@@ -5,14 +5,12 @@ namespace Belbeza.Core.Api;
 /// `TableLink` lives here rather than in Belbeza.Store so the JSON contract
 /// stays owned by Belbeza.Core (layering rule: Store holds repos/migrations,
 /// never controllers).
-/// Spec: terminal/hub-tables-screen-spec.md (section 3 Mesas, 5 links, 6 route).
 /// </summary>
 public sealed record TableLink(string TableId, int TableNumber);
 
 /// <summary>
 /// One row of the compact open-tabs list inside the table edit dialog.
 /// `Individual` marks per-cover participant tabs so the desk sees which
-/// covers have paid and which stay pending. See hub-tables-screen-spec.md
-/// section 5.1.
+/// covers have paid and which stay pending.
 /// </summary>
 public sealed record TableLinkedTab(string Id, int Number, string Status, string WaiterName, int People, bool Individual, long DueCents);

@@ -5,20 +5,18 @@ namespace Belbeza.Core.Api;
 /// <summary>
 /// Area (sector) model: a contiguous inclusive range of table numbers,
 /// optionally attached to one or more stations.
-/// Spec: terminal/hub-tables-screen-spec.md (section 1 + Pedidos/Mesas settings tabs).
 /// </summary>
 public sealed record TableArea(string Id, string Name, int FromNumber, int ToNumber, int Position);
 
 /// <summary>
-/// One leaf delivery route serving a station (printer / device / KDS display,
-/// spec CD-1). TargetKind disambiguates the id namespace; Name is denormalized
+/// One leaf delivery route serving a station (printer / device / KDS display).
+/// TargetKind disambiguates the id namespace; Name is denormalized
 /// at read time because a station's routes are few and stable.
-/// Spec: terminal/hub-tables-screen-spec.md CD-1 (revised).
 /// </summary>
 public sealed record TableStationRoute(string TargetKind, string TargetId, string Name);
 
 /// <summary>
-/// A named production point (cosina / barra). CD-1: routes plural. Routes are
+/// A named production point (cosina / barra), with any number of routes. Routes are
 /// BOUND to stations by the Flujo de pedidos matrix (a station's treatment on
 /// a state is its set of bound routes); the station roster lives in Pedidos settings.
 /// </summary>

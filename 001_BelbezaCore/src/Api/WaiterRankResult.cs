@@ -13,6 +13,6 @@ public sealed record WaiterRankEntry(string Id, string Name, long? UserId, int S
 public sealed record WaiterRankResult(List<WaiterRankEntry>? Waiters, int? Year);
 
 /// <summary>GET /company/calcs/distance?product=&amp;ip= — termômetro de
-/// cálculos (ponto 5). Distância de suplicação em % (maior = mais próximo
+/// cálculos. Distância de suplicação em % (maior = mais próximo
 /// da cobrança); af/acc 0 = vazio. Optional.</summary>
 public sealed record CalcsDistance(decimal? Af, decimal? Acc, string? Error);
