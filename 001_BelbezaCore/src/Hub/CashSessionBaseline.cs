@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 
 namespace Belbeza.Core.Hub;
 
-/// <summary>Totales de una sesión/caja usados como Ancla en el reporte (§6.4).</summary>
+/// <summary>Totales de una sesión/caja usados como Ancla en el reporte.</summary>
 public sealed record HubCashBaselineTotals(
     int SalesCount,
     long CashSalesCents,

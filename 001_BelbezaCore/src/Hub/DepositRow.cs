@@ -1,8 +1,8 @@
 namespace Belbeza.Core.Hub;
 
 /// <summary>
-/// Linhas de resposta SSR — contrato wire igual ao TS `rows.ts`
-/// (`contract-hub.md` §5–6). Chaves snake_case.
+/// Linhas de resposta SSR — contrato wire igual ao TS `rows.ts`.
+/// Chaves snake_case.
 /// </summary>
 public sealed record DepositRow
 {

@@ -6,9 +6,9 @@ using Belbeza.Core.Security;
 namespace Belbeza.Core.Hub;
 
 /// <summary>
-/// O SQLite do hub (hub/legado/BELBEZA-HUB.md §7) – a fonte primária das views. Encriptado em repouso
+/// O SQLite do hub – a fonte primária das views. Encriptado em repouso
 /// (SQLCipher) e com chave DPAPI; cache de montagem (`mirror`) e buffer de escrita (`oplog`) dentro do
-/// mesmo ficheiro (§7.1-7.3), separados por `module`.
+/// mesmo ficheiro, separados por `module`.
 /// </summary>
 public sealed class HubDb : IDisposable
 {
@@ -267,7 +267,7 @@ public sealed class HubDb : IDisposable
         cmd.ExecuteNonQuery();
     });
 
-    // --- Cache de montagem: o espelho do cloud (hub/legado/BELBEZA-HUB.md §7.2) ---------------------
+    // --- Cache de montagem: o espelho do cloud ---------------------
 
     /// <summary>
     /// Substitui o espelho de um módulo de uma vez, de forma atómica: o cloud entregou uma revisão
@@ -613,7 +613,7 @@ public sealed class HubDb : IDisposable
     private void SaveState(SqliteTransaction tx, string module, long version, long cloudVersion, long? loadedAt = null)
     {
         // O loaded_at só avança em revisões completas; a escrita offline mexe no número e não no
-        // snapshot (TM-003). Sem valor, preserva-se o que estava (ou 0 num módulo estreante).
+        // snapshot. Sem valor, preserva-se o que estava (ou 0 num módulo estreante).
         if (loadedAt is { } loaded)
             Run(tx, "INSERT INTO tables_state (module, version, cloud_version, loaded_at) VALUES ($m, $v, $c, $l) "
                   + "ON CONFLICT (module) DO UPDATE SET version = excluded.version, cloud_version = excluded.cloud_version, loaded_at = excluded.loaded_at",

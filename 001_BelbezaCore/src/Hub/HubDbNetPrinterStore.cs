@@ -2,11 +2,11 @@ using Belbeza.Core.Kitchen.Network;
 
 namespace Belbeza.Core.Hub;
 
-/// <summary>The daemon's net-printer registry on its own database (H03).
+/// <summary>The daemon's net-printer registry on its own database.
 /// The desktop keeps it in ITS db's meta — two files, same row, which was the
-/// sharing the #MISC 0.2.1 follow-up objected to. This store is the daemon's
-/// half of the split: the hub row on the tablet is the other, and until R01
-/// adopts it, neither reads the other (printing.php recomputes the jobs the
+/// sharing to avoid. This store is the daemon's
+/// half of the split: the hub row on the tablet is the other, and for now
+/// neither reads the other (printing.php recomputes the jobs the
 /// tablet already owns).</summary>
 public sealed class HubDbNetPrinterStore(HubDb db) : INetPrinterStore
 {

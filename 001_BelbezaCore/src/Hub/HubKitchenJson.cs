@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 namespace Belbeza.Core.Hub;
 
 /// <summary>
-/// Contexto source-gen (ADR-038) de los **wire types** de la cocina del hub HTTP:
+/// Contexto source-gen de los **wire types** de la cocina del hub HTTP:
 /// configuración, sectores, impresoras, pedidos, ítems, trabajos, contadores y
 /// eventos (<see cref="KSettingsRow"/> … <see cref="KEventRow"/>).
 /// </summary>
@@ -19,7 +19,7 @@ namespace Belbeza.Core.Hub;
 [JsonSerializable(typeof(KItemRow))]
 [JsonSerializable(typeof(KJobRow))]
 [JsonSerializable(typeof(KCountersRow))] // contrato público de /next-number
-[JsonSerializable(typeof(KEventRow))] // ADR-043 — evento de pedido (SSE)
+[JsonSerializable(typeof(KEventRow))] // evento de pedido (SSE)
 [JsonSourceGenerationOptions(
     PropertyNamingPolicy = JsonKnownNamingPolicy.SnakeCaseLower,
     DefaultIgnoreCondition = JsonIgnoreCondition.Never,

@@ -6,7 +6,7 @@ using System.Text.Json.Serialization;
 
 namespace Belbeza.Core.Hub;
 
-// Records plenos dos artefatos do Hub (spec 13.4/13.5): o Hub é dono dos
+// Records plenos dos artefatos do Hub: o Hub é dono dos
 // campos; o campo desconhecido vai para `Extra` e volta IDÉNTICO no
 // PUT/GET (senão apagaria o que o waveport escreveu). Os samples em
 // tests/fixtures/hub/ criam este round-trip.
@@ -50,8 +50,8 @@ public sealed class TicketLineRow
 }
 
 /// <summary>
-/// Configuração de COUVERT — `hub/<station>/settings/current.json`
-/// (spec 17.12). A praça escreve sem `updatedAt`/`updatedBy`; o Hub
+/// Configuração de COUVERT — `hub/<station>/settings/current.json`.
+/// A praça escreve sem `updatedAt`/`updatedBy`; o Hub
 /// carimba em todo PUT. `Extra` preserva campos futuros (idempotência).
 /// </summary>
 public sealed class SettingsRow
@@ -66,14 +66,14 @@ public sealed class SettingsRow
     /// <summary>
     /// Nullable so an absent key can be told apart from an explicit false.
     /// </summary>
-    public bool? DailyReset { get; set; }                      // numeração diária (spec 6.6)
+    public bool? DailyReset { get; set; }                      // numeração diária
     public bool? PracaEnabled { get; set; }                    // Gestor: modo cozinha desligado
     public string? Numbering { get; set; }                     // "daily" | "continuous"
 
     /// <summary>
     /// Serviço no ticket (Gestor; waveport `service.cjs`). Ausentes no
     /// PUT inicial do waveport; `null` = valor PADRÃO (serviço ligado
-    /// 10% e fecho de mesa por inatividade, spec 17.12.6) — NÃO caros
+    /// 10% e fecho de mesa por inatividade) — NÃO caros
     /// como antes (`service:false`/`idle:0`).
     /// </summary>
     public bool ServiceEnabled { get; set; } = true;
@@ -96,7 +96,7 @@ public sealed class SettingsRow
 }
 
 /// <summary>
-/// Comandeira do Garçom (spec 17.1) — DUAS peças do mesmo artefato:
+/// Comandeira do Garçom — DUAS peças do mesmo artefato:
 ///  - snapshot do Gestor → waveport: `io.emit('comandeira:data', `
 ///    `{ settings, items, company })`;
 ///  - fila do waveport → Gestor: `tickets`, numeração da comandeira, que
@@ -118,12 +118,12 @@ public sealed class ComandeiraRow
     [JsonPropertyName("usedToday")] public List<int> UsedToday { get; set; } = new();   // números já consumidos HOJE (tolerância a atraso)
 
     // Logo do recibo-convite (espelho em `logo.bin` como a coleta de
-    // espelhos 17.9). PUT vindo do Gestor/Central: bytes escritos
+    // espelhos). PUT vindo do Gestor/Central: bytes escritos
     // atomicamente + flag `imagePrint` da impressora mirror. Os dois
     // campos seguintes são a PEÇA DE RETORNO para a Central: printLogo
     // (flag da impressora mirror), logoUpdatedAt (carimbo do MAIS
     // RECENTE: logoUpdatedAt > imageUpdatedAt ⇒ snapshot da Comandeira,
-    // senão devolve bits, spec 17.13.12) e logoReset:true ⇒ a Central
+    // senão devolve bits) e logoReset:true ⇒ a Central
     // APAGA bits+cache (remoção comunicada). Extra preserva o resto.
     [JsonPropertyName("printLogo")] public bool? PrintLogo { get; set; }
     /// <summary>
@@ -141,12 +141,11 @@ public sealed class ComandeiraRow
 }
 
 /// <summary>
-/// Atendimento — senha do recibo-convite, comificada (spec 17.13.12,
-/// waveport ticket-comandeira.js fonte única). UMA peça POR MESA EM
+/// Atendimento — senha do recibo-convite, comificada (waveport
+/// ticket-comandeira.js fonte única). UMA peça POR MESA EM
 /// ATENDIMENTO — `hub/<station>/comandeira/tickets/<id>.json` — para que
-/// o Apagar-on-read do archive remova só o entregue (lições inaugural-V
-/// #13/#19: artefato único com 2+ escritores concorrentes = muda do
-/// apagamento). `requestId` = dedup intra-unidade: REENVIO da mesma mesa
+/// o Apagar-on-read do archive remova só o entregue (artefato único
+/// com 2+ escritores concorrentes = muda do apagamento). `requestId` = dedup intra-unidade: REENVIO da mesma mesa
 /// atualiza a MESMA peça (dono: o waveport, que enxerga os reenviados).
 /// Só od/dl (o print mirror 'comandeira' carimba o resto). `Ticket` é o
 /// objeto inteiro — passthrough, sem campos tocados nem perdidos.

@@ -39,9 +39,9 @@ public sealed class HubServerOptions
 
 /// <summary>
 /// The loja's PC serving the hub: the devices reach it over the LAN and <em>it</em>
-/// decides. Today it serves the roster the office has assigned ($D05) — the
+/// decides. Today it serves the roster the office has assigned — the
 /// file a device needs before its first sale, because without it nobody's sale
-/// could commit ($D09). TLS 1.2/1.3 is mandatory: the credential has to travel
+/// could commit. TLS 1.2/1.3 is mandatory: the credential has to travel
 /// protected, and the pinned certificate is how a device tells the hub from a
 /// machine it doesn't know. Bind is the loja LAN allowlist, and even then
 /// every request is re-checked.
@@ -49,7 +49,7 @@ public sealed class HubServerOptions
 /// <para>The routes are named for where the authority is going, not where it is
 /// today. Each one that exists now is genuine — answered from the shkua the
 /// operator wrote, which is as much authority as this machine has; the ones
-/// that will exist ($D06–$D09) are not stubs that say OK.</para>
+/// that will exist are not stubs that say OK.</para>
 /// </summary>
 public sealed class HubServer : IAsyncDisposable
 {
@@ -100,7 +100,7 @@ public sealed class HubServer : IAsyncDisposable
         // This process is a headless app in a window somebody might close. Never
         // write to a console nobody asked for — and never throw over a dead one:
         // console logging that dies mid-request is what killed the hub with the
-        // operator standing at a closed window ($D02's first real finding).
+        // operator standing at a closed window.
         builder.Logging.ClearProviders();
 
         builder.Services.AddRoutingCore();
@@ -142,9 +142,9 @@ public sealed class HubServer : IAsyncDisposable
         app.MapPost("/hub/logout", (Delegate)ep.Logout);
         app.MapGet("/hub/me", (Delegate)ep.Me);
         app.MapGet("/hub/oplog/rejected", (Delegate)ep.Rejected);
-        // Every route written through $D06–$D10 is /api/app/…. The name is kept
-        // because the device already has a client that says it; MISC only names
-        // the two kitchen pushes as /api/device/….
+        // Every device route here is /api/app/…. The name is kept
+        // because the device already has a client that says it; only
+        // the two kitchen pushes are named /api/device/….
         app.Map("/api/app/{**rest}", (Delegate)ep.Tables);
         app.MapPost("/api/device/printers", (Delegate)ep.Device);
         app.MapPost("/api/device/kitchen/{**rest}", (Delegate)ep.Device);
@@ -223,7 +223,7 @@ public sealed class HubServer : IAsyncDisposable
             new HubPing(opts.DeviceId, opts.Epoch(), opts.NowMs(), Features()),
             HubJson.Default.HubPing);
 
-        /// <summary>What this hub will answer (E01). A device in an older or newer
+        /// <summary>What this hub will answer. A device in an older or newer
         /// release can read it, so it never writes to a part the hub would refuse —
         /// it takes the daemon's own word for it instead of waiting for a 404. A
         /// module appears once the daemon serves it <em>and</em> this shop's roster
@@ -263,7 +263,7 @@ public sealed class HubServer : IAsyncDisposable
             if (module is not null && !DeviceModules.Allows(auth.Device.Modules, module))
                 return Error(403, "module_disabled_on_device");
             // Only the device the office chose to drive the kitchen screens
-            // reports them ($K03): two sellers pushing would mean two tablets
+            // reports them: two sellers pushing would mean two tablets
             // believing two different readings of what is ready.
             var reports = roster.Device(auth.Device.Id)?.Hub ?? false;
             var result = await tables.HandleDeviceAsync(auth.Device.Id, reports, ctx.Request.Method, raw, body, ctx.RequestAborted).ConfigureAwait(false);
@@ -312,10 +312,10 @@ public sealed class HubServer : IAsyncDisposable
                 HubJson.Default.HubMe);
         }
 
-        /// <summary>Who this device reaches. Under E05 a restricted role is
+        /// <summary>Who this device reaches. A restricted role is
         /// cut down to what it was given: a table it was not assigned is
         /// another answer, so that the tablet has no picture of it either
-        /// ($D11) — a hub that filled a table held by someone else into the
+        /// — a hub that filled a table held by someone else into the
         /// tablet's own copy under an admin's name ready to be charged would
         /// be a leak, not a convenience.</summary>
         public async Task<IResult> Tables(HttpContext ctx)
@@ -328,9 +328,9 @@ public sealed class HubServer : IAsyncDisposable
             // blanket 501 — a tab id on a route that does not exist is not "not
             // implemented", it is not found.
             if (module is null) return Error(404, "not_found");
-            // E01. A module this device never switched on is not in its world.
+            // A module this device never switched on is not in its world.
             // Against a hub it offers, that line is never reached, because the
-            // hub offers nothing that module reaches ($D05).
+            // hub offers nothing that module reaches.
             if (!DeviceModules.Allows(auth.Device.Modules, HubTablesEngine.AccessModuleOf(module, ctx.Request.Method)))
                 return Error(403, "module_disabled_on_device");
             // Checked after the device gate so a device that lacks the module gets 403 whether or
@@ -338,7 +338,7 @@ public sealed class HubServer : IAsyncDisposable
             if (tables is null) return Error(404, "not_found");
             // 503 here means the route exists but this shop's roster does not pay for it.
             if (!HubTablesEngine.Serves(module, roster.Current)) return Error(503, "not_served_by_hub");
-            // E05. The engine answers for whoever holds the token, and the
+            // The engine answers for whoever holds the token, and the
             // office's roster is what holds it now — so the grade is re-read
             // here, per request, on every route the route names.
             var session = logins.Session(auth.Device.Id, OperatorToken(ctx));
@@ -349,8 +349,8 @@ public sealed class HubServer : IAsyncDisposable
             return Results.Text(result.Json, "application/json; charset=utf-8", Encoding.UTF8, result.Status);
         }
 
-        /// <summary>Operator-gated: what the shop did not believe itself about
-        /// (G11). The tablet never sees why; the admin's business screen does,
+        /// <summary>Operator-gated: what the shop did not believe itself about.
+        /// The tablet never sees why; the admin's business screen does,
         /// and it can only be asked by somebody who writes sales.</summary>
         public async Task<IResult> Rejected(HttpContext ctx)
         {
@@ -388,7 +388,7 @@ public sealed class HubServer : IAsyncDisposable
         /// remembered: an unsigned flood could otherwise be turned into the
         /// revocation of a known device by spending its window on nonces no
         /// real request will ever carry. Duplicates of what was <em>accepted</em>
-        /// are the ones that get remembered (#G13).</summary>
+        /// are the ones that get remembered.</summary>
         private async Task<(HubDeviceAuth Auth, byte[] Body, IResult? Denied)> AuthenticateAsync(
             HttpContext ctx, int maxBody)
         {

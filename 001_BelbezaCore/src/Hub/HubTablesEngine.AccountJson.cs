@@ -130,7 +130,7 @@ public sealed partial class HubTablesEngine
                 ["quantity"] = (double)e.Quantity,
                 ["reason"] = e.Reason,
                 ["toTableNumber"] = e.ToAccount is { } to && m.Accounts[to] is { } ta && ctx.Visible(ta) ? ta.TableNumber : null,
-                // Is the destination still ours to see (engine_spec 9.4).
+                // Is the destination still ours to see.
                 ["createdAt"] = Iso(e.CreatedAt),
                 ["createdByName"] = e.CreatedByName,
             }).ToArray();

@@ -25,7 +25,7 @@ public sealed partial class HubTablesEngine
         // In tabs mode the table number is assigned here unless manual numbering supplied it, so
         // any caller value is overwritten in automatic mode.
         if (m.IsTabs && !givenTabNumber) tableNumber = NextTabNumber(ctx);
-        // individual => 1 cliente, siempre [SA-03]
+        // individual => 1 cliente, siempre
         if (m.IsTabs && individual) people = 1;
 
         string waiterName;
@@ -76,7 +76,7 @@ public sealed partial class HubTablesEngine
         return a;
     }
 
-    /// <summary>Ocupación de número con la invisibilidad de cuentas [SA-04]:
+    /// <summary>Ocupación de número con la invisibilidad de cuentas:
     /// en ningún caso devuelve los datos de una cuenta ajena (ni su id).</summary>
     private static bool BusyNumber(Ctx ctx, int number, string? except = null)
     {
@@ -135,19 +135,19 @@ public sealed partial class HubTablesEngine
         });
 
     /// <summary>El número está bloqueado por una unión viva: Delivery y POS distinguen este
-    /// 409 del genérico y dejan su banner indefinido, sin llamarlo «mesa ocupada» [E6].</summary>
+    /// 409 del genérico y dejan su banner indefinido, sin llamarlo «mesa ocupada».</summary>
     private static void NotHeld(ModuleState m, int number)
     {
         if (MergedHold(m, number) is { } hold) throw MergedError(m, number, hold.Root);
     }
 
     /// <summary>Cuenta viva sobre un número (<c>tables</c>): si varias conviven (caso
-    /// herido), gana la abierta más reciente; empate → id menor [AN §11, «la más reciente»].
+    /// herido), gana la abierta más reciente; empate → id menor.
     /// <c>table_not_open</c> si no hay ninguna; <c>table_merged</c> si la unión bloquea el
     /// número. Sin permiso de <c>tables</c>, el número no se resuelve.</summary>
     private string TableByNumber(int number)
     {
-        // Hilos `closed` también [TB §3]: un hilo de tab cierra al pagarse, pero la mesa a la
+        // Hilos `closed` también: un hilo de tab cierra al pagarse, pero la mesa a la
         // que va es la misma y solo al cerrar se suelta —hasta entonces, tab nuevo al anterior.
         IEnumerable<(string Id, int Number, DateTimeOffset At)> rows = _tables.Loaded
             ? _tables.Accounts.Values.Where(t => t.Active)
@@ -170,13 +170,13 @@ public sealed partial class HubTablesEngine
     }
 
     /// <summary>Cuentas unidas a esta con la unión viva (sin deshacer), por número de mesa
-    /// y luego por número de cuenta [E6 §5].</summary>
+    /// y luego por número de cuenta.</summary>
     internal static IEnumerable<AccountRow> MergedFrom(ModuleState m, string id)
         => m.Accounts.Values
             .Where(x => x.MergedInto == id && x.Status == "merged" && x.UnmergedAt == null)
             .OrderBy(x => x.TableNumber).ThenBy(x => x.Number);
 
-    /// <summary>Auto-cierre [OP-TB §8]. Pagada si hay un pedido despachado y nada queda
+    /// <summary>Auto-cierre. Pagada si hay un pedido despachado y nada queda
     /// abierto ni pendiente; cancelada si está desierta (sin depósitos ni asignaciones) y hay
     /// motivo. Null si no cierra. Corre dentro del comando dueño.</summary>
     private string? AutoClose(Ctx ctx, AccountRow acc, string? cancelReason)
@@ -250,7 +250,7 @@ public sealed partial class HubTablesEngine
         a.CustomerName = b.CustomerName;
         ctx.Body["id"] = a.Id;
         if (m.IsTabs) ctx.Body["tableNumber"] = a.TableNumber;
-        // Delivery y POS crean su pedido con «mesa libre para mí, oculta» [SA-04]: autorizan
+        // Delivery y POS crean su pedido con «mesa libre para mí, oculta»: autorizan
         // sin buscar, sin listar ausencias y sin revelar quién la tenía.
         return ctx.Visible(a)
             ? Ok(LoadAccount(ctx, a.Id), 201)
@@ -266,8 +266,8 @@ public sealed partial class HubTablesEngine
     {
         var m = ctx.M;
         var waiterId = b.WaiterId ?? ctx.Me;
-        // idempotencia: se decide ÓRDENES +1 o el original (SA-02 #7); los ítems se devuelven
-        // igual (el POS los ignora tras 429/503 para no duplicar [OP-TB §4]).
+        // idempotencia: se decide ÓRDENES +1 o el original; los ítems se devuelven
+        // igual (el POS los ignora tras 429/503 para no duplicar).
         var dup = m.Items.Values.Where(i => i.RequestId == b.RequestId).ToList();
         // A replay only counts when an earlier item with this request id belongs to an account the
         // caller can see; otherwise the loop below raises a conflict.
@@ -277,16 +277,16 @@ public sealed partial class HubTablesEngine
             return LaunchResult(ctx, id, waiterId, null, 200);
         }
         var a = Lock(ctx, id);
-        // Lanzar "a una mesa" unida a otra: el 409 lleva la mesa viva [E6, MENSAJE].
+        // Lanzar "a una mesa" unida a otra: el 409 lleva la mesa viva.
         if (a.Status == "merged" && MergeRoot(m, a) is { } mergedRoot)
             throw MergedError(m, a.TableNumber, mergedRoot);
         // No lanzan las cerradas NI las unidas: si la unión llega mientras se pide, el comando
-        // recibe table_locked y el hito de unión va antes en el evento [E6].
+        // recibe table_locked y el hito de unión va antes en el evento.
         if (a.Status != "open")
             throw new HubTablesException(409, "table_locked", new JsonObject { ["status"] = a.Status });
         var actor = HubActor.UserName(ctx.Member);
-        // El plan es el listado aplanado: un combo o una pizza-arma es una línea por ítem
-        // (SA-02 #A2/#A7), nunca un ítem padre; cada una lleva su lote y su estación.
+        // El plan es el listado aplanado: un combo o una pizza-arma es una línea por ítem,
+        // nunca un ítem padre; cada una lleva su lote y su estación.
         var plan = new List<(LaunchItemInput In, PizzaLaunchRow? P)>();
         for (var l = 0; l < b.Items.Count; l++)
         {
@@ -314,7 +314,7 @@ public sealed partial class HubTablesEngine
                 CreatedAt = ctx.Now, RequestId = b.RequestId, Line = i + 1,
                 LaunchedBy = ctx.Me, LaunchedByName = actor,
             };
-            // mesero dueño: yo, o el indicado (masivo) — vigente que atiende [OP-TB §3, AN §18]
+            // mesero dueño: yo, o el indicado (masivo) — vigente que atiende
             if (waiterId == ctx.Me) { row.WaiterId = ctx.Me; row.WaiterName = actor; }
             else
             {
@@ -345,7 +345,7 @@ public sealed partial class HubTablesEngine
                     row.Description = pr.Description;
                 }
                 row.Kind = "simple";
-                row.Separate = true;  // cada parte va en su propia línea [SA-02 #A10]
+                row.Separate = true;  // cada parte va en su propia línea
                 row.Pizza = pr.Pizza;
             }
             else
@@ -358,7 +358,7 @@ public sealed partial class HubTablesEngine
                 row.Description = p.Description;
                 row.Kind = kind;
                 row.Separate = !p.Groupable;
-                // mejor promoción una vez por línea [SA-02 #P2]
+                // mejor promoción una vez por línea
                 if (kind == "simple")
                 {
                     // Quantity is passed in thousandths, so 1.5 becomes 1500.
@@ -368,7 +368,7 @@ public sealed partial class HubTablesEngine
                     { row.PromotionId = pm.Id; row.PromoCents = pm.DiscountCents; }
                 }
             }
-            // estación por ruta del producto, categoría, categoría padre [OP-TI §4.1]
+            // estación por ruta del producto, categoría, categoría padre
             row.StationId = StationFor(m, p, catalog);
             // This check sits inside the loop so that the product and waiter validation errors
             // above take priority over the conflict.
@@ -410,9 +410,9 @@ public sealed partial class HubTablesEngine
     private static string? PizzaNote(ItemRow i) => i.Pizza?["note"] is JsonValue v
         && v.TryGetValue<string>(out var s) ? s : null;
 
-    /// <summary>Estación del producto [OP-TI §4.1]: su ruta, su <c>category_id</c>, la de la
-    /// categoría padre; la que aparece antes gana. Una estación borrada cuenta como ausente
-    /// [OP-TI-01 §6]. El padre se busca en la foto del catálogo.</summary>
+    /// <summary>Estación del producto: su ruta, su <c>category_id</c>, la de la
+    /// categoría padre; la que aparece antes gana. Una estación borrada cuenta como ausente.
+    /// El padre se busca en la foto del catálogo.</summary>
     private static string? StationFor(ModuleState m, HubProduct p, HubCatalogView catalog)
     {
         bool Live(StationRouteRow r) => !r.Removed

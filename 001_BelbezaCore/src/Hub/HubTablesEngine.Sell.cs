@@ -69,7 +69,7 @@ public sealed partial class HubTablesEngine : IDisposable
         }
         // The account goes into the changed set even if AutoClose leaves its status as it is.
         ctx.Accounts.Add(acc.Id);
-        /// Each tied tab absorbs its own part now (spec §5.5); the table closes only when fully paid.
+        /// Each tied tab absorbs its own part now; the table closes only when fully paid.
         if (AutoClose(ctx, acc, null) != "paid") ReopenAfterPartial(ctx, acc);
         // This runs after closing or reopening, once the account's final state for this sale is
         // known.
@@ -133,8 +133,8 @@ public sealed partial class HubTablesEngine : IDisposable
         JsonNode? dep = depositId == null ? null : card["deposits"]!.AsArray().FirstOrDefault(d => d?["id"]?.GetValue<string>() == depositId)?.DeepClone(); return new JsonObject { ["account"] = card, ["sale"] = sale, ["deposit"] = dep, ["offline"] = true };
     }
 
-    /// Sale line grouping: same product, unit price and promotion, separated rows alone
-    /// (spec §5.5); mirror of HubShare.TablesRules.js and POS's vaSaleGroupKey.
+    /// Sale line grouping: same product, unit price and promotion, separated rows alone;
+    /// mirror of HubShare.TablesRules.js and POS's vaSaleGroupKey.
     internal static string SaleGroupKey(ItemRow l)
         => $"{l.ProductId}:{l.UnitPriceCents.ToString(CultureInfo.InvariantCulture)}:{l.PromotionId ?? ""}{(l.Separate ? ":" + l.Id : "")}";
 

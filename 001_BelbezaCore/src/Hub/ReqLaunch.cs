@@ -35,7 +35,7 @@ internal sealed record LaunchItemInput(
 
 /// <summary>
 /// The body of a <c>posLaunch</c> frame — many missives under one
-/// account (<c>pos.v1.doc</c> §15.3 / §16). <see cref="Tickets"/> is the
+/// account. <see cref="Tickets"/> is the
 /// optional per-station ticket choice over the shared stock.
 /// </summary>
 internal sealed record LaunchInput(string RequestId,
@@ -152,12 +152,12 @@ internal sealed record LaunchInput(string RequestId,
 }
 
 /// <summary>The body of an <c>op.v1</c> <c>moveItem</c> — one item change
-/// of the account (pos.v1.doc §13 d).</summary>
+/// of the account.</summary>
 /// <param name="EventId">Optional pinned event id — a PB report's
 /// op-id rewrite rule carries the client's numeric id this way; a
 /// replay of concluded rows audits straight under that id.</param>
 /// <param name="NewItemId">Optional minted id of a split target line
-/// (pos.v1.doc §13 d split) — journaled with the event so a replay
+/// — journaled with the event so a replay
 /// rebuilds the identical item.</param>
 internal sealed record MoveItemInput(string ItemId, decimal Quantity,
     string? EventId = null, string? NewItemId = null)

@@ -8,13 +8,12 @@ namespace Belbeza.Core.Sales;
 /// <summary>
 /// Reconciliação da seleção do cancelamento de item de mesa (lado Web).
 /// As quantidades sabidas vêm de <see cref="TableGroup.OpenQty"/>/<see cref="TableLaunch.OpenQty"/>
-/// da rodada <c>/detail</c> (QUANTIDADE DECIMAL §8.6.9). Sem rodada (avulso/conta fechada),
+/// da rodada <c>/detail</c>. Sem rodada (avulso/conta fechada),
 /// o chamador envia ids com <c>null</c>.
 /// </summary>
 public static class TableCancel
 {
-    // Tolerância do ponto flutuante na severidade decimal
-    // (QUANTIDADE DECIMAL §8.11).
+    // Tolerância do ponto flutuante na severidade decimal.
     private const double Eps = 1e-9;
 
     /// <summary>Há linha aberta para cancelar (OpenQty positivo).</summary>
@@ -123,7 +122,7 @@ public static class TableQuantity
 /// <summary>
 /// Grade de mesas (lado Web, <c>list-tables</c>): recorte do retorno do legado pelo(s)
 /// filtro(s) escolhido(s) — servidor autoritativo, o app não exclui mesa por número nem
-/// calcula estado (§8.6.9; ADR 0024). Chips filtram por status (Livres/Pendentes/Em
+/// calcula estado. Chips filtram por status (Livres/Pendentes/Em
 /// atendimento/Fechadas), faixa de números da área, toggle "Da minha sessão", número
 /// por PREFIXO.
 /// </summary>

@@ -9,9 +9,9 @@ using Belbeza.Core.Security;
 namespace Belbeza.Core.Hub.Client;
 
 /// <summary>
-/// O cliente LAN (§21/§22): autentica o APARELHO contra o hub (<see cref="IHubDeviceSigner"/>, §20.2),
+/// O cliente LAN: autentica o APARELHO contra o hub (<see cref="IHubDeviceSigner"/>),
 /// descobre o hub pela nuvem, verifica o que ele anuncia (pin da SPKI) antes de confiar nele e faz o
-/// LOGIN do operador (senha validada CONTRA O HUB, nunca localmente; §21.3).
+/// LOGIN do operador (senha validada CONTRA O HUB, nunca localmente).
 /// O cache (<c>SecretStore</c>) guarda O ENDEREÇO DO HUB. <see cref="HubRemoteRoutes"/> decide POR ROTA
 /// quem atende; o operador logado vira <c>X-Operator-Token</c> nas requisições que o pedem.
 /// </summary>
@@ -22,13 +22,13 @@ public sealed class HubClient : IDisposable
 
     /// <summary>
     /// O hub em que o token do operador foi obtido — <see cref="HubClientCache.DeviceId"/> +
-    /// <see cref="HubClientCache.Epoch"/> (§103.6). Sem isto, um token de outro hub seguiria valendo.
+    /// <see cref="HubClientCache.Epoch"/>. Sem isto, um token de outro hub seguiria valendo.
     /// </summary>
     public const string TokenForKey = "hub_op_for";
 
-    /// <summary>Tempo máximo de uma varredura de alcance (§21.5).</summary>
+    /// <summary>Tempo máximo de uma varredura de alcance.</summary>
     public static readonly TimeSpan PingTimeout = TimeSpan.FromSeconds(4);
-    /// <summary>Depois de uma falha de ALCANCE, não insista a cada requisição (§21.5).</summary>
+    /// <summary>Depois de uma falha de ALCANCE, não insista a cada requisição.</summary>
     public static readonly TimeSpan UnreachableBackoff = TimeSpan.FromSeconds(10);
     public static readonly TimeSpan RequestTimeout = TimeSpan.FromSeconds(30);
 
@@ -57,7 +57,7 @@ public sealed class HubClient : IDisposable
         _cache = Load(store);
     }
 
-    /// <summary>O hub entrou ou saiu; o estado deve recompor (§9.5.3).</summary>
+    /// <summary>O hub entrou ou saiu; o estado deve recompor.</summary>
     public event EventHandler? Changed;
 
     public HubClientCache? Cache
@@ -71,7 +71,7 @@ public sealed class HubClient : IDisposable
     public IReadOnlyList<string> Features => Cache?.Features ?? Array.Empty<string>();
 
     /// <summary>O token do operador desta instalação. Só vale para o MESMO hub (deviceId + epoch) em que
-    /// foi obtido (§21.3).</summary>
+    /// foi obtido.</summary>
     public string? OperatorToken
     {
         get
@@ -107,11 +107,11 @@ public sealed class HubClient : IDisposable
         _store.Set((CacheKey, cache is null ? null : JsonSerializer.Serialize(cache, HubClientJson.Default.HubClientCache)));
     }
 
-    // ------------------------------------------------------- descoberta e alcance (§21.1/§21.5)
+    // ------------------------------------------------------- descoberta e alcance
 
     /// <summary>
-    /// Consulta a NUVEM (§3.3) pelo hub da loja e atualiza o cache. Nuvem indisponível NÃO apaga: o
-    /// cache fica e o alcance é refeito com ele (§21.1). Hub sumido (resposta sem objeto) apaga.
+    /// Consulta a NUVEM pelo hub da loja e atualiza o cache. Nuvem indisponível NÃO apaga: o
+    /// cache fica e o alcance é refeito com ele. Hub sumido (resposta sem objeto) apaga.
     /// </summary>
     public async Task RefreshAsync(CancellationToken ct = default)
     {
@@ -138,7 +138,7 @@ public sealed class HubClient : IDisposable
             return;
         }
 
-        // Mesmo deviceId + mesmo epoch = o mesmo hub (§21.1): preserva o último endereço bom e a sessão.
+        // Mesmo deviceId + mesmo epoch = o mesmo hub: preserva o último endereço bom e a sessão.
         var sameHub = current is not null && current.DeviceId == info.DeviceId && current.Epoch == info.Epoch;
 
         // When the cloud gives no port, 47830 is used. LastIp survives only for the same deviceId
@@ -158,7 +158,7 @@ public sealed class HubClient : IDisposable
         await ProbeAsync(ct).ConfigureAwait(false);
     }
 
-    /// <summary>Refaz o alcance pelos endereços do cache, sem mexer na nuvem (§21.1).</summary>
+    /// <summary>Refaz o alcance pelos endereços do cache, sem mexer na nuvem.</summary>
     public async Task<bool> ProbeAsync(CancellationToken ct = default)
     {
         if (_disabled() || Cache is not { Spki.Length: > 0 } cache) return false;
@@ -167,7 +167,7 @@ public sealed class HubClient : IDisposable
         await _probeGate.WaitAsync(ct).ConfigureAwait(false);
         try
         {
-            // primeiro o que funcionou por último, depois os endereços anunciados pela nuvem (§21.1)
+            // primeiro o que funcionou por último, depois os endereços anunciados pela nuvem
             var candidates = new List<string>();
             // The last address that worked goes first. Cloud-announced addresses follow, and
             // duplicates of it are dropped regardless of case.
@@ -177,7 +177,7 @@ public sealed class HubClient : IDisposable
 
             using var cts = CancellationTokenSource.CreateLinkedTokenSource(ct);
             // The 4 s limit covers the whole sweep across all addresses, not each ping.
-            cts.CancelAfter(PingTimeout);      // varredura inteira limitada (§21.5), sem depender do SocketsHttpHandler
+            cts.CancelAfter(PingTimeout);      // varredura inteira limitada, sem depender do SocketsHttpHandler
 
             // All candidates are pinged in parallel, and the first ping that answers with the
             // cached deviceId wins.
@@ -196,7 +196,7 @@ public sealed class HubClient : IDisposable
                 var fresh = Cache;
                 // If the cache was replaced by another hub during the sweep, this hit does not
                 // belong to it.
-                if (fresh is null || fresh.DeviceId != cache.DeviceId) return false;   // re-paired no meio (§21.1)
+                if (fresh is null || fresh.DeviceId != cache.DeviceId) return false;   // re-paired no meio
                 var features = hit.Ping.Features ?? Array.Empty<string>();
                 var updated = fresh with { LastIp = hit.Ip, Features = features.ToList() };
                 // The cache is saved only when the address or the announced feature list changed.
@@ -239,7 +239,7 @@ public sealed class HubClient : IDisposable
             if (!res.IsSuccessStatusCode) return null;
 
             var ping = JsonSerializer.Deserialize<HubPing>(await res.Content.ReadAsStringAsync(ct).ConfigureAwait(false), HubJson.Default.HubPing);
-            // deviceId do ping diferente do cache ⇒ este IP não é o hub pareado (§3.2/§21.1)
+            // deviceId do ping diferente do cache ⇒ este IP não é o hub pareado
             return ping is not null && ping.DeviceId == cache.DeviceId ? new PingHit(ip, ping) : null;
         }
         catch (Exception ex) when (ex is HttpRequestException or OperationCanceledException or JsonException or IOException)
@@ -250,7 +250,7 @@ public sealed class HubClient : IDisposable
 
     public static string BaseUri(string ip, int port)
     {
-        // colchetes em literal IPv6 (§21.1)
+        // colchetes em literal IPv6
         return System.Net.IPAddress.TryParse(ip, out var parsed) && parsed.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6
             ? "https://[" + ip + "]:" + port.ToString(CultureInfo.InvariantCulture)
             : "https://" + ip + ":" + port.ToString(CultureInfo.InvariantCulture);
@@ -268,13 +268,13 @@ public sealed class HubClient : IDisposable
             var handler = new SocketsHttpHandler
             {
                 ConnectTimeout = TimeSpan.FromSeconds(3),
-                PooledConnectionLifetime = TimeSpan.FromMinutes(5),     // rotaciona endereço após DHCP (§21.5)
-                AllowAutoRedirect = false,                              // o hub não redireciona (§21.5)
-                UseProxy = false,                                       // conexão direta na LAN (§21.5)
+                PooledConnectionLifetime = TimeSpan.FromMinutes(5),     // rotaciona endereço após DHCP
+                AllowAutoRedirect = false,                              // o hub não redireciona
+                UseProxy = false,                                       // conexão direta na LAN
                 SslOptions =
                 {
                     EnabledSslProtocols = SslProtocols.Tls12 | SslProtocols.Tls13,
-                    // O certificado do hub é autoassinado: a confiança vem só do pin da SPKI (§21.1, §49);
+                    // O certificado do hub é autoassinado: a confiança vem só do pin da SPKI;
                     // a cadeia e o nome do servidor são ignorados de propósito.
                     RemoteCertificateValidationCallback = (_, certificate, _, _) => PinMatches(certificate, spki),
                 },
@@ -289,7 +289,7 @@ public sealed class HubClient : IDisposable
         }
     }
 
-    /// <summary>SHA-256 da SubjectPublicKeyInfo DER do certificado, em Base64 (§21.1).</summary>
+    /// <summary>SHA-256 da SubjectPublicKeyInfo DER do certificado, em Base64.</summary>
     public static bool PinMatches(X509Certificate? certificate, string spki)
     {
         if (certificate is null || string.IsNullOrEmpty(spki)) return false;
@@ -316,12 +316,12 @@ public sealed class HubClient : IDisposable
         }
     }
 
-    // --------------------------------------------------- transporte para o roteador local (§21.2)
+    // --------------------------------------------------- transporte para o roteador local
 
     /// <summary>
     /// Uma requisição para o hub. O alcance vem do cache.
     /// Respostas HTTP do hub são RETORNADAS — conta que não fecha (409) e sessão expirada (401) são
-    /// regras DELE, refletidas para a caixa (§22.3), nunca recalculadas aqui.
+    /// regras DELE, refletidas para a caixa, nunca recalculadas aqui.
     /// </summary>
     public async Task<HubRawResponse> SendAsync(string method, string target, string? body, bool withOperator,
         CancellationToken ct = default)
@@ -353,7 +353,7 @@ public sealed class HubClient : IDisposable
             }
             catch (Exception ex) when (ex is HttpRequestException or IOException || ex is OperationCanceledException && !ct.IsCancellationRequested)
             {
-                // O endereço não serve mais: o alcance é refeito na próxima requisição (§4.3/§21.5)
+                // O endereço não serve mais: o alcance é refeito na próxima requisição
                 _needProbe = true;
                 // Changed fires only on the switch from connected to disconnected, not on every
                 // failed request.
@@ -365,7 +365,7 @@ public sealed class HubClient : IDisposable
                 throw new HubUnreachableException("Sem conexão com o computador da loja.", ex);
             }
 
-            // Relógio do aparelho fora da tolerância (§20.2): o hub informa a hora dele. Um único
+            // Relógio do aparelho fora da tolerância: o hub informa a hora dele. Um único
             // ajuste + uma única retentativa — nunca laço.
             if (attempt == 0 && res.Status == 401 && ErrorOf(res.Body) is { Error: "device_clock", ServerTime: { } server })
             {
@@ -426,16 +426,16 @@ public sealed class HubClient : IDisposable
         catch (JsonException) { return null; }
     }
 
-    // ------------------------------------------------------------------ sessão do operador (§21.3)
+    // ------------------------------------------------------------------ sessão do operador
 
     /// <summary>
-    /// Login do operador CONTRA O HUB (§21.3) — a senha NUNCA é validada localmente e nunca passa
+    /// Login do operador CONTRA O HUB — a senha NUNCA é validada localmente e nunca passa
     /// pela nuvem. O token fica na chave; esquecê-lo traz a tela de senha de volta.
     /// </summary>
     public async Task<HubLoginOutcome> LoginAsync(string email, string password, CancellationToken ct = default)
     {
         // The old token is cleared first, so any failure below leaves no session at all.
-        ClearSession();        // nunca reutiliza o token de outra conta (§21.3)
+        ClearSession();        // nunca reutiliza o token de outra conta
         if (_disabled()) return new HubLoginOutcome(false, "disabled");
         if (Cache is null) await RefreshAsync(ct).ConfigureAwait(false);
         if (!Active) return new HubLoginOutcome(false, "no_hub");
@@ -471,7 +471,7 @@ public sealed class HubClient : IDisposable
         return new HubLoginOutcome(true, Result: parsed);
     }
 
-    /// <summary>Encerra a sessão NO HUB (se for o MESMO hub que emitiu o token) e sempre limpa o token local (§21.3).</summary>
+    /// <summary>Encerra a sessão NO HUB (se for o MESMO hub que emitiu o token) e sempre limpa o token local.</summary>
     public async Task LogoutAsync(CancellationToken ct = default)
     {
         // The hub is called only for a token that belongs to the current active hub. The call is
@@ -489,7 +489,7 @@ public sealed class HubClient : IDisposable
         ClearSession();
     }
 
-    /// <summary>Token do operador tornou-se desconhecido/expirado (401 operator_required, §21.3).</summary>
+    /// <summary>Token do operador tornou-se desconhecido/expirado (401 operator_required).</summary>
     public void ClearSession()
     {
         // Changed fires only when a token was actually removed.
@@ -498,7 +498,7 @@ public sealed class HubClient : IDisposable
         if (had) Changed?.Invoke(this, EventArgs.Empty);
     }
 
-    // ------------------------------------------------------- alcance a refazer (§21.5)
+    // ------------------------------------------------------- alcance a refazer
 
     /// <summary>
     /// O hub deixou de atender a rota: o alcance é refeito na próxima requisição.

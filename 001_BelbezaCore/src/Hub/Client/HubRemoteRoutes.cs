@@ -5,9 +5,9 @@ using Belbeza.Core.Api;
 namespace Belbeza.Core.Hub.Client;
 
 /// <summary>
-/// Roteia requisições do app para o hub pela LAN (§21.4). <see cref="Modules"/> (tables, tabs,
+/// Roteia requisições do app para o hub pela LAN. <see cref="Modules"/> (tables, tabs,
 /// comandeira, kitchen) lista o que este cliente sabe rotear; o hub precisa estar pareado E
-/// ANUNCIAR o módulo (§22.1) para que a rota vá até ele. Além deles, <c>cash</c> e as rotas de venda.
+/// ANUNCIAR o módulo para que a rota vá até ele. Além deles, <c>cash</c> e as rotas de venda.
 /// </summary>
 public sealed class HubRemoteRoutes : IApiLocalRoutes
 {
@@ -23,14 +23,14 @@ public sealed class HubRemoteRoutes : IApiLocalRoutes
     /// <summary>Este roteador só atende os módulos cujo <c>HubTablesEngine.OfflineOnly</c> coincide com este valor.</summary>
     private readonly bool _cashOnly;
 
-    /// <param name="cashOnly">Seleciona quais módulos este roteador atende (§22.9).</param>
+    /// <param name="cashOnly">Seleciona quais módulos este roteador atende.</param>
     public HubRemoteRoutes(HubClient client, bool cashOnly = false)
     {
         _hub = client;
         _cashOnly = cashOnly;
     }
 
-    /// <summary>Módulo da rota (§22.2; §22.9), ou <c>null</c> se o hub é alheio a ela.
+    /// <summary>Módulo da rota, ou <c>null</c> se o hub é alheio a ela.
     /// - <c>/api/app/cash</c> e <c>/api/app/cash/*</c> são o módulo <c>cash</c>.
     /// - As rotas de venda reconhecidas por <c>HubTablesEngine</c> são o módulo <c>sales</c>.
     /// - Os demais módulos vêm de <see cref="Modules"/>; de <c>kitchen</c>, só as rotas que o hub atende.</summary>
@@ -56,19 +56,19 @@ public sealed class HubRemoteRoutes : IApiLocalRoutes
     }
 
     /// <summary>Contas e tickets da comandeira nunca caem na nuvem quando o hub recusa a operação
-    /// offline (§21.4/§22.5); as demais rotas podem.</summary>
+    /// offline; as demais rotas podem.</summary>
     internal static bool CloudFallbackAllowed(string target) => !target.Contains("/accounts", StringComparison.Ordinal) && !target.Contains("/comandeira/tickets", StringComparison.Ordinal);
 
     public async Task<LocalApiResponse?> TryHandleAsync(string method, string path, string? body, CancellationToken ct = default)
     {
-        // O que o hub anunciou decide, nunca o banco local (§9.9.2, §25.6.1).
+        // O que o hub anunciou decide, nunca o banco local.
         if (!_hub.Active
             || ModuleOf(method, path) is not { } module) return null;
         // Each router answers only the modules whose OfflineOnly matches its cashOnly flag. For
         // every other module it returns null.
-        if (HubTablesEngine.OfflineOnly(module) != _cashOnly) return null;      // cada frente, seu roteador (§22.4)
+        if (HubTablesEngine.OfflineOnly(module) != _cashOnly) return null;      // cada frente, seu roteador
         // A module the hub did not announce is left to the cloud even when it is routable.
-        if (!_hub.Features.Contains(module, StringComparer.Ordinal)) return null;   // o hub não anunciou este módulo (§22.1/§22.9)
+        if (!_hub.Features.Contains(module, StringComparer.Ordinal)) return null;   // o hub não anunciou este módulo
 
         // Falta a SESSÃO do operador: pede a senha.
         if (!_hub.HasSession) return Error(401, LoginRequiredCode);
@@ -88,12 +88,12 @@ public sealed class HubRemoteRoutes : IApiLocalRoutes
                 return Error(401, LoginRequiredCode);
             case "not_served_by_hub":
                 // o hub não atende mais a rota: refaz o alcance na PRÓXIMA requisição e manda esta
-                // pela nuvem (§21.5).
+                // pela nuvem.
                 _hub.MarkStale();
                 // Null means this router does not handle the request, so it goes elsewhere.
                 return null;
             case "not_supported_offline":
-                // só cai na nuvem com 503 e fora das rotas que não admitem fallback (§22.4).
+                // só cai na nuvem com 503 e fora das rotas que não admitem fallback.
                 if (res.Status == 503 && CloudFallbackAllowed(path)) return null;
                 break;
         }
