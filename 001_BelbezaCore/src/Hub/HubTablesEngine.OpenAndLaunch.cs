@@ -112,7 +112,7 @@ public sealed partial class HubTablesEngine
         }
     }
 
-    /// <summary>Unión viva sobre este número: estaba ocupado, distinto error [E6 MENSAJE]. Es
+    /// <summary>Unión viva sobre este número: estaba ocupado, distinto error. Es
     /// la que absorbió la mesa —la guardada o, si cerró, la mesa viva a la que apunta—; se
     /// devuelve esa porque es la única viva y lo que se muestra.</summary>
     internal static (AccountRow Merged, AccountRow Root)? MergedHold(ModuleState m, int number)
@@ -379,7 +379,7 @@ public sealed partial class HubTablesEngine
         foreach (var row in items) m.Touch(m.Items, row);
         AfterInsertItems(ctx, a, items, b.Tickets);
         KitchenFromLaunch(ctx, a, items, catalog);
-        // `ids` en los combos, `id` en las demás líneas del pedido [INV B4].
+        // `ids` en los combos, `id` en las demás líneas del pedido.
         var bodyItems = ctx.BodyIds ? ctx.Body["items"]!.AsArray() : new JsonArray();
         for (var i = 0; i < b.Items.Count && ctx.BodyIds; i++)
         {

@@ -8,7 +8,7 @@ public static class Tables
 {
     public const int MaxNumber = 9999;
     public const int MaxPeople = 99;
-    /// <summary>Máximo em comandas se unindo em um número ao agrupar (4.3).</summary>
+    /// <summary>Máximo em comandas se unindo em um número ao agrupar.</summary>
     public const int MergeMax = 500;
     /// <summary>Tamanho máximo do nome do cliente em mesa ou comanda.</summary>
     public const int CustomerNameMax = 60;
@@ -20,7 +20,7 @@ public static class Tables
     /// <summary>Teto da taxa de atendimento: 30,00%.</summary>
     public const int FeeMaxBp = 3000;
     public const int MaxLaunchItems = 50;
-    /// <summary>Código de erro de mesa que virou comanda (4.1): cliente reabre por ele.</summary>
+    /// <summary>Código de erro de mesa que virou comanda: cliente reabre por ele.</summary>
     public const string TableMerged = "table_merged";
 
     /// <summary>O lançamento agrupa na mesma linha? Só com produto agrupável, o
@@ -28,7 +28,7 @@ public static class Tables
     public static bool LaunchMerges(string productId, bool groupable, string rowProductId, string rowNote)
         => groupable && rowProductId == productId && rowNote.Length == 0;
 
-    /// <summary>Lançamento com observação (4.3): agrupa só na mesma linha com a
+    /// <summary>Lançamento com observação: agrupa só na mesma linha com a
     /// MESMA observação.</summary>
     public static bool LaunchMerges(string productId, bool groupable, string rowProductId, string rowNote, string note)
         => groupable && rowProductId == productId && rowNote.Trim() == (note ?? "").Trim();
@@ -119,7 +119,7 @@ public static class Tables
     public static string FeePercent(int serviceBp)
         => ((decimal)serviceBp / 100m).ToString("0.##", Money.PtBr) + "%";
 
-    /// <summary>Divisão igual da conta (4.5): base/resto em centavos, resto nas
+    /// <summary>Divisão igual da conta: base/resto em centavos, resto nas
     /// primeiras partes. parts &lt; 1 → vazio.</summary>
     public static IReadOnlyList<long> SplitEqually(long totalCents, int parts)
     {
