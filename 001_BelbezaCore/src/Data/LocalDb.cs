@@ -466,12 +466,12 @@ DELETE FROM sync_state WHERE collection = 'products';
         using var cmd2 = _conn.CreateCommand();
         cmd2.CommandText = "SELECT id, name, starts_at, ends_at, weekdays FROM promotions ORDER BY ord";
         using var reader2 = cmd2.ExecuteReader();
-        var list2 = new List<LivePromotion>();
+        var promotions = new List<LivePromotion>();
         while (reader2.Read())
-            list2.Add(new LivePromotion(reader2.GetString(0), reader2.GetString(1), reader2.GetString(2), reader2.GetString(3),
+            promotions.Add(new LivePromotion(reader2.GetString(0), reader2.GetString(1), reader2.GetString(2), reader2.GetString(3),
                 items.GetValueOrDefault(reader2.GetString(0)) ?? new(),
                 reader2.IsDBNull(4) ? null : reader2.GetString(4).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(d => int.Parse(d, CultureInfo.InvariantCulture)).ToList()));
-        return list2;
+        return promotions;
     });
 
     /// <summary>

@@ -17,7 +17,7 @@ public sealed partial class HubTablesEngine : IDisposable
     /// are not yet reflected in the baseline at `epoch`/`seq`.</summary>
     internal CashUnreflected Unreflected(long? epoch, long? seq)
     {
-        var out0 = new CashUnreflected([], [], [], []);
+        var result = new CashUnreflected([], [], [], []);
         foreach (var r in _db.OpsNotIn(epoch, seq, CashOpModules))
         {
             JsonObject? j;
@@ -29,19 +29,19 @@ public sealed partial class HubTablesEngine : IDisposable
             // The sale route is tested before the module, so a sale posted under the cash module
             // is counted as a sale request and never as a movement.
             if (IsSaleRoute(r.Method, r.Path))
-            { if (Str(j, "requestId") is { } rid) out0.SaleRequests.Add(rid); }
+            { if (Str(j, "requestId") is { } rid) result.SaleRequests.Add(rid); }
             else if (r.Module == CashModule)
-            { if (r.Path.EndsWith("/movements", StringComparison.Ordinal) && Str(j, "id") is { } mid) out0.Movements.Add(mid); }
+            { if (r.Path.EndsWith("/movements", StringComparison.Ordinal) && Str(j, "id") is { } mid) result.Movements.Add(mid); }
             else
             {
                 // One body may name both `orderId` and `saleId`; both go into the same order set.
-                if (Str(j, "orderId") is { } oid) out0.Orders.Add(oid);
+                if (Str(j, "orderId") is { } oid) result.Orders.Add(oid);
                 // A transfer names its order as `saleId`; a payment names it `orderId`.
-                if (Str(j, "saleId") is { } sid) out0.Orders.Add(sid);
-                if (Str(j, "depositId") is { } did) out0.Deposits.Add(did);
+                if (Str(j, "saleId") is { } sid) result.Orders.Add(sid);
+                if (Str(j, "depositId") is { } did) result.Deposits.Add(did);
             }
         }
-        return out0;
+        return result;
     }
 
     /// <summary>Fold an open cash session's ledger over the logic modules' state: its

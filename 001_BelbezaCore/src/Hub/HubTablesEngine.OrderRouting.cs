@@ -233,9 +233,9 @@ public sealed partial class HubTablesEngine : IDisposable
             .ToDictionary(g => g.Key, g => (IReadOnlyCollection<string>)g.Select(x => x.SectorId).ToList(), StringComparer.Ordinal);
         var prep = ks.ProductSettings.Values
             .ToDictionary(x => x.ProductId, x => x.PrepMinutes, StringComparer.Ordinal);
-        KSettingsRow? s0 = ks.SettingsRow;
+        KSettingsRow? settings = ks.SettingsRow;
         return new Belbeza.Core.Kitchen.KitchenRouting(sectors, productSectors, categorySectors,
-            s0?.DefaultSectorId, prep, s0?.DefaultPrepMinutes);
+            settings?.DefaultSectorId, prep, settings?.DefaultPrepMinutes);
     }
 
     /// <summary>

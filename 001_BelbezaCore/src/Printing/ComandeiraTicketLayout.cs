@@ -41,7 +41,7 @@ public static class ComandeiraTicketLayout
 
         var ops = new List<TicketOp>();
         // Rules are at least 2 dots thick at any width, so they still print on the narrow head.
-        int m = P(6), x = m, w = width - m * 2, t3 = Math.Max(2, P(2));
+        int m = P(6), x = m, w = width - m * 2, thick = Math.Max(2, P(2));
         int y = P(4);
 
         if (logo is { W: > 0, H: > 0 })
@@ -105,10 +105,10 @@ public static class ComandeiraTicketLayout
         y += P(6);
 
         for (int i = 1; i < 3; i++)
-            ops.Add(new TicketFill(x + i * col - t3 / 2, rule, t3, y - rule));
+            ops.Add(new TicketFill(x + i * col - thick / 2, rule, thick, y - rule));
 
-        ops.Add(new TicketFill(x, y, w, t3));
-        y += t3 + P(6);
+        ops.Add(new TicketFill(x, y, w, thick));
+        y += thick + P(6);
 
         // The description wraps rather than ellipsizes; the total fills its line.
         foreach (var s in Wrap(t.ProductDescription, w - 2 * h, P(30), true, measure, 2))
@@ -136,7 +136,7 @@ public static class ComandeiraTicketLayout
             ops.Add(new TicketText(x + insetC, y, gw - 2 * insetC, left, "Descrição", P(22), true, TicketAlign.Left));
             ops.Add(new TicketText(gx, y, cells, left, "Quantidade", P(22), true, TicketAlign.Center));
             y += left;
-            ops.Add(new TicketFill(x, y, w, t3));
+            ops.Add(new TicketFill(x, y, w, thick));
 
             foreach (var it in printed)
             {
@@ -146,31 +146,31 @@ public static class ComandeiraTicketLayout
                 // The boxes are centred vertically within the row.
                 int boxTop = y + (rightRow - pad) / 2;
                 for (int b = 0; b < Boxes; b++)
-                    ops.Add(new TicketBox(gx + insetC + b * (pad + gap), boxTop, pad, pad, t3));
+                    ops.Add(new TicketBox(gx + insetC + b * (pad + gap), boxTop, pad, pad, thick));
                 y += rightRow;
-                ops.Add(new TicketFill(x, y, w, t3));
+                ops.Add(new TicketFill(x, y, w, thick));
             }
 
             // The vertical divider between labels and boxes runs from the header row to the last
             // item row, before the note.
-            ops.Add(new TicketFill(gx - t3 / 2, ghead, t3, y - ghead));
+            ops.Add(new TicketFill(gx - thick / 2, ghead, thick, y - ghead));
 
             // One line of instruction under the boxes.
             int noteH = P(36);
             ops.Add(new TicketText(x + insetC, y, w - 2 * insetC, noteH,
                 "Marque com X o que consumir", P(22), false, TicketAlign.Center));
             y += noteH;
-            ops.Add(new TicketFill(x, y, w, t3));
+            ops.Add(new TicketFill(x, y, w, thick));
 
             // The total row: one box across the whole box area.
             int rowTop = y;
             ops.Add(new TicketText(x + insetC, y, gw - 2 * insetC, rightRow, "TOTAL", P(30), true, TicketAlign.Left));
             // The total box is inset by P(6) top and bottom inside its row.
-            ops.Add(new TicketBox(gx + insetC, y + P(6), cells - 2 * insetC, rightRow - 2 * P(6), t3));
+            ops.Add(new TicketBox(gx + insetC, y + P(6), cells - 2 * insetC, rightRow - 2 * P(6), thick));
             y += rightRow;
-            ops.Add(new TicketFill(gx - t3 / 2, rowTop, t3, y - rowTop));
+            ops.Add(new TicketFill(gx - thick / 2, rowTop, thick, y - rowTop));
             // The outer frame goes on last, once the table's full height is known.
-            ops.Add(new TicketBox(x, ghead, w, y - ghead, t3));
+            ops.Add(new TicketBox(x, ghead, w, y - ghead, thick));
             y += P(18);
         }
 
@@ -205,9 +205,9 @@ public static class ComandeiraTicketLayout
         void Text(string text, int size, bool bold, TicketAlign align, int? tx = null, int? tw = null)
         {
             int lx = tx ?? x, lw = tw ?? w;
-            int text1 = LineHeight(size);
-            ops.Add(new TicketText(lx, y, lw, text1, Ellipsize(text, lw, size, bold, measure), size, bold, align));
-            y += text1;
+            int lh = LineHeight(size);
+            ops.Add(new TicketText(lx, y, lw, lh, Ellipsize(text, lw, size, bold, measure), size, bold, align));
+            y += lh;
         }
 
         // The height is the final y, so the drawing is exactly as tall as its content.

@@ -75,9 +75,9 @@ public static partial class BurgerLayers
             var k = count.All(char.IsAsciiDigit)
                 ? int.TryParse(count, NumberStyles.None, CultureInfo.InvariantCulture, out var d) && d > 0 ? d : (int?)null
                 : Words.TryGetValue(count, out var w) ? w : null;
-            if (k is { } count0)
+            if (k is { } patties)
             {
-                return Clamp(count0);
+                return Clamp(patties);
             }
         }
         return null;

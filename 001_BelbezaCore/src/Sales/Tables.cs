@@ -247,7 +247,7 @@ public static class Tables
     public static string MergedText(int? number, int? intoNumber, bool tabs)
     {
         string subject = number is { } n ? (tabs ? "Comanda " : "Mesa ") + n : "Esta " + (tabs ? "Comanda" : "Mesa").ToLowerInvariant();
-        string into = intoNumber is { } n3 ? (tabs ? "à comanda " : "à mesa ") + n3 : "a outra " + (tabs ? "Comanda" : "Mesa").ToLowerInvariant();
+        string into = intoNumber is { } target ? (tabs ? "à comanda " : "à mesa ") + target : "a outra " + (tabs ? "Comanda" : "Mesa").ToLowerInvariant();
         return subject + " está juntada " + into + ".";
     }
 
