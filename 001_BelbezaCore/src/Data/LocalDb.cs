@@ -199,7 +199,7 @@ DELETE FROM sync_state WHERE collection = 'products';
         cmd.CommandText = "SELECT payload, saved_at FROM view_cache WHERE key = $k";
         cmd.Parameters.AddWithValue("$k", key);
         using var reader = cmd.ExecuteReader();
-        return !reader.Read() ? null : ((string)reader.GetString(0), reader.GetInt64(1));
+        return !reader.Read() ? null : (reader.GetString(0), reader.GetInt64(1));
     });
 
     public Task<List<PaymentMethodConfig>> PaymentMethodsAsync() => RunAsync(() =>
@@ -549,7 +549,7 @@ DELETE FROM sync_state WHERE collection = 'products';
         using var cmd = _conn.CreateCommand();
         cmd.CommandText = $"SELECT payload, etag FROM {MenuTable(line)} WHERE id = 1";
         using var reader = cmd.ExecuteReader();
-        return !reader.Read() ? null : ((string)reader.GetString(0), reader.IsDBNull(1) ? null : (string)reader.GetString(1));
+        return !reader.Read() ? null : (reader.GetString(0), reader.IsDBNull(1) ? null : reader.GetString(1));
     });
 
     public Task SaveMenuCatalogAsync(ComposedLine line, string payload, string? etag) => RunAsync(() =>

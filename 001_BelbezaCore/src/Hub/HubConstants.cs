@@ -33,7 +33,7 @@ public sealed record HubPasswordHash(string Hash, int FailedCount, DateTimeOffse
 	/// </summary>
 	private bool PrintMembers(StringBuilder builder)
 	{
-		builder.Append("Hash = ***, FailedCount = ").Append(FailedCount).Append(", LockedUntil = ").Append((object?)LockedUntil);
+		builder.Append("Hash = ***, FailedCount = ").Append(FailedCount).Append(", LockedUntil = ").Append(LockedUntil);
 		return true;
 	}
 }

@@ -127,7 +127,6 @@ public sealed class KitchenPrintWorker : IDisposable
 
             // Pending acks are retried before claiming, so a job whose earlier ack failed is acked
             // rather than printed again.
-            KitchenPrintRound round;
             var jobs = await source.ClaimAsync(ClaimBatch, LeaseSeconds, ct).ConfigureAwait(false);
 
             foreach (var job in jobs)
@@ -163,8 +162,7 @@ public sealed class KitchenPrintWorker : IDisposable
                     }
                 }
             }
-            round = new(printed, failed, acked, error, false);
-            return round;
+            return new(printed, failed, acked, error, false);
         }
         catch (ApiException e) when (e.Offline)
         {

@@ -52,7 +52,7 @@ public static class EscPosPreview
         while (i < data.Length)
         {
             byte b = data[i];
-            if (b == (byte)0x0A)
+            if (b == 0x0A)
             {
                 Flush();
                 i++;
