@@ -77,7 +77,7 @@ public sealed class HubBeaconSender : IDisposable
     private readonly Timer _timer;
     private int _busy;
 
-    public HubBeaconSender(Func<byte[]> build, int port = 47831, Func<IReadOnlyList<IPAddress>>? targets = null)
+    public HubBeaconSender(Func<byte[]> build, int port = HubConstants.DefaultBeaconPort, Func<IReadOnlyList<IPAddress>>? targets = null)
     {
         _build = build;
         _port = port;

@@ -56,7 +56,7 @@ public sealed partial class HubRuntime : IAsyncDisposable
     public string DataDir { get; }
 
     public HubRuntime(SecretStore store, DeviceIdentity identity, IHubCloud cloud, string dataDir,
-        string deviceId, int port = 47830, int beaconPort = 47831,
+        string deviceId, int port = HubConstants.DefaultPort, int beaconPort = HubConstants.DefaultBeaconPort,
         IHubCatalog? catalog = null)
     {
         _store = store;

@@ -25,7 +25,7 @@ namespace Belbeza.Core.Hub;
 public sealed class HubServerOptions
 {
     public required IReadOnlyList<IPAddress> BindAddresses { get; init; }
-    public int Port { get; init; } = 47830;
+    public int Port { get; init; } = HubConstants.DefaultPort;
     public required X509Certificate2 Certificate { get; init; }
     public required string DeviceId { get; init; }
     public required Func<long> Epoch { get; init; }

@@ -277,12 +277,12 @@ internal sealed record OpenInput(
     {
         var i = Input.Parse(body);
         var requestId = i.Uuid("requestId")!;
-        var tableNumber = i.Int("tableNumber", 1, 9999, optional: true);
-        var people = i.Int("people", 1, 99, optional: true);
+        var tableNumber = i.Int("tableNumber", 1, HubTablesEngine.MaxNumber, optional: true);
+        var people = i.Int("people", 1, HubTablesEngine.MaxPeople, optional: true);
         var coverCharged = i.Bool("coverCharged", optional: true);
         var individual = i.Bool("individual", optional: true);
         var linkedTableId = i.Uuid("linkedTableId", optional: true, nullable: true);
-        var linkedNumber = i.Int("linkedTableNumber", 1, 9999, optional: true);
+        var linkedNumber = i.Int("linkedTableNumber", 1, HubTablesEngine.MaxNumber, optional: true);
         var waiterId = i.Uuid("waiterId", optional: true, nullable: true);
         var id = i.Uuid("id", optional: true);
         string? customerName = i.Has("customerName") ? i.CustomerName("customerName") : null;

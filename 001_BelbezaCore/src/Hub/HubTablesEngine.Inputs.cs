@@ -73,7 +73,7 @@ public sealed partial class HubTablesEngine : IDisposable {
       if (items.Distinct(StringComparer.Ordinal).Count() != items.Count) throw Input.Invalid("itemIds", "invalid_body");
       // Percent values are in hundredths, so the cap of 10000 allows at most 100.00 percent;
       // amount mode keeps the wider range checked above.
-      if (mode == DiscountPercent && amountValue > 10000) throw Input.Invalid("value", "invalid_body");
+      if (mode == DiscountPercent && amountValue > DiscountMaxBp) throw Input.Invalid("value", "invalid_body");
       return new DiscountInput(items, mode, (long)amountValue);
     }
   }

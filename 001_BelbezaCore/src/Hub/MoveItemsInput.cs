@@ -37,10 +37,10 @@ internal sealed record MoveItemsInput(
                         id = Input.ParseUuid(p.Value) ?? throw Input.Invalid("newAccount");
                         break;
                     case "tableNumber":
-                        tableNumber = Input.ParseInt(p.Value, 1, 9999) ?? throw Input.Invalid("newAccount");
+                        tableNumber = Input.ParseInt(p.Value, 1, HubTablesEngine.MaxNumber) ?? throw Input.Invalid("newAccount");
                         break;
                     case "people":
-                        people = Input.ParseInt(p.Value, 1, 99) ?? throw Input.Invalid("newAccount");
+                        people = Input.ParseInt(p.Value, 1, HubTablesEngine.MaxPeople) ?? throw Input.Invalid("newAccount");
                         break;
                     default: throw Input.Invalid("newAccount");
                 }

@@ -148,7 +148,7 @@ public sealed class EscPos
     }
 
     /// <summary>Imprime un bitmap monocromo como raster (GS v 0) en bandas, alineado a la izquierda.</summary>
-    public EscPos Raster(MonoBitmap image, int band = 128)
+    public EscPos Raster(MonoBitmap image, int band = RasterBand)
     {
         ArgumentNullException.ThrowIfNull(image);
         ArgumentOutOfRangeException.ThrowIfNegativeOrZero(band);

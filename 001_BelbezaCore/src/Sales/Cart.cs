@@ -21,7 +21,7 @@ public static class Cart
             // 99_999_000 milli (99,999 units), and the cap drops any excess silently.
             var grouped = lines.Select(l => l.Key != same.Key
                     ? l
-                    : l with { QuantityMilli = Math.Min(l.QuantityMilli + line.QuantityMilli, 99_999_000L) })
+                    : l with { QuantityMilli = Math.Min(l.QuantityMilli + line.QuantityMilli, Money.SaleMaxQuantityMilli) })
                 .ToList();
             return (grouped, same.Key);
         }

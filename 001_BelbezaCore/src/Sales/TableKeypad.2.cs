@@ -84,7 +84,7 @@ public sealed class TableKeypad
     {
         // An empty display yields OpenNext only in sequential mode; any other missing or out-of-range
         // number does nothing.
-        if (number is not { } n || n < 1 || n > 9999)
+        if (number is not { } n || n < 1 || n > Tables.MaxNumber)
             return new TableKeypadDecision(sequential && empty ? TableKeypadKind.OpenNext : TableKeypadKind.None);
         // Only an active account with this number counts, so a closed ticket with the same number
         // is treated as absent.
@@ -132,7 +132,7 @@ public sealed class TableKeypad
         // The length check runs before parsing, and NumberStyles.None rejects signs, spaces and
         // separators, so "+12" or " 5" parse to null.
         return digits.Length > 0 && digits.Length <= MaxLength
-            && int.TryParse(digits, NumberStyles.None, CultureInfo.InvariantCulture, out var n) && n is >= 1 and <= 9999
+            && int.TryParse(digits, NumberStyles.None, CultureInfo.InvariantCulture, out var n) && n is >= 1 and <= Tables.MaxNumber
             ? n : null;
     }
 }

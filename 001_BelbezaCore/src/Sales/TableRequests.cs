@@ -84,7 +84,7 @@ public static class TableRequests
         if (number.Length is 0 or > 4 || !number.All(char.IsAsciiDigit))
             return new TransferTarget(TransferTargetKind.Invalid);
         var n = int.Parse(number, CultureInfo.InvariantCulture);
-        if (n < 1 || n > 9999)
+        if (n < 1 || n > Tables.MaxNumber)
             return new TransferTarget(TransferTargetKind.Invalid);
         var tab = accounts.Where(a => a.TableNumber == n && IsActive(a.Status)).ToList();
         if (tab.Any(a => a.Id == selfId)) return new TransferTarget(TransferTargetKind.Self, n);
@@ -141,7 +141,7 @@ public static class TableRequests
     public static int? LinkNumber(string? text)
     {
         var t = (text ?? "").Trim();
-        return t.Length is >= 1 and <= 4 && t.All(char.IsAsciiDigit) && int.Parse(t, CultureInfo.InvariantCulture) is var n && n is >= 1 and <= 9999
+        return t.Length is >= 1 and <= 4 && t.All(char.IsAsciiDigit) && int.Parse(t, CultureInfo.InvariantCulture) is var n && n is >= 1 and <= Tables.MaxNumber
             ? n : null;
     }
 

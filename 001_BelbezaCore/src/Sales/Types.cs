@@ -33,7 +33,7 @@ public sealed record CartLine(
     /// The quantity range is 0.001 to 99999 units. The discount check uses the unclamped sum, so a
     /// line whose discounts exceed the gross is invalid even though TotalDiscountCents clamps it.
     /// </summary>
-    public bool Ok               => QuantityMilli >= 1 && QuantityMilli <= 99_999_000
+    public bool Ok               => QuantityMilli >= 1 && QuantityMilli <= Money.SaleMaxQuantityMilli
                                     && DiscountCents >= 0
                                     && PromoDiscountCents + DiscountCents <= GrossCents;
 }

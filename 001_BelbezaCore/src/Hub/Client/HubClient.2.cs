@@ -144,7 +144,7 @@ public sealed class HubClient : IDisposable
         // When the cloud gives no port, 47830 is used. LastIp survives only for the same deviceId
         // and epoch. Features survive for the same deviceId even across an epoch change.
         var next = new HubClientCache(
-            info.DeviceId, info.PublicKey, info.LanAddrs, info.Port ?? 47830,
+            info.DeviceId, info.PublicKey, info.LanAddrs, info.Port ?? HubConstants.DefaultPort,
             info.TlsSpkiSha256, info.Epoch,
             LastIp: sameHub ? current!.LastIp : null,
             Features: current?.DeviceId == info.DeviceId ? current.Features : null);
