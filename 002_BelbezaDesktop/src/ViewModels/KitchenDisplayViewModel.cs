@@ -19,13 +19,13 @@ public sealed partial class KitchenSectorChip(KitchenSector sector, bool selecte
     partial void OnSelectedChanged(bool value) => changed();
 }
 
-/// <summary>One item card row. Tapping toggles pending ⇄ ready (undo, Sprint 18).</summary>
+/// <summary>One item card row. Tapping toggles pending ⇄ ready (undo).</summary>
 public sealed class KitchenItemRow
 {
     public KitchenItemRow(KitchenItem item, string sectorName, bool showSector)
     {
         Item = item;
-        // Sprint 20 — table/pager/options/removed lines as printed on the
+        // Table/pager/options/removed lines as printed on the
         // kitchen ticket (deferred/on-hold marked '*'/'?' inline).
         Details = KitchenTicket.Details(new KitchenTicketItem(
             item.Id, item.Quantity, item.Description,
@@ -39,7 +39,7 @@ public sealed class KitchenItemRow
     public string Status => Item.Status;
     public bool IsReady => Item.IsReady;
     public bool IsCanceled => Item.IsCanceled;
-    // Sprint 73 — effective qty is quantity − canceled; a partial cancel shows the net
+    // Effective qty is quantity − canceled; a partial cancel shows the net
     public string Quantity => Item.CanceledQty > 0 && Item.CanceledQty < Item.Quantity
         ? Q(Item.Quantity) + " → " + Q(Item.Quantity - Item.CanceledQty)
         : Q(Item.Quantity);
@@ -87,7 +87,7 @@ public sealed partial class KitchenCard : ObservableObject
     [ObservableProperty] public partial string Remaining { get; private set; } = "";
     [ObservableProperty] private bool flash;
 
-    /// <summary>Sprint 20 — header/accent "Cancelado" mark.</summary>
+    /// <summary>Header/accent "Cancelado" mark.</summary>
     public bool HasCanceled => Items.Any(i => i.IsCanceled);
 
     /// <summary>Re-render from a fresher snapshot of the same order.</summary>
@@ -106,7 +106,7 @@ public sealed partial class KitchenCard : ObservableObject
         OnPropertyChanged(nameof(HasCanceled));
     }
 
-    /// <summary>Value-only tick — no flicker (constraint 4).</summary>
+    /// <summary>Value-only tick — no flicker.</summary>
     public void Tick(DateTimeOffset now, int warnPct)
     {
         // Sla holds the plain strings "ok", "warn" and "late", and any other KitchenSla value
@@ -122,7 +122,7 @@ public sealed partial class KitchenCard : ObservableObject
     }
 }
 
-/// <summary>Recently-ready lane row (Sprint 18).</summary>
+/// <summary>Recently-ready lane row.</summary>
 public sealed record KitchenRecentRow(KitchenOrder Order)
 {
     public string Title => "#" + Order.Number.ToString(CultureInfo.InvariantCulture) + " · " + Order.Label;

@@ -14,16 +14,16 @@ using Belbeza.Desktop.Services;
 namespace Belbeza.Desktop.ViewModels;
 
 /// <summary>
-/// Configuração da balança (balancas-versao2.md §7.6-7.7): modelo pela LISTA de modelos
-/// conhecidos (Rec. 5) com o nome e a NOTA DE CONFIANÇA de cada um, porta com
-/// rótulo amigável, e o GUIA do aparelho (Rec. 4). Os ajustes editáveis ao lado são
+/// Configuração da balança: modelo pela LISTA de modelos
+/// conhecidos com o nome e a NOTA DE CONFIANÇA de cada um, porta com
+/// rótulo amigável, e o GUIA do aparelho. Os ajustes editáveis ao lado são
 /// a cópia local do modelo — o guia explica o que cada um faz.
 /// </summary>
 public sealed partial class ScalesViewModel
 {
     // ----- configuração -------------------------------------------------------
 
-    /// <summary>Os modelos que o BELBEZA sabe falar (Rec. 5) — a fonte da lista da janela.</summary>
+    /// <summary>Os modelos que o BELBEZA sabe falar — a fonte da lista da janela.</summary>
     public IReadOnlyList<ScaleModel> Models => ScaleCatalog.Models;
 
     /// <summary>
@@ -67,7 +67,7 @@ public sealed partial class ScalesViewModel
         new Choice<int?>(0, "0 (kg inteiro)")
     };
 
-    // ----- o guia na tela (Rec. 4) -------------------------------------------
+    // ----- o guia na tela -------------------------------------------------------
 
     /// <summary>
     /// Ao trocar o modelo, a serial do formulário vem do modelo: quem
@@ -294,7 +294,7 @@ public sealed partial class ScalesViewModel
     }
 
     /// <summary>
-    /// Restaura para o recomendado das configurações de fábrica (balancas-versao2.md §7.6) os
+    /// Restaura para o recomendado das configurações de fábrica os
     /// ajustes de serial e as regras desse modelo, exceto os campos que definem
     /// onde está a máquina (modelo e porta).
     /// </summary>

@@ -15,7 +15,7 @@ using Belbeza.Desktop.Services;
 
 namespace Belbeza.Desktop.ViewModels;
 
-// A janela da balança (balancas-versao2.md §7.6-7.7, Rec. 4 e 5): modelo de
+// A janela da balança: modelo de
 // uma LISTA de modelos conhecidos (não de marcas), porta com rótulo amigável, e
 // a TELA que ensina — o que foi enviado ao lado do que chegou, o gráfico
 // das leituras e o registro da conversa para copiar na dúvida.
