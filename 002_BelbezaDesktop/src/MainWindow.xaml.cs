@@ -256,7 +256,7 @@ public partial class MainWindow : Window
             else if (dialog is CounterSaleViewModel { Pos.SelectedKey: not null })
                 ((CounterSaleViewModel)dialog).Pos.ClearSelection();
             else if (dialog is CounterSaleViewModel)
-                ((ICommand)((CounterSaleViewModel)dialog).CloseCommand).Execute(null);
+                ((CounterSaleViewModel)dialog).CloseCommand.Execute(null);
             else if (!IsBusy(dialog))
                 vm.Services.CloseDialog();
             e.Handled = true;

@@ -386,7 +386,7 @@ public sealed partial class ScaleService : ObservableObject, IDisposable
             return s.Port;
         // Take(2) is enough to tell one match from several; with two identical devices the stored
         // port is kept, not a guess.
-        var peers = ports.Where(p => (int?)p.Vendor == vendor && (int?)p.Product == product).Take(2).ToList();
+        var peers = ports.Where(p => p.Vendor == vendor && p.Product == product).Take(2).ToList();
         return peers.Count == 1 ? peers[0].Port : s.Port;
     }
 

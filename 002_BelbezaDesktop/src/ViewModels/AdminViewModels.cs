@@ -134,7 +134,7 @@ public sealed partial class PurchaseEditorViewModel : ObservableObject
             // The quantity is held in thousandths, so 1500 is sent as 1.5. A unit cost that does
             // not parse is sent as 0 cents.
             var items = Lines.Select(l => new PurchaseItemInput(
-                    l.Product.Id, (double)l.QtyMilli!.Value / 1000d,
+                    l.Product.Id, l.QtyMilli!.Value / 1000d,
                     Money.MaskToCents(l.UnitCost) ?? 0, 0))
                 .ToList();
             await _s.Api.PostAsync(

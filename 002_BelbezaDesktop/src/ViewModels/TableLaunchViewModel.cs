@@ -104,7 +104,7 @@ public sealed partial class TableLaunchViewModel : ObservableObject, IWideDialog
         }
         if (p.SoldByWeight) { // by grams: shared popup (numpad + +/−, same as counter).
             _s.ShowDialog(new WeighValueViewModel(_s, p, grams => {
-                _s.LaunchWithObservations(p.Description, p.CategoryId, null, (int?)null,
+                _s.LaunchWithObservations(p.Description, p.CategoryId, null, null,
                     (note, _) => {
                         Cart.Add(new(this, p, grams) { Note = note ?? "" });
                         CartChanged();

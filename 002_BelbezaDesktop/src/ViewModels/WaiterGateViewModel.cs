@@ -89,7 +89,7 @@ public sealed partial class WaiterGateViewModel : ObservableObject, IWaiterPad, 
     private void Cancel()
     {
         Login.Stop();
-        if (_s.Overlay == (IOverlay)this) _s.CloseOverlay();
+        if (_s.Overlay == this) _s.CloseOverlay();
     }
 
     private bool CanConfirm() => !Busy;
@@ -116,7 +116,7 @@ public sealed partial class WaiterGateViewModel : ObservableObject, IWaiterPad, 
             case WaiterGateStep.Launch:
                 // The overlay may have been closed or replaced while the lookup ran; launching
                 // then would open a table nobody is looking at.
-                if (_s.Overlay != (IOverlay)this) return;   // Esc/Cancel raced the call
+                if (_s.Overlay != this) return;   // Esc/Cancel raced the call
                 // Launched is read before Stop and CloseOverlay so the launch carries the waiter
                 // that was confirmed.
                 Launched = Login.Resolved;

@@ -72,7 +72,7 @@ public sealed partial class WeighValueViewModel : ObservableObject
 
     public string KgText => GramsValue <= 0
         ? ""
-        : ((decimal)GramsValue / 1000m).ToString("0.000", Money.PtBr) + " kg × " + PriceText;
+        : (GramsValue / 1000m).ToString("0.000", Money.PtBr) + " kg × " + PriceText;
 
     public string TotalText => GramsValue <= 0 ? "—" : Money.Brl(Money.LineGrossCents(GramsValue, PricePerKg));
 

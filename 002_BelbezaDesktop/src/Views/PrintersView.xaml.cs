@@ -20,8 +20,8 @@ public partial class PrintersView : UserControl
         // The initial selection has no removed item: only a real change with a card saves
         if (e.RemovedItems.Count == 0) return;
         // Only combos bound to a printer card are saved.
-        if (sender is not ComboBox { DataContext: StorePrinterCard card } combo) return;
+        if (sender is not ComboBox { DataContext: StorePrinterCard card }) return;
         // CanExecute is checked so a disabled command is never run.
-        if (DataContext is PrintersViewModel { SaveCopiesCommand: { } save } vm && save.CanExecute(card)) save.Execute(card);
+        if (DataContext is PrintersViewModel { SaveCopiesCommand: { } save } && save.CanExecute(card)) save.Execute(card);
     }
 }
