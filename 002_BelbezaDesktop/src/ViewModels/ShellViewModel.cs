@@ -267,8 +267,7 @@ public sealed partial class ShellViewModel : ObservableObject, IDisposable
 
     async Task RefreshPendingAsync()
     {
-        int n = await _s.PendingSalesAsync();
-        PendingSales = n;
+        PendingSales = await _s.PendingSalesAsync();
     }
 
     void OnServicesChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)

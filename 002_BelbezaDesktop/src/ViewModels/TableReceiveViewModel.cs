@@ -231,8 +231,7 @@ public sealed partial class TableReceiveViewModel : ObservableObject, IDisposabl
     {
         // The key is taken before the increment and only goes up, so each confirmed line has a
         // distinct key for RemovePayment.
-        var next = Payments.Confirm(Payment, DueNow, PaymentMethods.All.Where(m => m != "credit").ToList(), _nextKey++);
-        Payment = next;
+        Payment = Payments.Confirm(Payment, DueNow, PaymentMethods.All.Where(m => m != "credit").ToList(), _nextKey++);
         Recompute();
     }
 
@@ -535,8 +534,7 @@ public sealed partial class TableReceiveViewModel : ObservableObject, IDisposabl
                 {
                     try
                     {
-                        var account = await _owner.Service.GetAsync(Account.Id).ConfigureAwait(true);
-                        Account = account;
+                        Account = await _owner.Service.GetAsync(Account.Id).ConfigureAwait(true);
                         Recompute();
                     }
                     catch (ApiException) { }

@@ -340,8 +340,7 @@ public sealed partial class TablesViewModel : ObservableObject, IActivatable, ID
         AreaChips.Add(new ChipOption("", "Todas", () => Area, SetArea));
         foreach (var a in Areas.OrderBy(a => a.Position).ThenBy(a => a.FromNumber))
         {
-            var id = a.Id;
-            AreaChips.Add(new ChipOption(id, a.Name, () => Area, SetArea));
+            AreaChips.Add(new ChipOption(a.Id, a.Name, () => Area, SetArea));
         }
         // A selected area that disappeared from the server falls back to "" (all). Otherwise the
         // filter would match no area and the grid would look empty.
