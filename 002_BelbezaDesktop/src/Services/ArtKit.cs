@@ -272,10 +272,10 @@ public sealed class ArtKit
         // The pizza kit has no 256 crust files, so it returns the 512 art through Crust. A null
         // name also goes there and gives null.
         if (Profile is null || name == null) return Crust(name);
-        var wasFound = PizzaArt.Slug(name);
+        var nameSlug = PizzaArt.Slug(name);
         // The same key rule as in Crust, but aimed at the 256 file.
-        var mergeArray = CrustKeys.Contains(wasFound) ? wasFound : (wasFound.Split('-').FirstOrDefault(CrustKeys.Contains) ?? FallbackCrust);
-        return Pack($"{CrustDir}/{mergeArray}-256.png");
+        var key = CrustKeys.Contains(nameSlug) ? nameSlug : (nameSlug.Split('-').FirstOrDefault(CrustKeys.Contains) ?? FallbackCrust);
+        return Pack($"{CrustDir}/{key}-256.png");
     }
 
     /// <summary>O desenho do ingrediente de cobertura: primeiro pelo nome exato, senão pela palavra de
