@@ -1,3 +1,4 @@
+using Belbeza.Core.Kitchen;
 using Belbeza.Desktop.Services.Printing;
 
 namespace Belbeza.Desktop.Services;
@@ -21,7 +22,7 @@ public sealed record LocalKitchenPrinter(
             // A title that is blank after cleaning gets a fixed name, so the screen never shows an
             // empty label.
             if (text.Length == 0) text = "Impressora";
-            return text.Length <= 60 ? text : text[..60];
+            return text.Length <= KitchenConst.PrinterNameMax ? text : text[..KitchenConst.PrinterNameMax];
         }
     }
 }

@@ -38,7 +38,7 @@ public sealed partial class KitchenViewModel : ObservableObject, IActivatable, I
     private bool _loadedOnce;
     private bool _sectorsLoaded;
     private TimeSpan _skew;
-    private int _warnPct = 75;
+    private int _warnPct = KitchenConst.WarnPctDefault;
 
     /// <summary>A última ação (pedido finalizado ou item) para o Desfazer. Os
     /// filtros de setor entram junto para poder refazer a consulta exata.</summary>

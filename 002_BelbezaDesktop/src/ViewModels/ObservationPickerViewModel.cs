@@ -85,10 +85,10 @@ public sealed partial class ObservationPickerViewModel : ObservableObject, IOver
   }
 
   /// <summary>
-  /// The 140 is text only; the limit itself is kept by the picker.
+  /// The limit is only shown here; the picker itself keeps it.
   /// </summary>
   public string RemainingText => Full
-    ? $"Não cabe mais: limite de {140} caracteres"
+    ? $"Não cabe mais: limite de {Observations.NoteMax} caracteres"
     : (Picker.Remaining == 1 ? "Resta 1 caractere" : "Restam " + Picker.Remaining.ToString(CultureInfo.InvariantCulture) + " caracteres");
 
   /// <summary>Faltam 20 caracteres ou menos, ou o limite já foi atingido.</summary>

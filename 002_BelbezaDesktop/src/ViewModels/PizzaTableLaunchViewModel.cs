@@ -115,7 +115,7 @@ public sealed partial class PizzaTableLaunchViewModel : ObservableObject
 
 	/// <summary>Nº digitado, válido (1–9999).</summary>
 	private int? Parsed => int.TryParse(_number, System.Globalization.NumberStyles.None,
-		System.Globalization.CultureInfo.InvariantCulture, out var n) && n is >= 1 and <= 9999 ? n : null;
+		System.Globalization.CultureInfo.InvariantCulture, out var n) && n is >= 1 and <= Tables.MaxNumber ? n : null;
 
 	/// <summary>Com número: estado de confirmação antes de abrir a mesa.</summary>
 	[ObservableProperty] [NotifyPropertyChangedFor(nameof(Confirming), nameof(ConfirmText))]

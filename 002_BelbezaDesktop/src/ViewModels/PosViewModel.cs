@@ -605,7 +605,7 @@ public sealed partial class PosViewModel : ObservableObject
         SetLines(_lines.Select(l => l.Key != arg.Key || l.Weighed
             ? l
             : l.Pizza is null
-                ? l with { QuantityMilli = Math.Min(Math.Max(1, l.QuantityMilli / 1000 + arg.Delta) * 1000, 99_999_000) }
+                ? l with { QuantityMilli = Math.Min(Math.Max(1, l.QuantityMilli / 1000 + arg.Delta) * 1000, Money.SaleMaxQuantityMilli) }
                 : l with { QuantityMilli = PizzaCart.StepQuantity(l, arg.Delta) }).ToList());
     }
 
@@ -849,7 +849,7 @@ public sealed partial class PosViewModel : ObservableObject
     private static PaymentState InitialPayment() => Payments.Initial(Payments.TodaySp().AddDays(30));
 
     public PaymentCheck CurrentCheck()
-        => Payments.Check(Payment, ChargeCents, Customer is not null, Credit, Payments.TodaySp(), 5);
+        => Payments.Check(Payment, ChargeCents, Customer is not null, Credit, Payments.TodaySp(), Money.SaleMaxPayments);
 
     public IReadOnlyList<string> PayMethods =>
         PaymentMethods.All.Where(m => m != "credit" || CanCredit).ToList();
@@ -958,7 +958,7 @@ public sealed partial class PosViewModel : ObservableObject
         // allowed range.
         if (!Totals.Ok)
         {
-            Message = Totals.Items > 200
+            Message = Totals.Items > Money.SaleMaxItems
                 ? "Limite de 200 itens por venda."
                 : "Algum item está com quantidade ou desconto fora do permitido. Confira os itens do cupom.";
             return;

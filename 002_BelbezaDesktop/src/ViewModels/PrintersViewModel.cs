@@ -842,7 +842,7 @@ public sealed partial class PrintersViewModel : ObservableObject, IActivatable
         if (model is null || !CanManage)
             return;
         _s.Printer.Use(new FoundPrinter(
-            new PrinterTarget(PrinterLink.Network, $"{row!.Address}:{9100}", row.Mac),
+            new PrinterTarget(PrinterLink.Network, $"{row!.Address}:{NetPrinterAddress.DefaultPort}", row.Mac),
             model, row.Description, true, null, true));
         row.Status = "Adicionada e em uso. Faça um teste.";
         PrintMessage = model.DisplayName + " na rede (" + row.Address + ") em uso.";

@@ -119,10 +119,10 @@ public sealed partial class TableLaunchViewModel : ObservableObject, IWideDialog
     private void AddRow(LocalProduct p, string note, int quantity = 1) {
         var mergeable = Cart.FirstOrDefault(c => Tables.LaunchMerges(p.Id, p.Groupable, c.Product.Id, c.Note, note));
         // A merged quantity stops at 999; for example 995 plus 10 gives 999.
-        if (mergeable is not null) mergeable.Quantity = Math.Min(999, mergeable.Quantity + quantity);
-        else if (Cart.Count >= 50)
-            Error = $"Até {50} itens por envio. Envie e continue.";
-        else Cart.Add(new LaunchCartRow(this, p) { Note = note ?? "", Quantity = Math.Clamp(quantity, 1, 999) });
+        if (mergeable is not null) mergeable.Quantity = Math.Min(LaunchCartRow.QuantityMax, mergeable.Quantity + quantity);
+        else if (Cart.Count >= Tables.MaxLaunchItems)
+            Error = $"Até {Tables.MaxLaunchItems} itens por envio. Envie e continue.";
+        else Cart.Add(new LaunchCartRow(this, p) { Note = note ?? "", Quantity = Math.Clamp(quantity, 1, LaunchCartRow.QuantityMax) });
         CartChanged();
     }
 
@@ -160,7 +160,7 @@ public sealed partial class TableLaunchViewModel : ObservableObject, IWideDialog
         try {
             var items = Cart.Select(c => {
                 // Notes are trimmed and cut to 140 characters, and a blank note is sent as null.
-                var note = c.Note.Trim(); if (note.Length > 140) note = note[..140];
+                var note = c.Note.Trim(); if (note.Length > Tables.NoteMax) note = note[..Tables.NoteMax];
                 return new TableLaunchItem(c.Product.Id, c.LaunchQuantity, note.Length == 0 ? null : note);
             }).ToList();
             var acc = await _owner.Service.LaunchAsync(_account.Id, new(_requestId, items,

@@ -166,9 +166,9 @@ public sealed partial class TableReceiveViewModel : ObservableObject, IDisposabl
                 CoverPeople, discountCents)
             : Tables.Preview(Account, null, 0, IsAmount ? 0 : discountCents);
         if (IsSplit) BuildSplit();
-        // The 20 passed here is the step limit on payment methods, the same limit named in the
+        // Tables.MaxPayments is the step limit on payment methods, the same limit named in the
         // hint text.
-        Check = Payments.Check(Payment, DueNow, false, null, Payments.TodaySp(), 20);
+        Check = Payments.Check(Payment, DueNow, false, null, Payments.TodaySp(), Tables.MaxPayments);
         // Rebuilds the confirmed list from Payment.Lines on every recompute, numbering from 1, so
         // the list always mirrors the payment state and its order.
         Confirmed.Clear();

@@ -179,7 +179,7 @@ public sealed partial class TablesViewModel : ObservableObject, IActivatable, ID
 
     partial void OnOnlyMineChanged(bool value) => Rebuild();
 
-    public TableSettings Settings { get; private set; } = new(true, 1000, false, 0, 30, null, null, null);
+    public TableSettings Settings { get; private set; } = new(true, Tables.FeeDefaultBp, false, 0, 30, null, null, null);
     public IReadOnlyList<TableSummary> Accounts { get; private set; } = [];
     public IReadOnlyList<TableMergedNumber> Merged { get; private set; } = [];
     public IReadOnlyList<TableArea> Areas { get; private set; } = [];

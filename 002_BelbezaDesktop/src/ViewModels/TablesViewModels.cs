@@ -105,7 +105,7 @@ public sealed partial class TableFeeSettingsViewModel : ObservableObject
         Enabled = Tables.FeeEnabled(settings);
         // ServiceBp is in basis points, so 1250 shows as "12,5"; zero or negative falls back to
         // 1000, showing "10" so the box is never empty while the fee is off.
-        Percent = ((settings.ServiceBp > 0 ? settings.ServiceBp : 1000) / 100m)
+        Percent = ((settings.ServiceBp > 0 ? settings.ServiceBp : Tables.FeeDefaultBp) / 100m)
             .ToString("0.##", Money.PtBr);
         // CanEdit and Hint depend on _current and the user, which raise no change notice of their
         // own.

@@ -86,7 +86,7 @@ public sealed partial class WeighViewModel : ObservableObject, IDisposable
         TotalText = net > 0 ? Money.Brl(Money.LineGrossCents(net, _product.PriceCents ?? 0)) : "—";
         // Caps confirmation at 99999000 g net; a larger reading still displays but cannot be
         // confirmed.
-        Ready = ready && net <= 99999000;
+        Ready = ready && net <= Money.SaleMaxQuantityMilli;
     }
 
     partial void OnManualKgChanged(string value)
