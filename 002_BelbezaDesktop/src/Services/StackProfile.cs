@@ -79,7 +79,7 @@ public sealed class StackProfile
         var anchor = layout.GetProperty("anchor");
         var strips = layout.GetProperty("strips");
         var patty = layout.GetProperty("patty");
-        var divid = layout.GetProperty("divider");
+        var divider = layout.GetProperty("divider");
         var variants = new Dictionary<int, StackVariant>();
         // Variant keys must be plain non-negative integers; names with a sign, spaces or decimals
         // are skipped rather than failing the load.
@@ -111,9 +111,9 @@ public sealed class StackProfile
             FrontHeight = strips.GetProperty("front")[1].GetDouble(),
             Patty = new Rect(x0, top, patty.GetProperty("x1").GetDouble() - x0,
                 patty.GetProperty("bottom").GetDouble() - top),
-            DividerColor = (Color)ColorConverter.ConvertFromString(divid.GetProperty("color").GetString() ?? "#2A140A"),
-            DividerWidth = divid.GetProperty("width").GetDouble(),
-            DividerOpacity = divid.GetProperty("opacity").GetDouble(),
+            DividerColor = (Color)ColorConverter.ConvertFromString(divider.GetProperty("color").GetString() ?? "#2A140A"),
+            DividerWidth = divider.GetProperty("width").GetDouble(),
+            DividerOpacity = divider.GetProperty("opacity").GetDouble(),
             Variants = variants.Count > 0 ? variants : Fallback,
         };
     }

@@ -46,8 +46,8 @@ public sealed partial class CashDetailViewModel : ObservableObject
         (Row.ClosedAt == null ? "" : $" → {SaleListRow.At(Row.ClosedAt, "dd/MM HH:mm")}");
 
     // Valores que vieram na resposta do detalhe; antes disso, o que a lista já tinha.
-    public string Expected => Money4(Session?.ExpectedCents ?? Row.ExpectedCents);
-    public string CountedCash => Money4(Session?.CountedCents ?? Row.CountedCents);
+    public string Expected => BrlOrDash(Session?.ExpectedCents ?? Row.ExpectedCents);
+    public string CountedCash => BrlOrDash(Session?.CountedCents ?? Row.CountedCents);
     /// <summary>
     /// A difference of zero is still formatted. Only a missing value from both the detail and the
     /// row shows '—'.
@@ -76,7 +76,7 @@ public sealed partial class CashDetailViewModel : ObservableObject
     public CashSessionRow Row { get; }
 
     /// <summary>Valor em reais, ou '—' se não veio.</summary>
-    private static string Money4(long? cents) => cents is { } c ? Money.Brl(c) : "—";
+    private static string BrlOrDash(long? cents) => cents is { } c ? Money.Brl(c) : "—";
 
     private async Task LoadAsync()
     {
