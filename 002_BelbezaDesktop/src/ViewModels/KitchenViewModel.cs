@@ -279,7 +279,7 @@ public sealed partial class KitchenViewModel : ObservableObject, IActivatable, I
             {
                 // Sum of canceled quantities before the update. The flash only fires when this
                 // total grows, not when it stays the same or falls.
-                var wasCanceled = card.Order.Items.Sum(i => i.CanceledQty);
+                var canceledBefore = card.Order.Items.Sum(i => i.CanceledQty);
                 // Taken before Update replaces card.Order. After Update, both counts would compare
                 // the new order with itself.
                 var hadMore = order.Items.Count > card.Order.Items.Count;
@@ -288,7 +288,7 @@ public sealed partial class KitchenViewModel : ObservableObject, IActivatable, I
                 // existing order would flash and beep on startup or after a sector change.
                 if (!_loadedOnce) continue;
                 // Pisca quando o pedido ganhou item ou teve mais cancelamento.
-                if (order.Items.Sum(i => i.CanceledQty) > wasCanceled || hadMore) Flash(card, ref alert);
+                if (order.Items.Sum(i => i.CanceledQty) > canceledBefore || hadMore) Flash(card, ref alert);
             }
             else
             {
