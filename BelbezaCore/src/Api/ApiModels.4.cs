@@ -54,7 +54,7 @@ public sealed record SaleInput(
 /// <summary>Entrada das colunas de NFC-e de uma venda (o desktop tem a própria SefazClient).</summary>
 public sealed record SaleNfceTag(string? NfceQr, int NfceLegacy);
 
-/// <summary>Extrato simplificado: total, método pago, troco (cupom despachado a partir daqui — Fase 12).</summary>
+/// <summary>Extrato simplificado: total, método pago, troco (cupom despachado a partir daqui).</summary>
 public sealed record Danfe(double TotalCents, string? PaidMethod, double? ChangeCents);
 
 /// <summary>Corpo de <c>POST /api/sales/cancel</c> (estorno integral ou parcial por itens).</summary>

@@ -152,12 +152,12 @@ public record CashOpenInput(decimal Amount, string? Note);
 public record CashMovementInput(decimal Amount, string? Note);
 public record CashCloseInput(decimal Amount, string? Note);
 
-/// <summary>Release mais novo publicado pra um canal — GET /api/release/check (módulo API2 Fase 14).</summary>
+/// <summary>Release mais novo publicado pra um canal — GET /api/release/check (módulo API2).</summary>
 public record ReleaseInfo(int? Version, string? ReleaseName, string? Appversion, string? FileAppUpdate,
     string? FileAppHash, string? BelbezaSetupName, string? BelbezaVerName, string? MobileAppUpdate,
     string? MobileAppHash, string? MobileAppVer, string? MobileSetup);
 
-// ── Módulo Belbeza Control −Id (dashboard + cadastros), Fase 13 ──
+// ── Módulo Belbeza Control −Id (dashboard + cadastros) ──
 
 /// <summary>Painel — GET /api/dashboard?days=N (KPIs + séries + donut + top produtos).</summary>
 public record DashboardData(decimal AmountSold, decimal ChangeToday, decimal AmountYesterday,

@@ -26,12 +26,12 @@ public sealed record TableDeposit(
     string Id, long AmountCents, string Method, string Method2, string Ref,
     bool Complete, string DoneAt);
 
-// Phase 8 Fase 2 — a linked tab (a child account inside the parent's
+// A linked tab (a child account inside the parent's
 // link.accountIds), with its own line-sum snapshot like Due.
 public sealed record TableLinkedTab(
     string AccountId, long LinesCents, long PaymentCents);
 
-// Phase 8 Fase 2 — the account's link presence (mirrors the server's
+// The account's link presence (mirrors the server's
 // {"primary":<id>,"accountIds":[…]}); null on the wire when not linked.
 public sealed record TableLink(
     string Primary, IReadOnlyList<string> AccountIds);

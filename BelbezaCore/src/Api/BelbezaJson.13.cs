@@ -14,7 +14,7 @@ namespace Belbeza.Core.Api;
 
 [JsonSourceGenerationOptions(JsonSerializerDefaults.Web,
     DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull)]
-// Fase 2 (pareamento + info estendida)
+// Pareamento + info estendida
 [JsonSerializable(typeof(PairRequest))]
 [JsonSerializable(typeof(PairResult))]
 [JsonSerializable(typeof(OperatorLoginInput))]
@@ -27,7 +27,7 @@ namespace Belbeza.Core.Api;
 [JsonSerializable(typeof(SaleSettings))]
 [JsonSerializable(typeof(ThumbsRequest))]
 [JsonSerializable(typeof(ThumbsResponse))]
-// Fase 2 (vendas online)
+// Vendas online
 [JsonSerializable(typeof(SaleInput))]
 [JsonSerializable(typeof(Sale))]
 [JsonSerializable(typeof(SalePage))]
@@ -39,17 +39,17 @@ namespace Belbeza.Core.Api;
 [JsonSerializable(typeof(Danfe))]
 [JsonSerializable(typeof(CustomerPickerPage))]
 [JsonSerializable(typeof(CustomerCredit))]
-// Fase 2 (caixa)
+// Caixa
 [JsonSerializable(typeof(CashOverview))]
 [JsonSerializable(typeof(CashSession))]
 [JsonSerializable(typeof(CashSessionPage))]
 [JsonSerializable(typeof(CashOpenInput))]
 [JsonSerializable(typeof(CashMovementInput))]
 [JsonSerializable(typeof(CashCloseInput))]
-// Fase 2 (suporte)
+// Suporte
 [JsonSerializable(typeof(ReleaseInfo))]
 [JsonSerializable(typeof(DashboardData))]
-// Fase 2 (cadastros)
+// Cadastros
 [JsonSerializable(typeof(PartyPage))]
 [JsonSerializable(typeof(Party))]
 [JsonSerializable(typeof(PartyInput))]
@@ -58,7 +58,7 @@ namespace Belbeza.Core.Api;
 [JsonSerializable(typeof(CepInfo))]
 [JsonSerializable(typeof(CreditLimitInput))]
 [JsonSerializable(typeof(OkResult))]
-// Fase 2 (mesas/comandas)
+// Mesas/comandas
 [JsonSerializable(typeof(TableSettings))]
 [JsonSerializable(typeof(StockPage))]
 [JsonSerializable(typeof(StockRow))]
@@ -100,13 +100,13 @@ namespace Belbeza.Core.Api;
 [JsonSerializable(typeof(TableItemDiscountInput))]
 [JsonSerializable(typeof(TableUnmergeInput))]
 [JsonSerializable(typeof(TableWaiterResolved))]
-// Fase 2 (promoções)
+// Promoções
 [JsonSerializable(typeof(LivePromotions))]
 [JsonSerializable(typeof(PromotionPage))]
 [JsonSerializable(typeof(Promotion))]
 [JsonSerializable(typeof(PromotionInput))]
 [JsonSerializable(typeof(PromotionUpdate))]
-// Fase 2 (comandeiras/delivery)
+// Comandeiras/delivery
 [JsonSerializable(typeof(ComandeiraConfig))]
 [JsonSerializable(typeof(ComandeiraTicketInput))]
 [JsonSerializable(typeof(ComandeiraTicketResult))]

@@ -41,7 +41,7 @@ namespace Belbeza.Core.Api;
 [JsonSerializable(typeof(CashCloseInput))]
 // Releases
 [JsonSerializable(typeof(ReleaseInfo))]
-// Fase 3: Dashboard + Cadastros
+// Dashboard + Cadastros
 [JsonSerializable(typeof(DashboardData))]
 [JsonSerializable(typeof(PartyPage))]
 [JsonSerializable(typeof(Party))]

@@ -37,7 +37,7 @@ namespace Belbeza.Core.Api;
 [System.Text.Json.Serialization.JsonSerializable(typeof(CashMovementInput))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(CashCloseInput))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(ReleaseInfo))]
-// Modo Revenda (Fase 1)
+// Modo Revenda
 [System.Text.Json.Serialization.JsonSerializable(typeof(DashboardData))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(PartyPage))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(Party))]
@@ -47,7 +47,7 @@ namespace Belbeza.Core.Api;
 [System.Text.Json.Serialization.JsonSerializable(typeof(CepInfo))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(CreditLimitInput))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(OkResult))]
-// Modo Revenda (Fase 2 — estoque)
+// Modo Revenda (estoque)
 [System.Text.Json.Serialization.JsonSerializable(typeof(TableSettings))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(StockPage))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(StockRow))]
@@ -55,19 +55,19 @@ namespace Belbeza.Core.Api;
 [System.Text.Json.Serialization.JsonSerializable(typeof(StockMovementInput))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(StockMovementResult))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(StockMinInput))]
-// Modo Revenda (Fase 3 — compras e custo)
+// Modo Revenda (compras e custo)
 [System.Text.Json.Serialization.JsonSerializable(typeof(PurchasePage))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(Purchase))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(PurchaseInput))]
-// Modo Revenda (Fase 4 — financeiro)
+// Modo Revenda (financeiro)
 [System.Text.Json.Serialization.JsonSerializable(typeof(FinanceEntryPage))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(FinanceEntry))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(FinanceEntryInput))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(SettlementInput))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(EntryCancelInput))]
-// Relatórios (Fase 5)
+// Relatórios
 [System.Text.Json.Serialization.JsonSerializable(typeof(SalesReport))]
-// Modo Restaurante / Comandas (Fase 8)
+// Modo Restaurante / Comandas
 [System.Text.Json.Serialization.JsonSerializable(typeof(List<ProductCategorySync>))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(List<PaymentMethodConfig>))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(TableLive))]
@@ -102,7 +102,7 @@ namespace Belbeza.Core.Api;
 [System.Text.Json.Serialization.JsonSerializable(typeof(ComandeiraTicketInput))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(ComandeiraTicketResult))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(ComandeiraTicket))]
-// Pizza (Fase 9)
+// Pizza
 [System.Text.Json.Serialization.JsonSerializable(typeof(PizzaCatalog))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(ObservationCatalog))]
 [System.Text.Json.Serialization.JsonSerializable(typeof(ObservationSync))]

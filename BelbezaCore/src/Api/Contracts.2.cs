@@ -338,7 +338,7 @@ public record ComandeiraTicketInput(string PrintKind, string SaleRef, string Pri
 /// </summary>
 public record ComandeiraTicketResult(long Reference, string Status);
 // Lembrete do agendamento no tablet (libera o pedido QUENTE no começo da janela) e o
-// catálogo de observações pré-definidas — detalhados no apps/cantina/ARQUITETURA.md §15.
+// catálogo de observações pré-definidas — detalhados no apps/cantina/ARQUITETURA.md.
 public record ComandeiraTicket(long Reference, string SaleRef, string PrintKind, string DeviceName, string Status,
     string? ScheduledFor, string? ConfirmedAt, bool Urgent, bool Late, System.Text.Json.JsonElement Json);
 /// <summary>

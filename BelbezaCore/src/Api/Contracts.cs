@@ -454,7 +454,7 @@ public sealed record StockMinInput(
 /// recente primeiro). <c>Error</c> vai no corpo da 200 quando a leitura falha de verdade — é o
 /// único jeito de o app distinguir "compra do dia bruxuleou" de "o banco saiu do ar", porque o
 /// WebView não expõe o status HTTP das respostas do JS bridge (mensagens stale no canal, mas o
-/// body chega certo); o @require api.* de /purchases (Problema 15).</summary>
+/// body chega certo); o @require api.* de /purchases.</summary>
 public sealed record PurchasePage(
     List<Purchase> Purchases,
     string Cursor,
@@ -464,7 +464,7 @@ public sealed record PurchasePage(
 /// <summary>Uma compra a prazo com os itens inline — shape do <c>Purchase</c> do ZERO: <c>Cost</c>
 /// em REAIS (o app converte pra centavos no parse), <c>PerUnit</c> só informativo (CostCents é a
 /// soma dos itens), <c>Status</c> pt, <c>Number</c> do agregador (zera ao virar o mês) —
-/// <c>CustomText</c> leva a nota digitada na entrada (Problema 16).</summary>
+/// <c>CustomText</c> leva a nota digitada na entrada.</summary>
 public sealed record Purchase(
     string? Id,
     long Number,
@@ -484,11 +484,11 @@ public sealed record Purchase(
 /// <summary>Compra gravada pelo app — sempre a prazo com contas a pagar vinculadas (a baixa da
 /// compra À VISTA e o "último lote" não passam por aqui — produto e estoque ficam DEPOIS pelos
 /// botões de /products e /inventory). <c>Providers</c> lista os ids dos fornecedores escolhidos
-/// ("separar por filial"— Problema 16): 1 id = uma compra + 1 título com o valor todo; 2+ = uma
+/// ("separar por filial"): 1 id = uma compra + 1 título com o valor todo; 2+ = uma
 /// compra + 1 título POR fornecedor, cada um com seu quinhão proporcional (último ajustado
 /// pra as parcelas fecharem o CostCents — PurchaseFinanceSplit). <c>OperatorLogin</c> é o login
 /// do operador logado (entrada manual no app, igual ao "Informado por" da tela de Estoque) —
-/// gravado em Purchase.OperatorLogin do ZERO como a auditoria do desktop mostra (Problema 16 v5).
+/// gravado em Purchase.OperatorLogin do ZERO como a auditoria do desktop mostra.
 /// Inteiro obedece `Option Strict Off`; `Parcels`/`Payment` ficam null — viram à vista.</summary>
 public sealed record PurchaseInput(
     string ProviderId,
@@ -533,7 +533,7 @@ public sealed record FinanceEntry(
 /// parcela (descarta silenciosamente quando <c>Payments()</c> já tem alguma a mais) e o
 /// <c>AddPayment</c> atualiza Value[0]+Date mas NÃO as colunas Original (deixa [0] intacta),
 /// o api.finance[-entries] cria Systems na mão e atualiza as duas tabelas pra a parcela única
-/// aparecer como o ÚNICO histórico em /validate-balance (Problema 17 v5).</summary>
+/// aparecer como o ÚNICO histórico em /validate-balance.</summary>
 public sealed record FinanceEntryInput(
     int Pay,
     string Description,
@@ -555,7 +555,7 @@ public sealed record SettlementInput(
     bool? Cancel);
 
 /// <summary>Entrada de cancelar um lançamento financeiro (modo Financial.Cancel do ZERO) —
-/// Reason é a justificativa igual à do cancelamento de venda (PDV online, Problema 28).</summary>
+/// Reason é a justificativa igual à do cancelamento de venda (PDV online).</summary>
 public sealed record EntryCancelInput(
     string Id,
     string Reason);
@@ -705,7 +705,7 @@ public sealed record TableStation(
 
 /// <summary>Pedido marcado na comanda pro KDS. "avulsa" (sem mesa): Station = impressora GUI
 /// escolhida no app do caixa — o PC (Checker/Windows->KDS) só imprime com esse campo;
-/// Amount/Invoice/TableName são do TableKdsSend do desktop (Problema 20).</summary>
+/// Amount/Invoice/TableName são do TableKdsSend do desktop.</summary>
 public sealed record TableTicket(
     string TableId,
     string? Number,
@@ -914,7 +914,7 @@ public sealed record PromotionInput(
 /// <summary>Programa uma promoção futura no ZERO (Status=1 AgendAndActivated) no modo nativo do
 /// ZERO (SalePromotionNative.Build / Promo+Scope+On) — <c>ScopeType</c> continua escolhendo o
 /// escopo, <c>ClientHashes</c> a lista com janela (04/out) — e, quando 1, registra a cópia em
-/// <c>CP.Schedule.conf</c> pra o desktop replanejar após o INSTALL.bat (Problema 14, Tier 2).</summary>
+/// <c>CP.Schedule.conf</c> pra o desktop replanejar após o INSTALL.bat.</summary>
 public sealed record PromotionUpdate(
     string Id,
     int Status,

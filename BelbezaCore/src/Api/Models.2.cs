@@ -10,7 +10,7 @@ namespace Belbeza.Core.Api;
 public record PairRequest(string Code, string DeviceLabel);
 public record PairResult(string DeviceToken, string DeviceId);
 
-/// <summary>Login do operador do PDV (supervisor/admin e abertura de caixa, issue #118).</summary>
+/// <summary>Login do operador do PDV (supervisor/admin e abertura de caixa).</summary>
 public record OperatorLoginInput(string Login, string Senha);
 
 /// <summary>Sessão do operador — token curto do PDV + papel (definido pelo server por padrão).</summary>
@@ -50,12 +50,12 @@ public record ProductSyncPage(
     [property: JsonPropertyName("nextCursor")] string? NextCursor,
     [property: JsonPropertyName("total")] int Total);
 
-/// <summary>Configurações de balança da empresa (server — volta em TODA resposta do android, issue #103).</summary>
+/// <summary>Configurações de balança da empresa (server — volta em TODA resposta do android).</summary>
 public record ScaleCompanySettings(
     /// <summary>Cortes do PLU na etiqueta: "total" (5+6 dígitos) | "price" (6+5). Default "price".</summary>
     [property: JsonPropertyName("cutMode")] string? CutMode);
 
-/// <summary>Configurações operacionais do PDV (empresa — sincronizadas do server, issue #113).</summary>
+/// <summary>Configurações operacionais do PDV (empresa — sincronizadas do server).</summary>
 public record SaleSettings(
     /// <summary>Imprime comanda da cozinha (PROMPT/AUTO/OFF). Default "PROMPT".</summary>
     [property: JsonPropertyName("kitchenPrintMode")] string? KitchenPrintMode,
@@ -70,7 +70,7 @@ public record SaleSettings(
     /// <summary>Esta venda: emite NFC-e? null=regime não registrado (sobreviver = omitir o campo no JSON). Vai no payload do syncSale.</summary>
     [property: JsonPropertyName("nfceEmission")] bool? NfceEmission);
 
-/// <summary>Política do pré-checkout (troca de frentista) em lote (issue #122): quais mudanças exigem PIN.</summary>
+/// <summary>Política do pré-checkout (troca de frentista) em lote: quais mudanças exigem PIN.</summary>
 public record ThumbsRequest(
     /// <summary>"sale"(padrão)|"future".</summary>
     [property: JsonPropertyName("policy")] string? Policy,
@@ -90,13 +90,13 @@ public record SaleWaiter(
     /// {txnId}:src:* de todas as entradas existentes. Só two-way (bipagens locais não têm srcRef).</summary>
     [property: JsonPropertyName("evictSources")] bool EvictSources = false);
 
-/// <summary>Frentista responsável DO ATENDIMENTO (lookup-waiter, issue #122) — usado pelo sortTable dos líderes e
+/// <summary>Frentista responsável DO ATENDIMENTO (lookup-waiter) — usado pelo sortTable dos líderes e
 /// pela janela manual de mudança (#118, pinSwitchWaiter).</summary>
 public record TableWaiterResolved(
     [property: JsonPropertyName("waiterId")] string? WaiterId = null,
     [property: JsonPropertyName("waiterName")] string? WaiterName = null);
 
-/// <summary>Política do pré-checkout (troca de frentista) em lote (issue #122): preço + troca de frentista (escala).</summary>
+/// <summary>Política do pré-checkout (troca de frentista) em lote: preço + troca de frentista (escala).</summary>
 public record ThumbsResponse(
     [property: JsonPropertyName("mode")] string Mode,
     /// <summary>1 PIN cobre o lote?</summary>
@@ -166,7 +166,7 @@ public record TableStation(
     [property: JsonPropertyName("name")] string Name,
     [property: JsonPropertyName("sector")] string? Sector);
 
-/// <summary>Ticket de consumo aberto da empresa (para ligar ao cacheiro). Painel-restaurante (Lição 12, issue #32).</summary>
+/// <summary>Ticket de consumo aberto da empresa (para ligar ao cacheiro). Painel-restaurante.</summary>
 public record TableTicket(
     [property: JsonPropertyName("txnId")] string TxnId,
     [property: JsonPropertyName("number")] int? Number,
@@ -202,7 +202,7 @@ public record TableLinkInput(
     /// uma mesa"; redescoberto na conferência da #135, 28/06). null = cacheiro fixo do atendimento (Aba#32 fecha pelo cliente).</summary>
     [property: JsonPropertyName("waiterId")] string? WaiterId = null);
 
-/// <summary>Vincula a comanda pelo NÚMERO FÍSICO do cartão do cacheiro (issue #21): server resolve número→cacheiro e
+/// <summary>Vincula a comanda pelo NÚMERO FÍSICO do cartão do cacheiro: server resolve número→cacheiro e
 /// monta o atendimento. [txnId] preenche uma comanda ABERTA vazia (tablet — venda-do-caixa torna-se o atendimento).</summary>
 public record TableLinkNumberInput(
     [property: JsonPropertyName("txnId")] string? TxnId,
@@ -232,7 +232,7 @@ public record TableCancelItemInput(
 /// </summary>
 public record TableMergeInput(
     [property: JsonPropertyName("txnId")] string TxnId,
-    /// <summary>UUID de txn do `href=/atendimento/<uuid>` (NÃO o id de atendimento — ver issue #51). Obrigatório.</summary>
+    /// <summary>UUID de txn do `href=/atendimento/<uuid>` (NÃO o id de atendimento). Obrigatório.</summary>
     [property: JsonPropertyName("targetTabTxn")] string TargetTabTxn);
 
 /// <summary>
@@ -242,7 +242,7 @@ public record TableMergeInput(
 public record TableMoveItemsInput(
     /// <summary>De-txn (op. manual de migração de cacheiro — ex.: item lançado na comanda errada; usa [itemIds]).</summary>
     [property: JsonPropertyName("fromTxn")] string? FromTxn = null,
-    /// <summary>UUID de txn do `href=/atendimento/<uuid>` (NÃO o id de atendimento — ver issue #51). Obrigatório.</summary>
+    /// <summary>UUID de txn do `href=/atendimento/<uuid>` (NÃO o id de atendimento). Obrigatório.</summary>
     [property: JsonPropertyName("toTxn")] string ToTxn = "",
     /// <summary>Origem TAB-neutra (contrato do server 2026-06-21, contorno temporário da cadeia offline-emit do
     /// owner-pos): sourceTxn = UUID de qualquer txn de origem · sourceTabTxn = a tab de origem PELA OUTRA EXTREMIDADE
@@ -310,7 +310,7 @@ public record TableItemsServiceInput(
     [property: JsonPropertyName("qty")] int? Qty = null,
     [property: JsonPropertyName("all")] bool All = false,
     [property: JsonPropertyName("reason")] string? Reason = null,
-    /// <summary>Cacheiro escolhido no picker (sortTable). null/omitido+emancipated+desembaralhar opcional (issue #114) = mover/cancelar sem re-atribuir; false = default do server.</summary>
+    /// <summary>Cacheiro escolhido no picker (sortTable). null/omitido+emancipated+desembaralhar opcional = mover/cancelar sem re-atribuir; false = default do server.</summary>
     [property: JsonPropertyName("emancipated")] bool Emancipated = false,
     [property: JsonPropertyName("barberTs")] string? BarberTs = null,
     /// <summary>Timestamp EXISTENTE para emancipar sem cortar (split por menu outlier).</summary>

@@ -1,12 +1,11 @@
 namespace Belbeza.Core.Hub;
 
 /// <summary>
-/// Records da REST do hub Fase 14 — snake_case na serialização pra ficar
+/// Records da REST do hub — snake_case na serialização pra ficar
 /// no padrão HTTP REST (espelha packages/contracts/hub-api.ts em vez das
 /// colunas SQLite que usam camelCase internacional históricas).
 ///
-/// Diferente do HubSyncContracts (que é JSONL/TCP — wire format estável
-/// desde a Fase 13.x), estes records são da API REST nova e ficam
+/// Diferente do HubSyncContracts (que é JSONL/TCP — wire format estável), estes records são da API REST nova e ficam
 /// listados explicitamente em <see cref="HubRowsJson"/> pra AOT source-gen.
 ///
 /// Convenção: tudo com sufixo <c>Row</c> porque são "leituras do snapshot"
@@ -113,7 +112,7 @@ public sealed record SettingsRow(
     long UpdatedAt);
 
 // ---------------------------------------------------------------------------
-// Counters (item sequence por job — ver passo 11.6 O.1)
+// Counters (item sequence por job)
 // ---------------------------------------------------------------------------
 
 public sealed record CountersRow(

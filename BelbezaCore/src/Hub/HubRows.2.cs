@@ -1,8 +1,8 @@
 namespace Belbeza.Core.Hub;
 
 /// <summary>
-/// Linhas de resposta SSR — contrato wire igual ao TS `rows.ts`
-/// (`contract-hub.md` §5–6). Chaves snake_case.
+/// Linhas de resposta SSR — contrato wire igual ao TS `rows.ts`.
+/// Chaves snake_case.
 /// </summary>
 public sealed record DepositRow
 {
@@ -40,7 +40,7 @@ public sealed record DepositRow
     public Dictionary<string, System.Text.Json.JsonElement>? Extra { get; init; }
 }
 
-// ---------- Item (contract-hub.md §6.5) ----------
+// ---------- Item ----------
 
 /// <summary>Item com avg_cost e stock_qty calculados (view). Contrato wire snake_case.</summary>
 public sealed record ItemRow

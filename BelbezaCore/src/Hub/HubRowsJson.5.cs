@@ -3,7 +3,7 @@ using System.Text.Json.Serialization;
 namespace Belbeza.Core.Hub;
 
 /// <summary>
-/// Source-gen context cobrindo só os records REST do hub Fase 14.
+/// Source-gen context cobrindo só os records REST do hub.
 /// Kept separado de HubSyncContracts.TabletJson pra isolar os dois mundos
 /// (wire format JSONL/TCP estável vs shape REST snake_case evolutivo).
 ///

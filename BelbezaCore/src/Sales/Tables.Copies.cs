@@ -3,7 +3,7 @@ using Belbeza.Core.Api;
 
 namespace Belbeza.Core.Sales;
 
-/// <summary>Quebra da conta antes de receber (Fase 3.4). Tudo em centavos.</summary>
+/// <summary>Quebra da conta antes de receber. Tudo em centavos.</summary>
 public sealed record TablePayPreview(
     long ItemsCents,
     long DiscountCents,
