@@ -66,6 +66,7 @@ public class SalesCartTests
     [InlineData("100,01", null)]
     [InlineData("1.000", null)]
     [InlineData("abc", null)]
+    [InlineData("１０", null)]
     public void ParsePercentBp_reads_basis_points(string text, int? bp) =>
         Assert.Equal(bp, Discounts.ParsePercentBp(text));
 
