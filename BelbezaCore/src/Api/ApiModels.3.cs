@@ -153,7 +153,6 @@ public sealed record CreditLimitInput(decimal? Limit, string? Reason);
 public sealed record OkResult(bool Ok);
 
 // ---- Mesas & pedidos ----
-[JsonConverter(typeof(TableLiveJsonConverter))]
 public sealed record TableSettings(bool Enabled, int BillingMode, int Count, int PollSeconds,
     string PartyMode, string? PartyNames, int CouvertEnabled, string CouvertLabel, int CouvertAmount,
     int CouvertCount, TableLive Live, TableAccount Account);
@@ -166,6 +165,7 @@ public sealed record TableAccount(string Table, string Waiter, decimal ManualDis
 /// Every counter is nullable so omitted values drop from output, except ClosedPending, which is
 /// always written; the object-typed members serialize by runtime type.
 /// </summary>
+[JsonConverter(typeof(TableLiveJsonConverter))]
 public sealed record TableLive(int? Active, int? ReceivedSale, int? WaiterRequest, int? Pending,
     int? Preparing, int? Ready, int? Couvert,
     string? UpdatedAt, string? PendingSince, string? PreparingSince, string? ReadySince,
