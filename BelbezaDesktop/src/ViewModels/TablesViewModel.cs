@@ -357,16 +357,16 @@ public sealed partial class TablesViewModel : ObservableObject, IActivatable, ID
         // Tiles are rebuilt only when count, order, S, Opened or Idle differ from what is shown. A
         // sync that brings nothing new leaves the collection untouched, so the grid keeps its
         // scroll position. A field shown on a tile but not compared here will not refresh until
-        // one of those changes.
+        // one of those changes. The header counts come from every account, filtered out or not.
+        OnPropertyChanged(nameof(OpenCount));
+        OnPropertyChanged(nameof(PrebillCount));
+        OnPropertyChanged(nameof(EmptyText));
         if (tiles.Count == Tiles.Count && tiles.Zip(Tiles)
                 .All(p => p.First.S == p.Second.S && p.First.Opened == p.Second.Opened && p.First.Idle == p.Second.Idle))
             return;   // zero atualização = zero desenho (a grade rola livre, sem o "tremor" a cada 3s)
         Tiles.Clear();
         foreach (var t in tiles) Tiles.Add(t);
-        OnPropertyChanged(nameof(OpenCount));
-        OnPropertyChanged(nameof(PrebillCount));
         OnPropertyChanged(nameof(HasTiles));
-        OnPropertyChanged(nameof(EmptyText));
     }
 
     // --- ações -----------------------------------------------------------------------------
